@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace PMod {
+  public partial class PModStrings {
+      /// <summary>
+      /// Holds string ids rather than text. Groups not listed here give a null name.
+      /// </summary>
+      private static Dictionary<global::PMod.Category.CATEGORY_GROUP_TAG, string> CATEGORY_GROUP_STRING_IDS =
+          new Dictionary<global::PMod.Category.CATEGORY_GROUP_TAG, string> {
+            [global::PMod.Category.CATEGORY_GROUP_TAG.SPEED_ANYPCT] = "PMOD_009",
+            [global::PMod.Category.CATEGORY_GROUP_TAG.SPEED_1438] = "PMOD_030",
+            [global::PMod.Category.CATEGORY_GROUP_TAG.SPEED_RBA] = "PMOD_031",
+            [global::PMod.Category.CATEGORY_GROUP_TAG.COW_BEAR_OBJS] = "PMOD_069",
+            [global::PMod.Category.CATEGORY_GROUP_TAG.GUIDED] = "PMOD_068",
+            [global::PMod.Category.CATEGORY_GROUP_TAG.CHALLENGE] = "PMOD_070",
+          };
+  }
+}

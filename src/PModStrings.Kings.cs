@@ -1,0 +1,19 @@
+namespace PMod {
+  public partial class PModStrings {
+    /// <summary>
+    /// Gives a two-digit asset name. For example, 7 gives "ouji07".
+    /// </summary>
+    public static string GetCousinAssetName( int cousin ) {
+      var name = string.Format( "ouji{0:D2}", cousin );
+      return name;
+    }
+
+    public static string GetCousinAssetName( global::PMod.Save.COUSIN_TAG cousin ) {
+      return GetCousinAssetName( (int)cousin );
+    }
+
+    public static string GetPresentChildObjectName( global::PMod.Save.COUSIN_TAG cousin ) {
+      return $"ouji{(int)cousin:D2}";
+    }
+  }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Security.Cryptography;
+using UnityEngine;
+using mset;
+
+namespace PMod.Save
+{
+/// <summary>
+/// Implementers receive the body lines of one legacy save section.
+/// </summary>
+public interface LegacySaveSectionManager
+{
+    void LegacyParseSectionBody(String[] bodyLines);
+}
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Security.Cryptography;
+using UnityEngine;
+using mset;
+
+namespace PMod.Save
+{
+/// <summary>
+/// Binds one Unity key to its macro string.
+/// </summary>
+public struct MacroData
+{
+    public KeyCode key;
+    public String macro;
+}
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Security.Cryptography;
+using UnityEngine;
+using mset;
+
+namespace PMod.Save
+{
+/// <summary>
+/// Pairs a name index with how many objects carry it.
+/// </summary>
+public struct ObjectCount
+{
+    public Int32 u16MonoNameIndex;
+    public Int32 count;
+}   
+}

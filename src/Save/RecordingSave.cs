@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+
+namespace PMod.Save
+{
+    /// <summary>
+    /// Maps each autosave preference to a localized string id. StringToPref matches those ids, not
+    /// the localized text.
+    /// </summary>
+    public static class RecAutosavePref
+    {
+        private static Dictionary<REC_AUTOSAVE_PREF, string> autosavePrefStrIds = new Dictionary<REC_AUTOSAVE_PREF, string>();
+
+        static RecAutosavePref()
+        {
+            autosavePrefStrIds.Add(REC_AUTOSAVE_PREF.ALL, "PMOD_097");
+            autosavePrefStrIds.Add(REC_AUTOSAVE_PREF.COMPLETIONS, "PMOD_002");
+            autosavePrefStrIds.Add(REC_AUTOSAVE_PREF.NONE, "PMOD_098");
+            autosavePrefStrIds.Add(REC_AUTOSAVE_PREF.PBS, "PMOD_045");
+        }
+
+        public static string PrefToString(REC_AUTOSAVE_PREF pref)
+        {
+            return PModStrings.GetLocalString(autosavePrefStrIds[pref]);
+        }
+
+        // compressed to 4 chars for the GUI
+        public static string PrefToGuiString(REC_AUTOSAVE_PREF pref)
+        {
+            // Assumes the localized completions string is at least 4 characters, or Substring
+            // throws.
+            return (pref == REC_AUTOSAVE_PREF.COMPLETIONS) ? PrefToString(REC_AUTOSAVE_PREF.COMPLETIONS).Substring(0, 4) : PrefToString(pref);
+        }
+
+        // null if no match found
+        public static REC_AUTOSAVE_PREF? StringToPref(string str)
+        {
+            // The comparison is case-insensitive. A null argument throws on ToLower.
+            foreach (KeyValuePair<REC_AUTOSAVE_PREF, string> ent in autosavePrefStrIds)
+            {
+                if (ent.Value.ToLower() == str.ToLower()) return ent.Key;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Cycles NONE, PBS, ALL, then back to NONE. COMPLETIONS is left out of the cycle and also
+        /// leads to NONE.
+        /// </summary>
+        public static REC_AUTOSAVE_PREF NextGuiPref(REC_AUTOSAVE_PREF pref)
+        {
+            switch (pref)
+            {
+                case REC_AUTOSAVE_PREF.NONE:
+                    return REC_AUTOSAVE_PREF.PBS;
+
+                case REC_AUTOSAVE_PREF.PBS:
+                    return REC_AUTOSAVE_PREF.ALL;
+                    
+                case REC_AUTOSAVE_PREF.ALL:
+                case REC_AUTOSAVE_PREF.COMPLETIONS:
+                default:
+                    return REC_AUTOSAVE_PREF.NONE;
+                    
+            }
+        }
+
+    }
+
+    public class RecordingSaveData
+    {
+        public REC_AUTOSAVE_PREF autosavePref = REC_AUTOSAVE_PREF.NONE;
+        public string playerName = null;
+        public bool enabled = false;
+    }
+
+    class RecordingSave : SingletonMonoBehaviour<RecordingSave>
+    {
+        XmlSaveFile saveFile = SingletonMonoBehaviour<XmlSaveFile>.Instance;
+
+        /// <summary>
+        /// These setters change only the in-memory save data. Nothing here writes the file.
+        /// </summary>
+        public void SetPlayerName(string username)
+        {
+            saveFile.saveData.recording.playerName = username;
+        }
+
+        public bool IsPlayerNameNull()
+        {
+            return (saveFile.saveData.recording.playerName == null);
+        }
+
+        public string GetPlayerName()
+        {
+            // A null name is shown as the language-dependent default, but it is not stored, so
+            // IsPlayerNameNull stays true.
+            return (saveFile.saveData.recording.playerName != null)
+                ? saveFile.saveData.recording.playerName
+                : DefaultPlayerName();
+        }
+
+        private string DefaultPlayerName()
+        {
+            var gwork = SingletonMonoBehaviour<GlobalWork>.Instance;
+            var name = (gwork.language == LANGUAGE.JAPAN) ? "バンクシー" : "Banksy";
+            return name;
+        }
+
+        public void SetAutosavePref(REC_AUTOSAVE_PREF autosavePref)
+        {
+            saveFile.saveData.recording.autosavePref = autosavePref;
+        }
+
+        public REC_AUTOSAVE_PREF GetAutosavePref()
+        {
+            return saveFile.saveData.recording.autosavePref;
+        }
+
+        public bool GetRecEnabled()
+        {
+            return saveFile.saveData.recording.enabled;
+        }
+
+        public void ToggleRecEnabled()
+        {
+            saveFile.saveData.recording.enabled = !saveFile.saveData.recording.enabled;
+        }
+
+        public void SetRecEnabled(bool enabled)
+        {
+            saveFile.saveData.recording.enabled = enabled;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Security.Cryptography;
+using UnityEngine;
+using mset;
+using PMod.Score;
+
+namespace PMod.Save
+{
+/// <summary>
+/// Keeps a score together with the attempt number that produced it.
+/// </summary>
+public struct ScoreHistoryEntry
+{
+    public AbstractScore score;
+    public int attempt;
+}
+}

@@ -1,0 +1,15 @@
+using System.Security.Cryptography;
+using UnityEngine;
+using mset;
+using PMod.Score;
+
+namespace PMod.Splits
+{
+/// <summary>
+/// IGT is 0, the default for an unset comparison.
+/// </summary>
+public enum COMPARISON
+{
+    IGT, CONTROL,
+}
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Security.Cryptography;
+using UnityEngine;
+using mset;
+using PMod.Score;
+
+namespace PMod.Splits
+{
+/// <summary>
+/// Links a split id to the game time recorded for it.
+/// </summary>
+public struct Split
+{
+    public String id;
+    public GameTime time;
+}
+}

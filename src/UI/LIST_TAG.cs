@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace PMod.UI
+{
+/// <summary>
+/// OBJS_BY_ROUTE_2 is appended last, so earlier members keep their numbers.
+/// </summary>
+public enum LIST_TAG
+{
+    BEST_SCORES,
+    RECENT_SCORES,
+    OBJS_BY_ROUTE,
+    OBJS_BY_STATUS,
+    COLLECTED_OBJS,
+    COLLECTED_OBJ_TYPES,
+    OBJS_BY_ROUTE_2,
+}
+}

@@ -1,0 +1,13 @@
+using System;
+using PMod.Util;
+using UnityEngine;
+
+namespace PMod.UI {
+    /// <summary>
+    /// One table row, with an id and its cell values.
+    /// </summary>
+    internal class TableRow {
+        public Guid id;
+        public TableValue[] values;
+    }
+}

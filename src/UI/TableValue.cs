@@ -1,0 +1,18 @@
+using System;
+using System.Security.Cryptography;
+using UnityEngine;
+using mset;
+using PMod.DataStructures;
+using PMod.Score;
+
+namespace PMod.UI
+{
+/// <summary>
+/// Keeps the displayed text beside the raw value it came from.
+/// </summary>
+internal struct TableValue
+{
+    public String rendered;
+    public System.Object value;
+}
+}
