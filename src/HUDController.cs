@@ -1,6 +1,4 @@
-using crass;
 using UnityEngine;
-using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Rewired;
 

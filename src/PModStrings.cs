@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using UnityEngine;
 
 namespace PMod {
   public partial class PModStrings : SingletonMonoBehaviour<PModStrings> {

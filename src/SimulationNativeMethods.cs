@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using System.Security;
 using AOT;
 using MyGame;
 using PMod;
-using PMod.Cursed;
 using PMod.Debug;
 using PMod.Recording;
 using PMod.SaveState;

@@ -1,13 +1,8 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using UnityEngine;
 
-using PMod.Stats;
 
-using Gameplay = PMod.Gameplay.Gameplay;
-using Overworld = PMod.Overworld.Overworld;
 
 namespace PMod.Category
 {

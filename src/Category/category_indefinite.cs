@@ -1,10 +1,5 @@
-using System.Linq;
 
-using UnityEngine;
 
-using PMod.Stats;
-using Gameplay = PMod.Gameplay.Gameplay;
-using Overworld = PMod.Overworld.Overworld;
 
 namespace PMod.Category
 {

@@ -1,11 +1,7 @@
-using UnityEngine;
 using PMod.Stats;
-using MyGame;
 
 
 using InputController = MyGame.InputController;
-using Gameplay = PMod.Gameplay.Gameplay;
-using Overworld = PMod.Overworld.Overworld;
 
 
 namespace PMod.Category

@@ -5,7 +5,6 @@ using PMod.Save;
 using PMod.Console;
 using PMod.Console.Commands;
 using PMod.Gameplay;
-using PMod.Stats;
 
 namespace PMod.Console
 {

@@ -1,4 +1,3 @@
-using PMod.Save;
 using PMod.Simulation;
 
 namespace PMod.Gameplay {

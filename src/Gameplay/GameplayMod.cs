@@ -1,5 +1,4 @@
 using PMod.Simulation;
-using PMod.Save;
 
 namespace PMod.Gameplay {
     /// <summary>

@@ -1,4 +1,3 @@
-using PMod.Save;
 
 namespace PMod.Gameplay {
     internal class HiddenObjectsMod : GameplayMod {

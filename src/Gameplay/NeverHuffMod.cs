@@ -1,5 +1,4 @@
 using System;
-using PMod.Save;
 using PMod.Simulation;
 
 namespace PMod.Gameplay {

@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using PMod.UI;
-using PMod.Save;
-using PMod.Debug;
 
 namespace PMod.Overworld
 {

@@ -12,7 +12,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using MyGame;
-using RDebug = System.Diagnostics.Debug;
 
 namespace PMod.Overworld
 {

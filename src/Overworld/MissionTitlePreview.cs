@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
-using PMod.Category;
 using PMod.UI;
 using PMod.Recording;
 

@@ -1,7 +1,3 @@
-using UnityEngine;
-using UnityEngine.UI;
-using PMod.UI;
-using PMod.Stats;
 
 namespace PMod.Overworld
 {

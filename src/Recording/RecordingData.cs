@@ -1,5 +1,3 @@
-using UnityEngine;
-using System.Xml.Serialization;
 
 namespace PMod.Recording {
     /// <summary>

@@ -1,10 +1,8 @@
-using UnityEngine;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System;
 
 using PMod.Score;
-using PMod.Loadout;
 using PMod.Simulation;
 using PMod.Gameplay;
 

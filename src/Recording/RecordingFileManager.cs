@@ -1,12 +1,10 @@
 using PMod.Score;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
-using UnityEngine;
 
 namespace PMod.Recording
 {

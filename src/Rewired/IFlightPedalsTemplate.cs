@@ -1,5 +1,3 @@
-using UnityEngine;
-using Rewired.Data.Mapping;
 
 namespace Rewired {
     /// <summary>

@@ -1,7 +1,5 @@
 using System;
-using System.Security.Cryptography;
 using UnityEngine;
-using mset;
 
 namespace PMod.Save
 {

@@ -1,6 +1,3 @@
-using System.Security.Cryptography;
-using UnityEngine;
-using mset;
 
 namespace PMod.Score
 {

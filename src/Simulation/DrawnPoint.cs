@@ -1,5 +1,3 @@
-using UnityEngine;
-using PMod.Score;
 
 namespace PMod.Simulation
 {

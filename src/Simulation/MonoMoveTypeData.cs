@@ -1,8 +1,4 @@
 using System;
-using System.Security.Cryptography;
-using UnityEngine;
-using mset;
-using PMod.Score;
 
 namespace PMod.Simulation
 {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using PMod.Debug;
-using PMod.Catamari;
 using PMod.Renderer;
 using PMod.Simulation.MonoData;
 

@@ -1,9 +1,6 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using PMod.Renderer;
-using DefineEnum;
-using PMod.Debug;
 
 namespace PMod.Simulation
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using PMod.Renderer;
 using DefineEnum;
 
 namespace PMod.Simulation

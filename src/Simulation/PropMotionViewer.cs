@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using PMod.Renderer;
-using DefineEnum;
 using PMod.Gameplay;
-using PMod.Debug;
-using PMod.ModLoader;
 
 namespace PMod.Simulation
 {

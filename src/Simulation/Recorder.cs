@@ -3,10 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 
-using PMod.Score;
-using PMod.Core;
 using PMod.Debug;
-using PMod.PMenu;
 using PMod.Recording;
 
 

@@ -1,6 +1,3 @@
-using UnityEngine;
-using PMod.Memory;
-using PMod.Score;
 
 namespace PMod.Simulation
 {

@@ -1,7 +1,3 @@
-using System.Security.Cryptography;
-using UnityEngine;
-using mset;
-using PMod.Score;
 
 namespace PMod.Splits
 {

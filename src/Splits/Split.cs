@@ -1,7 +1,4 @@
 using System;
-using System.Security.Cryptography;
-using UnityEngine;
-using mset;
 using PMod.Score;
 
 namespace PMod.Splits

@@ -1,8 +1,3 @@
-using System.Security.Cryptography;
-using UnityEngine;
-using mset;
-using PMod.DataStructures;
-using PMod.Score;
 
 namespace PMod.UI
 {

@@ -1,6 +1,4 @@
 using System;
-using PMod.Util;
-using UnityEngine;
 
 namespace PMod.UI {
     /// <summary>

@@ -1,9 +1,4 @@
 using System;
-using System.Security.Cryptography;
-using UnityEngine;
-using mset;
-using PMod.DataStructures;
-using PMod.Score;
 
 namespace PMod.UI
 {

@@ -1,5 +1,4 @@
 using System;
-using PMod.Backend;
 using UnityEngine;
 
 namespace PMod.UI {

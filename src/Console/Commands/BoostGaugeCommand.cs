@@ -1,7 +1,6 @@
 using System;
 using PMod.Console;
 using PMod.Gameplay;
-using PMod.Stats;
 
 namespace PMod.Console.Commands
 {

@@ -1,11 +1,9 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using PMod.Console;
 using PMod.Debug;
 using PMod.Gameplay;
-using PMod.Save;
 using PMod.Simulation;
 
 namespace PMod.Console.Commands

@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
 
-using UnityEngine;
-using PMod.Gameplay;
 
 using PMod.Debug;
-using PMod.Save;
 
 namespace PMod.Console.Commands {
     /// <summary>

@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 
 using PMod.Recording;
-using PMod.Gameplay;
 
-using Rewired;
 
 namespace PMod.Console.Commands {
     /// <summary>

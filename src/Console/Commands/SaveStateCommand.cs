@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 
 
-using Rewired;
 
 using PMod.SaveState;
 

@@ -1,6 +1,4 @@
-using PMod.Gameplay;
 using PMod.Overworld;
-using Rewired;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using PMod.Debug;
-using PMod.Gameplay;
 
 namespace PMod.Console.Commands {
 

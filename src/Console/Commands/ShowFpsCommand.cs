@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
 
-using UnityEngine;
-using Rewired;
-using PMod.Gameplay;
 
 namespace PMod.Console.Commands {
     /// <summary>

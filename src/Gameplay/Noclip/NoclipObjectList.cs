@@ -1,11 +1,9 @@
-using PMod.Gameplay.Reporting;
 using PMod.Simulation;
 using PMod.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using TMPro;
 using UnityEngine;
 
 namespace PMod.Gameplay.Noclip

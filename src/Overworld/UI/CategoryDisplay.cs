@@ -1,45 +1,7 @@
 using System.Collections.Generic;
-using PMod.Debug;
-using PMod.Mod;
-using PMod.Medals;
-using PMod.Save;
-using PMod.Replay;
-using PMod.Overworld;
-using PMod.Overworld.UI;
-using PMod.Overworld.UI.Tablet;
-using PMod.Gameplay;
-using PMod.Category;
-using PMod.Guide;
-using PMod.UI;
-using PMod.Splits;
-using PMod.Score;
-using PMod.Util;
-using UIComponents;
 using UnityEngine;
 using UnityEngine.UI;
-using MyLevel;
 using MyGame;
-using MyGame.CatGirl;
-using MyGame.GameEventUtil;
-using UnityEngine.Assertions.Must;
-using PMod.Load;
-using StageEvent;
-using PMod.UI.DefaultPauseUI;
-using static PMod.ProposedFunctionality.ExtraGwork.ExtraGworkManager;
-using LightFlustrum;
-using static PMod.Util.CodeUtil;
-using static PMod.Medals.MedalDB;
-using static PMod.Medals.Medal;
-using static PMod.UI.UIHelper;
-using static PMod.Engine.DebugPause;
-using static PMod.Guide.LineRendererHandler;
-using static PMod.Guide.KatamariCenterMarker;
-using static PMod.Guide.FlustrumMarker;
-using static PMod.Guide.GameConditions;
-using static PMod.Debug.ContainmentMarker;
-using static PMod.Debug.DebugUtil;
-using static MyGame.SoundDefine;
-using static SingletonMonoBehaviour<PMod.Mod.PModController>;
 
 namespace PMod.Overworld.UI {
     public class CategoryDisplay : SingletonMonoBehaviour<CategoryDisplay> {

@@ -1,20 +1,5 @@
 using System.Collections.Generic;
-using PMod.Mod;
-using PMod.Debug;
-using PMod.Save;
-using PMod.Overworld;
-using PMod.Overworld.UI;
-using PMod.Gameplay;
-using PMod.Splits;
-using PMod.Medals;
-using PMod.Category;
 using PMod.UI;
-using UnityEngine;
-using UnityEngine.UI;
-using static PMod.Medals.MedalDB;
-using static PMod.Medals.Medal;
-using PMod.Gameplay.Settings;
-using static PMod.Gameplay.Settings.SettingsDiffType;
 
 namespace PMod.Overworld.UI {
     // Handles common UI

@@ -1,15 +1,10 @@
 using System;
 using System.Linq;
-using PMod.Mod;
-using PMod.Splits;
-using PMod.Debug;
 using PMod.Save;
 using PMod.Category;
-using PMod.Overworld;
 using PMod.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using static PMod.UI.UIHelper;
 
 namespace PMod.Overworld.UI {
     internal class ScrollableListUI : OverworldUI {

@@ -1,10 +1,7 @@
-using System;
-using PMod.Mod;
 using PMod.Save;
 using PMod.Splits;
 using PMod.Score;
 using PMod.Gameplay;
-using PMod.Overworld;
 using PMod.UI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,0 +1,118 @@
+// Stand-in for the game's GlobalWork: the shared game state the mod reads and writes, as plain fields.
+using System.Collections.Generic;
+using DefineEnum;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GlobalWork : SingletonMonoBehaviour<GlobalWork> {
+    public const int PLAYER_MAX = 4;
+
+    public class PlayerWork {
+        public GameObject mFollowCamera;
+        public GameObject katamari;
+        public GameObject objOuji;
+        public int u8SwChange;
+        public int u8SwChangeEffect;
+        public int[] oujiState = new int[8];
+        public bool isPaused;
+
+        public void OnPause() {
+            isPaused = true;
+        }
+
+        public void OnUnpause() {
+            isPaused = false;
+        }
+
+        public void UpdatePlayer() {
+        }
+    }
+
+    public class HUDWork {
+        public GameObject objUICanvas;
+        public Text mCollectedPropName;
+    }
+
+    public class MissionWork {
+        public string COMBINE_NAME = string.Empty;
+        public float[] WARP_POS = new float[0];
+    }
+
+    public class TutorialWork {
+        public bool GoTutorialB;
+    }
+
+    public class LocalText {
+        public string GetLocaliseText(string id, int lang) {
+            return id;
+        }
+    }
+
+    // Mission, mode and state.
+    public GAMEINFO_MIS playMission = GAMEINFO_MIS.MAS1;
+    public MissionWork mission = new MissionWork();
+    public GAMEINFO_STATE u8State;
+    public GAMEINFO_MODE u8GameInfoMode;
+    public GI_GMODE u8GameMode;
+    public GI_GAMETYPE u8GameType;
+    public LANGUAGE language = LANGUAGE.ENGLISH;
+    public LocalText localKingText = new LocalText();
+    public TutorialWork siTutorial = new TutorialWork();
+    public int areaNum;
+    public int playArea;
+    public int startAreaNo;
+    public int stageNo;
+    public string[] missionPropSceneName = new string[0];
+
+    // Managers and scene objects.
+    public GameManager manGame;
+    public HUDWork manHUD = new HUDWork();
+    public GameObject objMessage;
+    public GameObject[] objStage = new GameObject[0];
+    public GameObject[] objSceneTop = new GameObject[0];
+    public Text[] textTimeTarget = new Text[0];
+
+    // Players and the ball.
+    public PlayerWork[] player = { new PlayerWork(), new PlayerWork(), new PlayerWork(), new PlayerWork() };
+    public Vector3 katamariPosition;
+    public float[] katamariDiameter = new float[PLAYER_MAX];
+    public float f32ClearDiameter;
+    public Dictionary<int, int>[] dicCollectedProps = {
+        new Dictionary<int, int>(), new Dictionary<int, int>(), new Dictionary<int, int>(), new Dictionary<int, int>()
+    };
+
+    // Props (indexed by monoControlIndex) and raw mission data (indexed by (int)GAMEINFO_MIS).
+    public AttachableProp[] listProp = new AttachableProp[0];
+    public AttachableProp[] monoCtrlIndex = new AttachableProp[0];
+    public bool[] activeProp = new bool[0];
+    public List<AttachableProp> listReserveMono = new List<AttachableProp>();
+    public byte[][] monoData = new byte[(int)GAMEINFO_MIS.GAMEINFO_VS_07 + 1][];
+    public bool isGetClearMono;
+    public int u16CatchCountB;
+
+    // Time, switches and flags.
+    public uint u32GameTime;
+    public int s32RemainTime;
+    public int s32StartRemainTime;
+    public int u8SwFreeze;
+    public int u8SwClear;
+    public int u8Sw1stMvMonoSuccess;
+    public int u8Sw1stMvMonoFailure;
+
+    // Ball speed tuning passed to the simulation.
+    public float fSpeedMulRatioF = 1f, fSpeedMulRatioB = 1f, fSpeedMulRatioS = 1f, fSpeedMulRatioD = 1f;
+    public float fAccelMulRatioF = 1f, fAccelMulRatioB = 1f, fAccelMulRatioS = 1f, fAccelMulRatioD = 1f;
+    public float fRotMul = 1f;
+    public float cameraDelayX, cameraDelayY, cameraDelayZ;
+
+    // Options.
+    public float bgmVolume = 1f;
+    public float seVolume = 1f;
+
+    public int loadMissionDataCount;
+
+    // The game reads the mission's tables for playMission here; the stand-in only counts the calls.
+    public void LoadMissionData() {
+        loadMissionDataCount++;
+    }
+}

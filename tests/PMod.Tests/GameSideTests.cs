@@ -1,0 +1,68 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class GameSideTests {
+    public GameSideTests() {
+        EngineLoop.Reset();
+    }
+
+    [Fact]
+    public void HudControllerRegistersWithTheGameManagerThenStops() {
+        GameManager manager = SingletonMonoBehaviour<GameManager>.Instance;
+        HUDController hud = new GameObject("HUD").AddComponent<HUDController>();
+        EngineLoop.RunFrame();
+        Assert.Same(hud, manager.hudController);
+        Assert.False(hud.enabled);
+    }
+
+    [Fact]
+    public void CoroCoroHitterParentsWhatEntersItsTrigger() {
+        GameObject ball = new GameObject("katamari");
+        GameObject hitterObject = new GameObject("hitter");
+        hitterObject.AddComponent<BoxCollider>().isTrigger = true;
+        CoroCoroHitter hitter = hitterObject.AddComponent<CoroCoroHitter>();
+        typeof(CoroCoroHitter).GetField("_tran_katamari", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(hitter, ball.transform);
+        GameObject prop = new GameObject("prop");
+        prop.transform.position = new Vector3(5, 0, 0);
+        BoxCollider propBox = prop.AddComponent<BoxCollider>();
+        EngineLoop.RunFrame();
+        Assert.Null(prop.transform.parent);
+
+        prop.transform.position = new Vector3(0.5f, 0, 0);
+        EngineLoop.RunFrame();
+        Assert.Same(ball.transform, prop.transform.parent);
+        Assert.False(propBox.enabled);
+    }
+
+    [Fact]
+    public void GoTutorialBPlaysTheMovieThenMakesSelectActive() {
+        GameObject tutorial = new GameObject("GoTutorialB");
+        SceneManager.MoveGameObjectToScene(tutorial, SceneManager.CreateScene("GoTutorialB"));
+        SceneManager.sceneLoaded += (scene, mode) => {
+            if (scene.name != "Select") return;
+            GameObject select = new GameObject("Select");
+            select.AddComponent<SelectManager>();
+            SceneManager.MoveGameObjectToScene(select, scene);
+        };
+        GameObject movie = new GameObject("movie");
+        UIMoviePlayer player = movie.AddComponent<UIMoviePlayer>();
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        tutorial.SetActive(false);
+        GoTutorialB go = tutorial.AddComponent<GoTutorialB>();
+        typeof(GoTutorialB).GetField("_uiMoviePlayer", flags).SetValue(go, player);
+        typeof(GoTutorialB).GetField("movieName", flags).SetValue(go, "tutorial");
+        typeof(GoTutorialB).GetField("movieImage", flags).SetValue(go, movie.AddComponent<RawImage>());
+        tutorial.SetActive(true);
+
+        EngineLoop.RunFrames(20);
+
+        Assert.Equal("Select", SceneManager.GetActiveScene().name);
+        Assert.True(GameObject.Find("Select").GetComponent<SelectManager>().isLectureStarted);
+        Assert.True(SingletonMonoBehaviour<GlobalWork>.Instance.siTutorial.GoTutorialB);
+        Assert.Equal(DefineEnum.GAMEINFO_MIS.MAS1, SingletonMonoBehaviour<GlobalWork>.Instance.playMission);
+        Assert.Empty(EngineLoop.Errors);
+    }
+}
