@@ -286,19 +286,20 @@ namespace PMod {
     /// </summary>
     public static string ConvertFramesToString( int frames, TIMER_FORMAT_TAG format ) {
       int minutes = frames / MINUTE_FRAMES;
-      // Each frame is 1/30 s, so 1/30 s is the finest step the displayed value can take.
-      double seconds = ( frames % MINUTE_FRAMES ) / 30f;
+      // Truncated in whole frames before any division, so 21 frames gives exactly 0.70.
+      int secondFrames = frames % MINUTE_FRAMES;
+      double seconds;
       string formatPrecision = "";
 
       if ( format == TIMER_FORMAT_TAG.SECONDS ) {
-        seconds = Math.Floor( seconds );
+        seconds = secondFrames / 30;
         formatPrecision = "";
       } else if ( format == TIMER_FORMAT_TAG.TENTHS ) {
-        seconds = Math.Floor( seconds * 10 ) / 10;
+        seconds = secondFrames * 10 / 30 / 10.0;
         formatPrecision = ".0";
       } else {
         formatPrecision = ".00";
-        seconds = Math.Floor( seconds * 100 ) / 100;
+        seconds = secondFrames * 100 / 30 / 100.0;
       }
 
       // Seconds are padded to two digits only when a minute part comes before them. For example,

@@ -529,10 +529,7 @@ public class SimulationNativeMethods : MonoBehaviour
 		return result2;
 	}
 
-	/// <summary>
-	/// This attribute names the DoHit delegate type rather than a parameterless count delegate.
-	/// </summary>
-	[MonoPInvokeCallback(typeof(myCallbackDoHitDelegate))]
+	[MonoPInvokeCallback(typeof(myCallbackGetHitCountDelegate))]
 	private static int CallbackGetHitCount()
 	{
 		int hitCount = CollisionHelper.GetHitCount();
@@ -632,10 +629,7 @@ public class SimulationNativeMethods : MonoBehaviour
 		CallbackPlayVisualFX(vfxID, posX, posY, posZ, dirX, dirY, dirZ, scale, attachID, playerID);
 	}
 
-	/// <summary>
-	/// This attribute names the visual effects delegate type, not the vibration delegate.
-	/// </summary>
-	[MonoPInvokeCallback(typeof(myCallbackGetCallbackPlayVisualFX))]
+	[MonoPInvokeCallback(typeof(myCallbackGetCallbackVibration))]
 	private static void CallbackVibration(int playerNo, float ratio, float time, int no)
 	{
 		if (mGameManager.gWork.u8State != DefineEnum.GAMEINFO_STATE.GAMEINFO_STATE_GAMECLEAR && time > 0f)

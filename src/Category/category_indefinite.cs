@@ -59,9 +59,6 @@ namespace PMod.Category
     //any theme goal
     public class ThemeObjectsGoal : AbstractCategory
     {
-        /// <summary>
-        /// Shares its tag with ThemeObjectsAll, so the two resolve to the same category tag.
-        /// </summary>
         public override CATEGORY_TAG GetCategoryTag()
         { return CATEGORY_TAG.THEME_OBJECTS_GOAL; }
 
@@ -92,12 +89,8 @@ namespace PMod.Category
     /// </summary>
     public class ThemeObjectsAll : AbstractCategory
     {
-        /// <summary>
-        /// Returns the same tag as ThemeObjectsGoal, so anything keyed by tag cannot tell the two
-        /// apart.
-        /// </summary>
         public override CATEGORY_TAG GetCategoryTag()
-        { return CATEGORY_TAG.THEME_OBJECTS_GOAL; }
+        { return CATEGORY_TAG.THEME_OBJECTS_ALL; }
 
         public override string GetName(RunID runId)
         {

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using PMod.UI;
 using PMod.Save;
-using PMod.Console;
 using PMod.Console.Commands;
 using PMod.Gameplay;
 

@@ -82,14 +82,14 @@ namespace PMod.Gameplay
             Rect rsYRect = new Rect(x0 - gaugeWidth / 4 + gaugeWidth / 8, y0 - gaugeHeight * 8, gaugeWidth / 8, gaugeHeight * 10);
             Rect lastGachaDirRect = new Rect(lsYRect.x, lsYRect.y + lsYRect.height, rsYRect.x + rsYRect.width - lsYRect.x, gaugeHeight);
 
-            boostEnergyGauge = new GuiGauge(boostEnergyRect, BOOST_DRAIN_COLOR, textInGauge: true, ORIGIN_KIND.ZERO);
+            boostEnergyGauge = new GuiGauge(boostEnergyRect, BOOST_DRAIN_COLOR, horizontal: true, ORIGIN_KIND.ZERO);
             boostEnergyGauge.fontSize = Screen.height / 25;
-            boostRechargeGauge = new GuiGauge(boostRechargeRect, BOOST_RECHARGE_COLOR, textInGauge: true, ORIGIN_KIND.ZERO);
+            boostRechargeGauge = new GuiGauge(boostRechargeRect, BOOST_RECHARGE_COLOR, horizontal: true, ORIGIN_KIND.ZERO);
             boostRechargeGauge.text = $"<color=black>boost recharge</color>";
 
             gachaGauge = new GuiDiscreteGauge(gachaRect, GACHA_SEGMENT_COLOR, 5);
             gachaGauge.text = $"<color=black>gachas</color>";
-            gachaTimerGauge = new GuiGauge(gachaTimerRect, GACHA_TIMER_COLOR, textInGauge: true, ORIGIN_KIND.ZERO);
+            gachaTimerGauge = new GuiGauge(gachaTimerRect, GACHA_TIMER_COLOR, horizontal: true, ORIGIN_KIND.ZERO);
             gachaTimerGauge.text = $"<color=black>gacha reset</color>";
 
             lsYGauge = new GuiGauge(lsYRect, ANALOG_INPUT_COLOR, false, ORIGIN_KIND.CENTER);
@@ -101,7 +101,7 @@ namespace PMod.Gameplay
             rsYGauge.AddTick(0.625f, 1, Color.red);
             rsYGauge.AddTick(0.375f, 1, Color.red);
 
-            lastGachaDirGauge = new GuiGauge(lastGachaDirRect, Color.clear, textInGauge: true, ORIGIN_KIND.ZERO);
+            lastGachaDirGauge = new GuiGauge(lastGachaDirRect, Color.clear, horizontal: true, ORIGIN_KIND.ZERO);
         }
 
         void OnPhysicsStart() {

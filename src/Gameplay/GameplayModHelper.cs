@@ -60,7 +60,7 @@ namespace PMod.Gameplay
             return null;
         }
 
-        public static GameplayMod GetModInstance(GAMEPLAY_MOD_TAG tag)
+        public static GameplayMod GetModInstance(this GAMEPLAY_MOD_TAG tag)
         {
             // Returns null for a tag that is not registered. GetModName then throws
             // NullReferenceException.

@@ -42,12 +42,12 @@ namespace PMod.Gameplay {
         }
 
         public void DisableMod(GAMEPLAY_MOD_TAG tag) {
-            enabledModTags.Remove(tag);
-            if (activatedMods.TryGetValue(tag, out var mod)) {
-                if (gameplay.ArePhysicsActive()) {
-                    DeactivateMod(tag, mod);
-                }
-                mod.OnDisable();
+            bool wasEnabled = enabledModTags.Remove(tag);
+            if (activatedMods.TryGetValue(tag, out var mod) && gameplay.ArePhysicsActive()) {
+                DeactivateMod(tag, mod);
+            }
+            if (wasEnabled || mod != null) {
+                tag.GetModInstance().OnDisable();
             }
         }
 

@@ -480,7 +480,8 @@ namespace PMod.Gameplay {
                 // a-press replay skip message save timings
                 gWork.manGame.sMsgSys.gYm_MessageForceEnd();
             }
-            bool runCompleted = RecordCurrentRun();
+            RecordCurrentRun();
+            bool runCompleted = runState != null && runState.canComplete && runState.IsValidCompletion();
             var targetScene = "UI_MainMenu";
             if (runCompleted) {
                 // GameBreak uses this to show timer only, skipping rank flask

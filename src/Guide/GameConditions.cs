@@ -5,7 +5,7 @@ using PMod.Gameplay;
 
 namespace PMod.Guide {
     // A condition on the game that can be satisfied.
-    interface GameCondition {
+    public interface GameCondition {
         bool IsSatisfied();
     }
 

@@ -5,6 +5,13 @@ using System.Collections.Generic;
 
 namespace PMod.Guide
 {
+    // Something shown to the player during a guide step.
+    public interface GuideHint
+    {
+        void ShowHint();
+        void HideHint();
+        void UpdateHint();
+    }
 
     // not updated on path change
     class PathGuideHint: GuideHint

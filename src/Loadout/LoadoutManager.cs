@@ -1,17 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using PMod.Saveload;
 using PMod.Save;
-using PMod.Overworld;
-using StageEvent;
-using PMod.Highscore;
+using PMod.Gameplay;
 using PMod.Debug;
-using PMod.Time;
-using PMod.UI;
-using PMod.Assets;
-using UnityEngine;
-using MyGame;
-using MyGame.MenuUtil;
 
 namespace PMod.Loadout {
     class LoadoutManager : SingletonMonoBehaviour<LoadoutManager> {
@@ -32,6 +23,13 @@ namespace PMod.Loadout {
             // is fixed.
             eventBus.On(STARTS_MOVER_EVENT.OVERWORLD_START, id, 1000, OnOverworldStart);
             eventBus.On(MOD_OPTIONS_EVENT.MOD_OPTIONS_CHANGED, id, OnModOptionsChanged);
+            eventBus.On(VOID_EVENT.GAME_PHYSICS_START, id, 0, OnPhysicsStart);
+        }
+
+        // Hands the attempt's loadout (the override during playback) to the overall stats.
+        void OnPhysicsStart() {
+            var loadout = ActiveLoadout();
+            SingletonMonoBehaviour<PModGameplay>.Instance.SetLoadout((KATAMARI_MODEL_TAG)(loadout.katamariModel ?? (int)KATAMARI_MODEL_TAG.DEFAULT), (COUSIN_TAG)loadout.cousin, loadout.presents ?? new PRESENT_TAG[0]);
         }
 
         void OnOverworldStart(StartsMover a) {

@@ -28,14 +28,14 @@ namespace PMod.Overworld
         private EventBus eventBus = SingletonMonoBehaviour<EventBus>.Instance;
 
         /// <summary>
-        /// Reads activeCategoryTag while it still holds its default value, and firstCategoryTag is
-        /// never used. Any failure, such as an empty list, falls back to ANY and MAS1.
+        /// Starts on the first category of the enabled groups and its first mission. Any failure,
+        /// such as an empty list, falls back to ANY and MAS1.
         /// </summary>
         public ActiveCategoryManager()
         {
             try
             {
-                CATEGORY_TAG firstCategoryTag = CategoryHelper.CategoriesInActiveGroups()[0];
+                activeCategoryTag = CategoryHelper.CategoriesInActiveGroups()[0];
                 DefineEnum.GAMEINFO_MIS firstMission = CategoryHelper.GetCategoryMissions(activeCategoryTag)[0];
                 gWork.playMission = firstMission;
             }
@@ -58,10 +58,10 @@ namespace PMod.Overworld
             //   gWork.playMission
             //   activeCategoryTag
             // to match the selected level.
+            // Saves the category so that leaving the hovered object can restore it.
+            activeCategoryBeforeHover = activeCategoryTag;
             if (!CategoryHelper.IsMissionInCategory(activeCategoryTag, mission))
             {
-                // Saves the category so that leaving the hovered object can restore it.
-                activeCategoryBeforeHover = activeCategoryTag;
                 CATEGORY_TAG categoryForMission = CategoryHelper.GetInitialCategoryTag(
                     ActiveCategoryGroupTags(), mission
                 );

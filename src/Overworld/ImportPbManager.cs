@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using PMod.UI;
 using PMod.Score;
 using PMod.Stats;
 using PMod.Debug;

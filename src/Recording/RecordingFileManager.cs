@@ -131,6 +131,7 @@ namespace PMod.Recording
                 recording.savedToFile = true;
 
                 recording.header.filePath = filePath;
+                cachedHeaders.RemoveAll(h => h.guid == recording.header.guid);
                 cachedHeaders.Add(recording.header);
                 lastSavedHeader = recording.header;
 

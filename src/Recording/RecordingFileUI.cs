@@ -3,9 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 using PMod.UI;
-using PMod.Category;
 using PMod.Save;
-using PMod.Drifter;
 using PMod.Overworld;
 using PMod.Gameplay;
 using PMod.Debug;
@@ -186,8 +184,8 @@ namespace PMod.Recording
             UpdateButtons(); // sync button data as well
             enabled = true;
             // A sorted column index of -1 means the table is unsorted. In that case it falls back
-            // to sorting by date.
-            if (table.GetSortedColIdx() == -1) table.SortRowsByColumn(colIndicesByType[TABLE_COL.DATETIME]); // if the table sort state is currently "unsorted", then sort by date (initial sort state)
+            // to sorting by date, newest first.
+            if (table.GetSortedColIdx() == -1) table.SortRowsByColumn(colIndicesByType[TABLE_COL.DATETIME], false); // if the table sort state is currently "unsorted", then sort by date (initial sort state)
             // A selection kept from an earlier visit has its buttons re-enabled, because Hide made
             // them unclickable. With no selection, the most recently saved recording gets selected
             // instead.
@@ -771,7 +769,7 @@ namespace PMod.Recording
             // unchanged.
             btnAutosavePref.isClickable = recEnabled; // disable if rec is off
             btnAutosavePref.text = string.Format(PModStrings.GetLocalString("PMOD_096"), RecAutosavePref.PrefToGuiString(autosavePref));
-            btnAutosavePref.SetTheme(autosavePref == REC_AUTOSAVE_PREF.OFF ? GuiButtonTheme.RED : GuiButtonTheme.GREEN);
+            btnAutosavePref.SetTheme(autosavePref == REC_AUTOSAVE_PREF.NONE ? GuiButtonTheme.RED : GuiButtonTheme.GREEN);
 
             UpdateSaveLastAttemptButton();
             UpdateSetNameButton();

@@ -556,10 +556,13 @@ namespace PMod.Recording
                     break;
             }
 
-            // This always sets the next attempt to playback, no matter which mode is current.
-            // Because no recording is passed, the previously loaded recordingData is what gets
-            // replayed.
-            SetNextModePlayback();
+            // Playback replays the previously loaded recordingData.
+            if (nextMode == RECORDING_MODE.PLAYBACK) {
+                SetNextModePlayback();
+            } else {
+                isNextModePlayback = false;
+                recordingSave.SetRecEnabled(nextMode == RECORDING_MODE.RECORD);
+            }
         }
     }
 

@@ -144,12 +144,6 @@ namespace PMod.Renderer
                 GL.Color(line.color);
                 GL.Vertex(TransformPoint(line.mat, line.p0));
                 GL.Vertex(TransformPoint(line.mat, line.p1));
-                // Nothing is pushed for a line's matrix, since points are transformed on the CPU,
-                // yet a non-null matrix still pops the GL stack here.
-                if (line.mat != null)
-                {
-                    TryPopMat(line.mat);
-                }
             }
 
             GL.End();

@@ -168,6 +168,7 @@ namespace PMod.Save
             {
                 string macro = macros[savedIndex].macro;
                 macros.RemoveAt(savedIndex);
+                saveFile.WriteSaveFile();
                 return new DeleteMacroResult {saved = true, macro = macro};
             }
 

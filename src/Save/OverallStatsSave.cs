@@ -1,4 +1,3 @@
-using System;
 using PMod.Gameplay;
 
 namespace PMod.Save
@@ -99,6 +98,7 @@ namespace PMod.Save
         public void RecordRun(RunOverallStats attemptStats)
         {
             saveFile.saveData.overallStats.RecordAttempt(attemptStats);
+            saveFile.WriteSaveFile();
         }
     }
 }

@@ -1,15 +1,17 @@
-using System;
 using System.Collections.Generic;
 
 namespace PMod.Save
 {
     /// <summary>
-    /// Maps each autosave preference to a localized string id. StringToPref matches those ids, not
-    /// the localized text.
+    /// Maps each autosave preference to a localized string id, and the words the `recording
+    /// autosave` command lists to preferences.
     /// </summary>
     public static class RecAutosavePref
     {
         private static Dictionary<REC_AUTOSAVE_PREF, string> autosavePrefStrIds = new Dictionary<REC_AUTOSAVE_PREF, string>();
+        private static Dictionary<string, REC_AUTOSAVE_PREF> autosavePrefWords = new Dictionary<string, REC_AUTOSAVE_PREF> {
+            {"none", REC_AUTOSAVE_PREF.NONE}, {"pb", REC_AUTOSAVE_PREF.PBS}, {"completion", REC_AUTOSAVE_PREF.COMPLETIONS}, {"all", REC_AUTOSAVE_PREF.ALL},
+        };
 
         static RecAutosavePref()
         {
@@ -36,11 +38,7 @@ namespace PMod.Save
         public static REC_AUTOSAVE_PREF? StringToPref(string str)
         {
             // The comparison is case-insensitive. A null argument throws on ToLower.
-            foreach (KeyValuePair<REC_AUTOSAVE_PREF, string> ent in autosavePrefStrIds)
-            {
-                if (ent.Value.ToLower() == str.ToLower()) return ent.Key;
-            }
-            return null;
+            return autosavePrefWords.TryGetValue(str.ToLower(), out var pref) ? pref : (REC_AUTOSAVE_PREF?)null;
         }
 
         /// <summary>
@@ -103,7 +101,7 @@ namespace PMod.Save
         private string DefaultPlayerName()
         {
             var gwork = SingletonMonoBehaviour<GlobalWork>.Instance;
-            var name = (gwork.language == LANGUAGE.JAPAN) ? "バンクシー" : "Banksy";
+            var name = (gwork.language == DefineEnum.LANGUAGE.JAPANESE) ? "バンクシー" : "Banksy";
             return name;
         }
 

@@ -62,10 +62,11 @@ namespace PMod.Simulation {
             byte[] monoData = gWork.monoData[(int)mission];
             var areaCollisionOffset = BitConverter.ToInt32(monoData, 4);
             var meshes = MonoDataParser.ParseAreaCollision(mission, areaCollisionOffset);
+            if (meshes == null) return zoneVertexMap;
             foreach (var sector in meshes) {
                 zoneVertexMap.AddSegments(AABB_COLOR, sector.aabb.ToLevelGlVertices(renderAsSegments: true, scaleFactor: 0.005f));
                 foreach (var group in sector.triangleGroups) {
-                    zoneVertexMap.AddSegments(TRIANGLE_COLOR, group.ToGlVertices(scaleFactor: 0.005f));
+                    zoneVertexMap.AddSegments(TRIANGLE_COLOR, group.ToGlVertices(yBoost: 0.005f));
                 }
             }
             return zoneVertexMap;

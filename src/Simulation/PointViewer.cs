@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using PMod.Renderer;
-using PMod.Simulation.MonoData;
 
 namespace PMod.Simulation
 {

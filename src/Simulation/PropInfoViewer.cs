@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 using PMod.Renderer;
 
 namespace PMod.Simulation

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using static PMod.Debug.DebugUtil;
 using System.Runtime.InteropServices;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using DefineEnum;
 using PMod.Category;
 using PMod.Score;
 

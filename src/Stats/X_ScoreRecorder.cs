@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using DefineEnum;
 using PMod.Category;
 using PMod.Gameplay;
 using PMod.Overworld;
@@ -350,6 +349,7 @@ namespace PMod.Stats
 		private ScoreHistorySave scoreHistorySave = SingletonMonoBehaviour<ScoreHistorySave>.Instance;
 		private ILStatsSave ilStatsSave = SingletonMonoBehaviour<ILStatsSave>.Instance;
 		private OverallStatsSave overallStatsSave = SingletonMonoBehaviour<OverallStatsSave>.Instance;
+		private SplitsSave splitsSave = SingletonMonoBehaviour<SplitsSave>.Instance;
 
 		private RunID overwrittenRunId;
 		private AbstractScore overwrittenScore;
@@ -407,6 +407,9 @@ namespace PMod.Stats
 				{
 					ilStatsSave.RecordAttempt(runId, gameTime, false, /* score */ null);
 				}
+
+				/* a pb attempt's splits become the comparison */
+				splitsSave.RecordSplits(isPb);
 
 				/* in event of the non-entry, still clear the score */
 				if (!isPb)

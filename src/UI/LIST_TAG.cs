@@ -2,7 +2,7 @@
 namespace PMod.UI
 {
 /// <summary>
-/// OBJS_BY_ROUTE_2 is appended last, so earlier members keep their numbers.
+/// Newer members are appended at the end, so earlier members keep their numbers.
 /// </summary>
 public enum LIST_TAG
 {
@@ -13,5 +13,7 @@ public enum LIST_TAG
     COLLECTED_OBJS,
     COLLECTED_OBJ_TYPES,
     OBJS_BY_ROUTE_2,
+    RELATIVE_OBJS_BY_ROUTE,
+    RELATIVE_OBJS_BY_COLLECTION,
 }
 }

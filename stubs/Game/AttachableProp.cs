@@ -5,6 +5,8 @@ public class AttachableProp : MonoBehaviour {
     // -1 until the simulation hands out a control index.
     public int monoControlIndex = -1;
     public ushort u16MonoNameIdx;
+    public int s32KataCatchDiameter;
+    public Vector3 position => transform.position;
     public ushort u8LocPosType;
     public ushort u8MonoLinkActNo;
     public ushort u8MonoExActTypeNo;

@@ -42,9 +42,12 @@ public class GlobalWork : SingletonMonoBehaviour<GlobalWork> {
         public bool GoTutorialB;
     }
 
+    // The mod's own ids (PMOD_*, and the game ids it overrides) are answered by PModStrings first;
+    // the stand-in has no text table of its own, so any other id comes back as itself.
     public class LocalText {
         public string GetLocaliseText(string id, int lang) {
-            return id;
+            var modStrings = PMod.PModStrings.Instance;
+            return modStrings.HasStringId(id) ? modStrings.GetString(id, lang) : id;
         }
     }
 

@@ -25,15 +25,22 @@ public class InputPadBase {
     public int MotorStrengthS { get; set; }
     public float vibrationTime;
 
+    private readonly Dictionary<MyGame.InputStatus.KeyMap, int> pressedFrame = new Dictionary<MyGame.InputStatus.KeyMap, int>();
+
+    // True on the frame the key goes down.
     public bool IsDown(MyGame.InputStatus.KeyMap key) {
+        return held.Contains(key) && pressedFrame[key] == UnityEngine.EngineLoop.FrameCount;
+    }
+
+    public bool IsHeld(MyGame.InputStatus.KeyMap key) {
         return held.Contains(key);
     }
 
-    // Host side: a key stays down until set up again.
+    // Host side: a key stays down until set up again; it counts as pressed on the next frame.
     public void SetDown(MyGame.InputStatus.KeyMap key, bool down) {
-        if (down) {
-            held.Add(key);
-        } else {
+        if (down && held.Add(key)) {
+            pressedFrame[key] = UnityEngine.EngineLoop.FrameCount;
+        } else if (!down) {
             held.Remove(key);
         }
     }

@@ -19,9 +19,9 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour {
         }
     }
 
-    // Registers before the derived constructor body runs, so constructors that reach other
-    // singletons which reach back get this object instead of a second one.
-    protected SingletonMonoBehaviour() {
+    // Registers before the derived field initialisers and constructor run, so those that reach
+    // other singletons which reach back get this object instead of a second one.
+    internal override void BeforeConstruct() {
         if (instance == null) {
             instance = this as T;
         }

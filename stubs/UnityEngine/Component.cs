@@ -12,6 +12,9 @@ namespace UnityEngine {
             go = constructing.Count > 0 ? constructing.Peek() : null;
         }
 
+        // Called by AddComponent on the new object before its constructor runs.
+        internal virtual void BeforeConstruct() { }
+
         public GameObject gameObject => go;
         public Transform transform => go?.transform;
         public override string name { get => go != null ? go.name : base.name; set { if (go != null) go.name = value; else base.name = value; } }

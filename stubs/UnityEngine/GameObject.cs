@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
 using UnityEngine.SceneManagement;
 
@@ -34,10 +35,14 @@ namespace UnityEngine {
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type type) {
-            Component c;
+            // The object exists, knows its GameObject and may register itself before its field
+            // initialisers and constructor run (singletons that reach each other need that).
+            Component c = (Component)RuntimeHelpers.GetUninitializedObject(type);
+            c.go = this;
+            c.BeforeConstruct();
             Component.constructing.Push(this);
             try {
-                c = (Component)Activator.CreateInstance(type, nonPublic: true);
+                type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes).Invoke(c, null);
             } catch (TargetInvocationException e) {
                 ExceptionDispatchInfo.Capture(e.InnerException).Throw();
                 throw;

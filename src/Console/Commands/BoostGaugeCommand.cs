@@ -1,4 +1,3 @@
-using System;
 using PMod.Console;
 using PMod.Gameplay;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using UnityEngine;
-using PMod.Console;
 using PMod.Debug;
 using PMod.Gameplay;
 using PMod.Simulation;

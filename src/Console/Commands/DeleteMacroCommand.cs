@@ -1,14 +1,10 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using PMod.Console;
 using PMod.Save;
 
 namespace PMod.Console.Commands
 {
-  /// <summary>
-  /// Its name is "deletemacro" even though its help text says "macrodelete".
-  /// </summary>
   internal class DeleteMacroCommand : ConsoleCommand
   {
     private static PModConsole console = null;
@@ -17,7 +13,7 @@ namespace PMod.Console.Commands
     private static ConsoleSave hotkeyMacrosSave = SingletonMonoBehaviour<ConsoleSave>.Instance;
 
     private static readonly string HELP = string.Join("\n", new string[] {
-      $"{C.Hi("macrodelete [key]")}: Deletes the macro temporarily bound to the hotkey [key] if one exists. If not, deletes the macro saved to [key] if one exists.",
+      $"{C.Hi("deletemacro [key]")}: Deletes the macro temporarily bound to the hotkey [key] if one exists. If not, deletes the macro saved to [key] if one exists.",
     });
 
     // Parse args in the form of

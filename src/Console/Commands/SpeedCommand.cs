@@ -1,5 +1,4 @@
 using PMod.Gameplay;
-using System;
 using System.Linq;
 
 namespace PMod.Console.Commands {
@@ -41,9 +40,10 @@ namespace PMod.Console.Commands {
                 output.WriteLine($"The current game speed multiplier is {currentSpeedString}.");
             } else {
                 float newSpeed = -1;
-                float.TryParse(argument.Trim(), out newSpeed);
+                if (!float.TryParse(argument.Trim(), out newSpeed)) newSpeed = -1;
 
-                // Only negative values are refused; zero and any positive multiplier are applied.
+                // Negative values and text that does not parse are refused; zero and any positive
+                // multiplier are applied.
                 bool isNegative = newSpeed < 0;
                 if (isNegative) {
                     output.WriteError(

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using MyGame;
 
 namespace PMod.Overworld.UI {
     public class CategoryDisplay : SingletonMonoBehaviour<CategoryDisplay> {

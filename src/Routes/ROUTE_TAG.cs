@@ -1,0 +1,9 @@
+
+namespace PMod.Routes
+{
+public enum ROUTE_TAG
+{
+    RBA,
+    _1438,
+}
+}
