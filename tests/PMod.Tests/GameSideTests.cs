@@ -4,9 +4,6 @@ using UnityEngine.UI;
 using Xunit;
 
 public class GameSideTests {
-    public GameSideTests() {
-        EngineLoop.Reset();
-    }
 
     [Fact]
     public void HudControllerRegistersWithTheGameManagerThenStops() {

@@ -4,7 +4,7 @@ using PMod.UI;
 using UnityEngine;
 using Xunit;
 
-public class GuiTableTests {
+public class GuiTableTests : IDisposable {
     private class TableHost : MonoBehaviour {
         public GuiTable table;
         private void OnGUI() => table.OnGUI();
@@ -16,15 +16,17 @@ public class GuiTableTests {
     };
 
     private static GuiTable table;
+    private readonly GameObject host = new GameObject("table");
 
     public GuiTableTests() {
-        EngineLoop.Reset();
         // Rows of 20 px from y = 0: the header row, then three data rows; columns of 100 px.
         table = new GuiTable(new Rect(0, 0, 200, 80), new Vector2(0, 0), new FixedAxis(20, 4), new FixedAxis(100, 2));
         table.SetColTitles(new[] { "Name", "Time" });
         table.SetRows(new[] { Row("b", 30), Row("c", 10), Row("a", 20) });
-        new GameObject("table").AddComponent<TableHost>().table = table;
+        host.AddComponent<TableHost>().table = table;
     }
+
+    public void Dispose() => UnityEngine.Object.Destroy(host);
 
     private static void ClickAt(float x, float y) {
         InputQueue.MoveMouse(x, y);
