@@ -1,48 +1,190 @@
 // The host's part for PMod: a console program that plays the engine and the game for the mod.
-// It reads host actions from standard input, one per line, and prints what the screen shows on request.
+// It reads host actions from standard input, one per line, and prints the console's new output
+// after each action and, on request, what the screen shows.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using DefineEnum;
+using PMod.Console;
+using PMod.Gameplay;
+using PMod.Overworld;
+using PMod.Recording;
 using UnityEngine;
+using KeyMap = MyGame.InputStatus.KeyMap;
 
 public static class Program {
     private static readonly Dictionary<string, Action<string[]>> actions = new Dictionary<string, Action<string[]>> {
         ["frames"] = a => EngineLoop.RunFrames(a.Length > 0 ? int.Parse(a[0]) : 1),
         ["press"] = a => InputQueue.PressKey(Key(a[0])),
         ["release"] = a => InputQueue.ReleaseKey(Key(a[0])),
-        ["tap"] = a => InputQueue.TapKey(Key(a[0])),
+        ["tap"] = a => { InputQueue.TapKey(Key(a[0])); EngineLoop.RunFrame(); },
         ["type"] = a => InputQueue.TypeText(string.Join(" ", a)),
-        ["enter"] = a => InputQueue.TapKey(KeyCode.Return),
-        ["click"] = a => InputQueue.Click(Num(a[0]), Num(a[1])),
+        ["enter"] = a => { InputQueue.TapKey(KeyCode.Return); EngineLoop.RunFrame(); },
+        ["click"] = a => Click(Num(a[0]), Num(a[1])),
         ["screen"] = a => PrintScreen(),
+        ["pad"] = a => Pad(Parse<KeyMap>(a[0]), a.Length > 1 ? a[1] : "tap"),
+        ["stick"] = a => Stick(a.Select(Num).ToArray()),
+        ["boost"] = a => Pad(KeyMap.B, a[0] == "on" ? "down" : "up"),
+        ["overworld"] = a => { StartsMover.Open(a.Length > 0 ? Parse<StartsMover.STAR_KIND>(a[0]) : StartsMover.STAR_KIND.EARCH); EngineLoop.RunFrame(); },
+        ["fly"] = a => Mover().FlyTo(Parse<StartsMover.STAR_KIND>(a[0]), a.Length > 1 && a[1] == "fastest"),
+        ["hover"] = a => Mover().HoverMission(Parse<GAMEINFO_MIS>(a[0])),
+        ["confirm"] = a => Confirm(Parse<GAMEINFO_MIS>(a[0])),
+        ["exitobject"] = a => Mover().ExitEarchObject(),
+        ["nextlist"] = a => Mover().AdvanceList(),
+        ["category"] = a => Category(a[0]),
+        ["attempt"] = a => Attempt(Parse<GAMEINFO_MIS>(a[0]), a.Length > 1 ? a[1] : null),
+        ["grow"] = a => Game().growRequest += Num(a[0]),
+        ["move"] = a => Game().moveRequest = new Vector3(Num(a[0]), Num(a[1]), Num(a[2])),
+        ["collect"] = a => Collect(a.Length > 0 ? a[0] : "next"),
+        ["area"] = a => Game().ChangeArea(int.Parse(a[0])),
+        ["skip"] = a => Game().keySkipRequest = true,
+        ["pause"] = a => Game().Pause(),
+        ["unpause"] = a => Game().Unpause(),
+        ["quit"] = a => { Game().Quit(); EngineLoop.RunFrame(); },
+        ["finish"] = a => { Game().Finish(); EngineLoop.RunFrame(); },
+        // The game's menu that opens the recording browser (the moment is not in src).
+        ["browser"] = a => { if (a[0] == "show") SingletonMonoBehaviour<RecordingFileUI>.Instance.Show(); else SingletonMonoBehaviour<RecordingFileUI>.Instance.Hide(); },
+        ["status"] = a => PrintStatus(),
+        ["clipboard"] = a => GUIUtility.systemCopyBuffer = string.Join(" ", a),
+        ["console"] = a => System.Console.Write(TakeConsoleOutput(true)),
     };
 
+    private const string USAGE = "frames N | press/release/tap KEY | type TEXT | enter | click X Y | screen | pad BUTTON [down|up|tap] | "
+        + "stick LX LY [RX RY] | boost on|off | overworld [PLANET] | fly PLANET [fastest] | hover MISSION | confirm MISSION | exitobject | "
+        + "nextlist | category TAG | attempt MISSION [TAG] | grow CM | move X Y Z | collect [INDEX|next|all] | area N | skip | pause | "
+        + "unpause | quit | finish | browser show|hide | status | clipboard TEXT | console";
+
+    private static string lastConsole = "";
+
     public static void Main() {
-        Boot();
+        GameBoot.Boot();
+        EngineLoop.RunFrame();
+        PrintNews();
         string line;
         while ((line = System.Console.ReadLine()) != null) {
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0].StartsWith("#")) continue;
             if (!actions.TryGetValue(words[0], out Action<string[]> action)) {
-                System.Console.WriteLine($"unknown action: {words[0]} (actions: {string.Join(", ", actions.Keys)})");
+                System.Console.WriteLine($"unknown action: {words[0]} (actions: {USAGE})");
                 continue;
             }
-            action(words.Skip(1).ToArray());
+            try {
+                action(words.Skip(1).ToArray());
+            } catch (HostError e) {
+                System.Console.WriteLine($"[host] {e.Message}");
+            } catch (IndexOutOfRangeException) {
+                System.Console.WriteLine($"[host] {words[0]}: missing argument (actions: {USAGE})");
+            } catch (Exception e) {
+                PrintError(e);
+            }
+            PrintNews();
         }
     }
 
-    // What the game does at boot: its global work and managers come alive.
-    private static void Boot() {
-        SingletonMonoBehaviour<GlobalWork>.Instance.ToString();
-        SingletonMonoBehaviour<GlobalManager>.Instance.ToString();
-        SingletonMonoBehaviour<GameManager>.Instance.ToString();
+    private static KeyCode Key(string name) => Parse<KeyCode>(name);
+
+    private static T Parse<T>(string name) where T : struct => (T)Enum.Parse(typeof(T), name, true);
+
+    private static float Num(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+    private static StartsMover Mover() => UnityEngine.Object.FindObjectOfType<StartsMover>() ?? throw new HostError("not on the star screen (try: overworld)");
+
+    private static GameManager Game() {
+        GameManager game = UnityEngine.Object.FindObjectOfType<GameManager>();
+        return game != null && game.isRunning ? game : throw new HostError("no attempt is running (try: attempt MISSION)");
+    }
+
+    // The pointer moves there (a frame to hover), then presses and lets go (a frame).
+    private static void Click(float x, float y) {
+        InputQueue.MoveMouse(x, y);
+        EngineLoop.RunFrame();
+        InputQueue.Click(x, y);
         EngineLoop.RunFrame();
     }
 
-    private static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+    // A button held down or let up; a tap holds it for one frame.
+    private static void Pad(KeyMap button, string how) {
+        InputPadBase pad = SingletonMonoBehaviour<MyGame.InputController>.Instance.Pad(0);
+        pad.SetDown(button, how != "up");
+        if (how == "tap") {
+            EngineLoop.RunFrame();
+            pad.SetDown(button, false);
+        }
+    }
 
-    private static float Num(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+    // Both sticks forward roll the katamari; the right stick takes the left's values unless given.
+    private static void Stick(float[] v) {
+        InputPadBase pad = SingletonMonoBehaviour<MyGame.InputController>.Instance.Pad(0);
+        pad.leftStick = new Vector2(v[0], v[1]);
+        pad.rightStick = v.Length >= 4 ? new Vector2(v[2], v[3]) : pad.leftStick;
+    }
+
+    // The game starts a confirmed mission once its scene has loaded (next frame).
+    private static void Confirm(GAMEINFO_MIS mission) {
+        if (!Mover().ConfirmMission(mission)) System.Console.WriteLine("(the mission did not start)");
+        EngineLoop.RunFrame();
+    }
+
+    // Y on the earth cycles the category until it is tag.
+    private static void Category(string tag) {
+        PModOverworld overworld = SingletonMonoBehaviour<PModOverworld>.Instance;
+        for (int i = 0; i < 30 && !overworld.ActiveCategoryTag().ToString().Equals(tag, StringComparison.OrdinalIgnoreCase); i++) Pad(KeyMap.Y, "tap");
+        System.Console.WriteLine($"category: {overworld.ActiveCategoryTag()}");
+    }
+
+    // Star screen (when not there), hover, the category, confirm.
+    private static void Attempt(GAMEINFO_MIS mission, string tag) {
+        if (UnityEngine.Object.FindObjectOfType<StartsMover>() == null) actions["overworld"](new string[0]);
+        Mover().HoverMission(mission);
+        if (tag != null) Category(tag);
+        Confirm(mission);
+    }
+
+    private static void Collect(string which) {
+        GameManager game = Game();
+        if (which == "all") game.collectRequests.AddRange(SingletonMonoBehaviour<GlobalWork>.Instance.monoCtrlIndex.Where(p => p != null && !p.IsAttachedToKatamari).Select(p => p.monoControlIndex));
+        else game.collectRequests.Add(which == "next" ? -1 : int.Parse(which));
+    }
+
+    private static void PrintStatus() {
+        PModGameplay gameplay = SingletonMonoBehaviour<PModGameplay>.Instance;
+        GlobalWork gWork = SingletonMonoBehaviour<GlobalWork>.Instance;
+        GameManager game = UnityEngine.Object.FindObjectOfType<GameManager>();
+        RunState run = gameplay.CurrentRunState();
+        string state = run == null ? "no attempt yet" : $"timer {gameplay.TimerText()} dq {run.dq} completed {run.completed} score {run.score?.ToPrimaryString() ?? "-"}";
+        System.Console.WriteLine($"scene {UnityEngine.SceneManagement.SceneManager.GetActiveScene().name} mission {gWork.playMission} category {gameplay.ActiveCategoryTag()} | {(game != null && game.isRunning ? (game.isPaused ? "paused" : "running") : "not running")} | {state}");
+        System.Console.WriteLine($"game time {gWork.u32GameTime} remain {gWork.s32RemainTime} area {gWork.playArea} size {gWork.katamariDiameter[0]:0.##}cm goal {gWork.f32ClearDiameter:0.##}cm "
+            + $"at {gWork.katamariPosition} objects {gameplay.AttachedObjectCount()} theme {gWork.u16CatchCountB} speed x{gameplay.CurrentGameSpeedMultiplier()} freeze {gameplay.IsFreezeActive()} "
+            + $"recording {SingletonMonoBehaviour<RecordingManager>.Instance.GetRecordingMode()}");
+    }
+
+    // The lines the console's output gained since the last call: it appends, drops lines from the
+    // top or clears, so the new lines follow the longest tail of the old text that starts the new.
+    private static string TakeConsoleOutput(bool always) {
+        var output = (ConsoleOutput)typeof(PModConsole).GetField("output", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SingletonMonoBehaviour<PModConsole>.Instance);
+        string now = output.GetString();
+        string[] before = Lines(lastConsole), after = Lines(now);
+        int dropped = Enumerable.Range(0, before.Length + 1).First(t => after.Take(before.Length - t).SequenceEqual(before.Skip(t)));
+        lastConsole = now;
+        string news = string.Concat(after.Skip(before.Length - dropped).Select(l => "| " + l + "\n"));
+        return news.Length > 0 || !always ? news : "(no new console output)\n";
+    }
+
+    private static string[] Lines(string text) => text.Length == 0 ? new string[0] : text.TrimEnd('\n').Split('\n');
+
+    private static void PrintNews() {
+        System.Console.Write(TakeConsoleOutput(false));
+        foreach (Exception e in EngineLoop.Errors) PrintError(e);
+        EngineLoop.Errors.Clear();
+    }
+
+    private static void PrintError(Exception e) {
+        if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+        System.Console.WriteLine($"[error] {e.GetType().Name}: {e.Message}");
+        foreach (string frame in (e.StackTrace ?? "").Split('\n').Take(4)) System.Console.WriteLine("   " + frame.Trim());
+    }
 
     private static void PrintScreen() {
         EngineLoop.RunFrame();
@@ -50,7 +192,10 @@ public static class Program {
         foreach (GUIRecord r in GUIRecorder.Records.Where(r => !string.IsNullOrEmpty(r.Text)))
             System.Console.WriteLine($"[{r.Kind} {r.Rect.x:0},{r.Rect.y:0}] {r.Text}");
         foreach (string text in EngineLoop.VisibleTexts()) System.Console.WriteLine($"[Text] {text}");
-        foreach (Exception e in EngineLoop.Errors) System.Console.WriteLine($"[error] {e.Message}");
-        EngineLoop.Errors.Clear();
     }
+}
+
+// A host action that cannot be done now.
+public class HostError : Exception {
+    public HostError(string message) : base(message) { }
 }

@@ -20,8 +20,13 @@ namespace PMod.Console
     private PModGameplay gameplay = SingletonMonoBehaviour<PModGameplay>.Instance;
     private MyGame.InputController inputController = SingletonMonoBehaviour<MyGame.InputController>.Instance;
 
+    // Whether the console was open when this frame began: the key press that closes it in its
+    // OnGUI must not open it again here.
+    private bool wasConsoleActive = false;
+
     public void Update()
     {
+      wasConsoleActive = console.IsActive();
       foreach (KeyMap button in MACRO_BUTTONS)
       {
         bool isPressed = inputController.Pad(0).IsDown(button);
@@ -37,7 +42,7 @@ namespace PMod.Console
     public void OnGUI()
     {
       Event e = Event.current;
-      if (e.type != EventType.KeyDown || console.IsActive())
+      if (e.type != EventType.KeyDown || wasConsoleActive || console.IsActive())
       {
         return;
       }

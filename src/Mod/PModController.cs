@@ -17,11 +17,15 @@ namespace PMod.Mod {
     /// <summary>
     /// The mod's start: the game adds it once at boot. It brings the mod's singletons up, the save
     /// file first, so their constructors subscribe to the events they need before the game sends
-    /// any, and keeps them alive across scene loads.
+    /// any. Like every singleton, they and this object outlive scene loads.
     /// </summary>
     public class PModController : SingletonMonoBehaviour<PModController> {
+        // Held for the mod's lifetime.
+        private MonoBehaviour[] singletons;
+
         private void Awake() {
-            MonoBehaviour[] singletons = {
+            DontDestroyOnLoad(gameObject);
+            singletons = new MonoBehaviour[] {
                 SingletonMonoBehaviour<XmlSaveFile>.Instance,
                 SingletonMonoBehaviour<EventBus>.Instance,
                 SingletonMonoBehaviour<GameOptionsSave>.Instance,
@@ -54,10 +58,6 @@ namespace PMod.Mod {
                 SingletonMonoBehaviour<PModConsole>.Instance,
                 SingletonMonoBehaviour<PModGlobalHotkeys>.Instance,
             };
-            DontDestroyOnLoad(gameObject);
-            foreach (MonoBehaviour singleton in singletons) {
-                DontDestroyOnLoad(singleton.gameObject);
-            }
         }
     }
 }

@@ -1,11 +1,17 @@
-// Stand-in for the game's scene and UI components the mod touches (overworld, title, tutorial, pause): plain state.
+// Stand-in for the game's scene and UI components the mod touches (overworld, title, tutorial, pause): plain state; StartsMover builds the star screen and makes the overworld's calls into the mod.
 using System;
 using System.Collections;
+using DefineEnum;
+using PMod.Overworld;
+using PMod.Overworld.UI;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public class StartsMover : MonoBehaviour {
     public enum STAR_KIND { NONE, EARCH }
+
+    public const string SCENE = "UI_Moon";
 
     [Serializable]
     public class UICommon {
@@ -14,9 +20,118 @@ public class StartsMover : MonoBehaviour {
 
     public UICommon _uiCommon = new UICommon();
     public int flyToLeftPlanetCount;
+    public STAR_KIND planet;
+    private bool isFlyingLeft;
+    private GameObject dialogMode;
+    private EarchObject earchObject;
+    private static STAR_KIND startPlanet = STAR_KIND.EARCH;
 
+    private PModOverworld overworld => SingletonMonoBehaviour<PModOverworld>.Instance;
+
+    // Stub-only: the game goes to the star screen, which starts on planet once its scene has loaded.
+    public static void Open(STAR_KIND planet) {
+        startPlanet = planet;
+        SceneManager.LoadScene(SCENE);
+    }
+
+    // The star screen's UI, with the names the mod looks up under the title text's parent; then
+    // the star screen starts.
+    internal static void Build() {
+        GameObject canvas = new GameObject("Canvas_StarUI");
+        StartsMover mover = canvas.AddComponent<StartsMover>();
+        mover._uiCommon._text_title = UIBuild.Text(canvas.transform, "Text_title", 1820, 80, "");
+        Transform earchUI = UIBuild.Node(canvas.transform, "go_earchUI");
+        UIBuild.Text(earchUI, "Text_L1<<", 100, 1000, "L1 <<");
+        BuildMode(earchUI, "GO_moonMode", 900);
+        mover.dialogMode = BuildMode(earchUI, "GO_dialogMode", 700).gameObject;
+        mover.dialogMode.SetActive(false);
+        mover.earchObject = new GameObject("EarchObject").AddComponent<EarchObject>();
+        mover.planet = startPlanet;
+        mover.overworld.StartOverworld(mover, startPlanet);
+    }
+
+    // The select prompt (stick and direction icons) and the confirm prompt (A button).
+    private static Transform BuildMode(Transform parent, string name, float y) {
+        Transform mode = UIBuild.Node(parent, name);
+        Transform select = UIBuild.Text(mode, "Text_sentaku", 1500, y, "Select").transform;
+        select.gameObject.AddComponent<UITextLocalizer>();
+        UIBuild.Image(select, "Image_leftStick").AddComponent<KeyImageCheck>();
+        foreach (string dir in new[] { "up", "down", "left", "right" }) {
+            UIBuild.Image(select, "Image_icon_" + dir);
+        }
+        Transform confirm = UIBuild.Text(mode, "Text_kettei", 1500, y - 60, "Confirm").transform;
+        confirm.gameObject.AddComponent<UITextLocalizer>();
+        UIBuild.Image(confirm, "Image_aButton").AddComponent<KeyImageCheck>();
+        return mode;
+    }
+
+    // The flight to a planet has landed.
+    public void FlyTo(STAR_KIND planet, bool fastest) {
+        this.planet = planet;
+        dialogMode.SetActive(false);
+        overworld.ChangePlanet(planet, fastest);
+    }
+
+    // The prince stands at a mission's object on the earth: its dialog opens.
+    public void HoverMission(GAMEINFO_MIS mission) {
+        dialogMode.SetActive(true);
+        overworld.HoverMission(mission);
+    }
+
+    // A mission starts through the mod's confirm event (GameBoot), unless the mod keeps it back.
+    public bool ConfirmMission(GAMEINFO_MIS mission) {
+        dialogMode.SetActive(false);
+        return overworld.ConfirmMission(mission);
+    }
+
+    public void ExitEarchObject() {
+        dialogMode.SetActive(false);
+        overworld.ExitEarchObject(earchObject);
+    }
+
+    // The list button on the earth.
+    public void AdvanceList() {
+        SingletonMonoBehaviour<OverworldUIManager>.Instance.AdvanceListIndex();
+    }
+
+    // The stand-in's sky has two stars, so the left one is the other one; it lands a frame later.
     public void FlyToLeftPlanet() {
         flyToLeftPlanetCount++;
+        isFlyingLeft = true;
+    }
+
+    private void Update() {
+        if (isFlyingLeft) {
+            isFlyingLeft = false;
+            FlyTo(planet == STAR_KIND.EARCH ? STAR_KIND.NONE : STAR_KIND.EARCH, false);
+        }
+        float stickY = SingletonMonoBehaviour<MyGame.InputController>.Instance.Pad(0).rightStick.y;
+        if (stickY != 0f) {
+            SingletonMonoBehaviour<OverworldUIManager>.Instance.RightStickScroll(stickY);
+        }
+    }
+}
+
+// Stub-only: builds the UI objects of the stand-in's scenes (positions in screen pixels, y up).
+internal static class UIBuild {
+    public static Transform Node(Transform parent, string name) {
+        GameObject node = new GameObject(name);
+        node.transform.SetParent(parent, false);
+        return node.transform;
+    }
+
+    public static Text Text(Transform parent, string name, float x, float y, string text) {
+        Text t = Node(parent, name).gameObject.AddComponent<Text>();
+        t.transform.position = new Vector3(x, y, 0f);
+        t.text = text;
+        t.fontSize = 30;
+        return t;
+    }
+
+    public static GameObject Image(Transform parent, string name) {
+        GameObject image = Node(parent, name).gameObject;
+        image.AddComponent<Image>();
+        return image;
     }
 }
 

@@ -1,4 +1,5 @@
 // Stand-in for the game's GlobalWork: the shared game state the mod reads and writes, as plain fields.
+using System;
 using System.Collections.Generic;
 using DefineEnum;
 using UnityEngine;
@@ -114,8 +115,18 @@ public class GlobalWork : SingletonMonoBehaviour<GlobalWork> {
 
     public int loadMissionDataCount;
 
-    // The game reads the mission's tables for playMission here; the stand-in only counts the calls.
+    // The game reads the mission's tables for playMission here. The stand-in's mono data is
+    // zeroes (every prop record empty) with one area table marked as having no collision.
     public void LoadMissionData() {
         loadMissionDataCount++;
+        const int PROP_RECORDS = 0x28 + 0x2C * 2048;
+        if (monoData[(int)playMission] == null) {
+            byte[] data = new byte[PROP_RECORDS + 8];
+            BitConverter.GetBytes(PROP_RECORDS).CopyTo(data, 4);
+            BitConverter.GetBytes(NO_COLLISION_AREA).CopyTo(data, PROP_RECORDS);
+            monoData[(int)playMission] = data;
+        }
     }
+
+    private const ulong NO_COLLISION_AREA = 2336358228407634254ul;
 }

@@ -5,7 +5,8 @@ namespace MyGame {
     public class InputStatus {
         public enum IconType { Keybord }
 
-        public enum KeyMap { Back, L2, R2, X, Y }
+        // B is the stand-in's boost button (the simulation input's b bytes).
+        public enum KeyMap { Back, L2, R2, X, Y, B }
     }
 
     public class InputController : SingletonMonoBehaviour<InputController> {
@@ -24,6 +25,9 @@ public class InputPadBase {
     public int MotorStrengthL { get; set; }
     public int MotorStrengthS { get; set; }
     public float vibrationTime;
+    // Host side: stick positions, -1..1 each, y up.
+    public UnityEngine.Vector2 leftStick;
+    public UnityEngine.Vector2 rightStick;
 
     private readonly Dictionary<MyGame.InputStatus.KeyMap, int> pressedFrame = new Dictionary<MyGame.InputStatus.KeyMap, int>();
 

@@ -5,7 +5,8 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour {
     private static T instance;
 
     // The live registered instance; a destroyed one (Unity's == null) is dropped and replaced by
-    // one found in the scene or a new GameObject named after the type.
+    // one found in the scene or a new GameObject named after the type. One made here is kept
+    // across scene loads: the mod's singletons outlive the scene that first reaches them.
     public static T Instance {
         get {
             if (instance != null) {
@@ -14,6 +15,7 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour {
             instance = Object.FindObjectOfType<T>();
             if (instance == null) {
                 instance = new GameObject(typeof(T).Name).AddComponent<T>();
+                DontDestroyOnLoad(instance.gameObject);
             }
             return instance;
         }
