@@ -80,10 +80,14 @@ namespace PMod.Overworld
 
         /// <summary>
         /// Returns true when the mission starts. While the earth timer runs, the confirm ends the
-        /// timer instead and the mission does not start.
+        /// timer instead and the mission does not start. A PB being typed withholds the confirm.
         /// </summary>
         public bool ConfirmMission(DefineEnum.GAMEINFO_MIS mission)
         {
+            if (importPbManager.importingPb)
+            {
+                return false;
+            }
             if (earthMovementTimer.IsRunning())
             {
                 earthMovementTimer.EndTimer(mission);

@@ -556,7 +556,8 @@ namespace PMod.Recording
                     break;
             }
 
-            // Playback replays the previously loaded recordingData.
+            // Playback replays the previously loaded recordingData; with none loaded it is skipped.
+            if (nextMode == RECORDING_MODE.PLAYBACK && recordingData == null) nextMode = RECORDING_MODE.DISABLED;
             if (nextMode == RECORDING_MODE.PLAYBACK) {
                 SetNextModePlayback();
             } else {

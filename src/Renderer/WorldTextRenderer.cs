@@ -154,6 +154,21 @@ namespace PMod.Renderer
 
         }
 
+        /// <summary>
+        /// A vertex map's points (VertexMap.points, or a viewer's map of the same shape) as lines:
+        /// each consecutive pair of a colour's list is one segment.
+        /// </summary>
+        public void AddSegments(Dictionary<Color, List<Vector3>> points)
+        {
+            foreach (var kv in points)
+            {
+                for (int i = 0; i + 1 < kv.Value.Count; i += 2)
+                {
+                    lines.Add(new GlLine { color = kv.Key, p0 = kv.Value[i], p1 = kv.Value[i + 1] });
+                }
+            }
+        }
+
         public void Clear() {
             lines.Clear();
             lineStrips.Clear();

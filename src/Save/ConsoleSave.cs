@@ -101,6 +101,7 @@ namespace PMod.Save
         {
             int newSize = Mathf.Clamp(saveFile.saveData.console.fontSize + delta, MIN_FONT_SIZE, MAX_FONT_SIZE);
             saveFile.saveData.console.fontSize = newSize;
+            saveFile.WriteSaveFile();
             return newSize;
         }
 

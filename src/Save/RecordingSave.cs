@@ -77,11 +77,12 @@ namespace PMod.Save
         XmlSaveFile saveFile = SingletonMonoBehaviour<XmlSaveFile>.Instance;
 
         /// <summary>
-        /// These setters change only the in-memory save data. Nothing here writes the file.
+        /// Each setter writes the save file, so the change outlives the session.
         /// </summary>
         public void SetPlayerName(string username)
         {
             saveFile.saveData.recording.playerName = username;
+            saveFile.WriteSaveFile();
         }
 
         public bool IsPlayerNameNull()
@@ -108,6 +109,7 @@ namespace PMod.Save
         public void SetAutosavePref(REC_AUTOSAVE_PREF autosavePref)
         {
             saveFile.saveData.recording.autosavePref = autosavePref;
+            saveFile.WriteSaveFile();
         }
 
         public REC_AUTOSAVE_PREF GetAutosavePref()
@@ -123,11 +125,13 @@ namespace PMod.Save
         public void ToggleRecEnabled()
         {
             saveFile.saveData.recording.enabled = !saveFile.saveData.recording.enabled;
+            saveFile.WriteSaveFile();
         }
 
         public void SetRecEnabled(bool enabled)
         {
             saveFile.saveData.recording.enabled = enabled;
+            saveFile.WriteSaveFile();
         }
     }
 }

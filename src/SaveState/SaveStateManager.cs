@@ -13,7 +13,7 @@ namespace PMod.SaveState
 
     /// <summary>
     /// One temporary state per attempt: the simulation's memory, the game timer and every prop's
-    /// transform. A state only loads in the attempt and area it was saved in; each load counts as a
+    /// transform and attached state. A state only loads in the attempt and area it was saved in; each load counts as a
     /// rerecord of the attempt. Separately, the props' placements from the first attempt of a
     /// mission are kept so later attempts can start them in the same place.
     /// </summary>
@@ -28,6 +28,9 @@ namespace PMod.SaveState
         private uint savedGameTime;
         private int savedRemainTime;
         private Dictionary<int, PropTransformData> savedProps = new Dictionary<int, PropTransformData>();
+        // The game's tally of attached props by name index, and which props were attached.
+        private Dictionary<int, int> savedCollected = new Dictionary<int, int>();
+        private HashSet<int> savedAttached = new HashSet<int>();
         private int attemptRerecords = 0;
 
         private DefineEnum.GAMEINFO_MIS initialPropMission;
@@ -74,11 +77,14 @@ namespace PMod.SaveState
             savedGameTime = gWork.u32GameTime;
             savedRemainTime = gWork.s32RemainTime;
             savedProps.Clear();
+            savedAttached.Clear();
+            savedCollected = new Dictionary<int, int>(gWork.dicCollectedProps[0]);
             foreach (AttachableProp prop in gWork.listProp ?? new AttachableProp[0])
             {
                 if (prop != null)
                 {
                     savedProps[prop.monoControlIndex] = new PropTransformData { position = prop.transform.position, rotation = prop.transform.rotation };
+                    if (prop.IsAttachedToKatamari) savedAttached.Add(prop.monoControlIndex);
                 }
             }
             return true;
@@ -101,7 +107,13 @@ namespace PMod.SaveState
                 {
                     prop.transform.position = kv.Value.position;
                     prop.transform.rotation = kv.Value.rotation;
+                    prop.IsAttachedToKatamari = savedAttached.Contains(kv.Key);
                 }
+            }
+            gWork.dicCollectedProps[0].Clear();
+            foreach (var kv in savedCollected)
+            {
+                gWork.dicCollectedProps[0][kv.Key] = kv.Value;
             }
             attemptRerecords++;
             return true;

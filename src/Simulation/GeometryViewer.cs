@@ -204,6 +204,8 @@ namespace PMod.Simulation {
             contactWallNormalVertexMap = new GLRenderer.VertexMap(new Dictionary<Color, List<Vector3>>(){
                 { ATTACHED_OBJ_BBOX_COLOR, new List<Vector3>() },
             });
+            // The labels are empty while they are off.
+            textRenderer.AddSource(LabelKatamariMeshBoundaryPoints);
         }
 
 

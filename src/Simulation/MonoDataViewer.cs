@@ -20,7 +20,16 @@ namespace PMod.Simulation {
         bool shouldDrawZones = false;
         public void ToggleDrawZones() {
             shouldDrawZones = !shouldDrawZones;
+            if (shouldDrawZones) {
+                glRenderer.AddSource(BatchZones);
+            } else {
+                glRenderer.RemoveSource(BatchZones);
+            }
             glRenderer.ForceRerender();
+        }
+
+        void BatchZones(GlBatch batch) {
+            batch.AddSegments(GetZoneVertexMap().points);
         }
 
         GLRenderer.VertexMap GetZoneVertexMap() {

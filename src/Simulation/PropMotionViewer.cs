@@ -50,8 +50,21 @@ namespace PMod.Simulation
         public void ToggleDrawPropPaths()
         {
             shouldDrawPaths = !shouldDrawPaths;
+            if (shouldDrawPaths)
+            {
+                glRenderer.AddSource(BatchPropPaths);
+            }
+            else
+            {
+                glRenderer.RemoveSource(BatchPropPaths);
+            }
             // Forces a redraw so the toggle shows without waiting for another change.
             glRenderer.ForceRerender();
+        }
+
+        void BatchPropPaths(GlBatch batch)
+        {
+            batch.AddSegments(ComputeActivePropPaths());
         }
 
         public void ToggleDrawRoamMotion()

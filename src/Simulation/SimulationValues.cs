@@ -13,7 +13,7 @@ namespace PMod.Simulation
         public const int CONTROL_PROPS_0XBD0_BYTES = 0xBD0;
 
         // Whole data segment: everything the simulation keeps between ticks.
-        public static readonly SimulationValue DATA_SEGMENT = V(0x60000, 0x2A0000, SIMULATION_VALUE_TAG.HEX, "data segment");
+        public static readonly SimulationValue DATA_SEGMENT = V(0x60000, 0x3A0000, SIMULATION_VALUE_TAG.HEX, "data segment");
 
         public static readonly SimulationValue SIMULATION_TICKS = V(0x64000, 4, SIMULATION_VALUE_TAG.INT, "simulation ticks");
         public static readonly SimulationValue GAMETIME_MS = V(0x64004, 4, SIMULATION_VALUE_TAG.INT, "game time (ms)");

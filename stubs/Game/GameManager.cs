@@ -81,7 +81,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
         gWork.listReserveMono.Clear();
         gWork.mission = new GlobalWork.MissionWork { WARP_POS = new float[table.areas.Length] };
         gWork.missionPropSceneName = table.areas.Select(CreatePropScene).ToArray();
-        gWork.objStage = new[] { new GameObject("stage") };
+        gWork.objStage = new[] { BuildStage() };
         GlobalWork.PlayerWork player = gWork.player[0];
         player.katamari = new GameObject("katamari");
         player.objOuji = new GameObject("ouji");
@@ -108,6 +108,21 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
         isRunning = true;
         isPaused = false;
         gameplay.OnPhysicsStart();
+        // The stage shows as the mod's stage layer option says.
+        gameplay.SetStageMeshRenderersEnabled(gameplay.GetStageLayerVisibility());
+    }
+
+    // The stage: a ground mesh and a mesh with a hit attribute (a collision surface).
+    private static GameObject BuildStage() {
+        GameObject stage = new GameObject("stage");
+        foreach (string name in new[] { "ground", "hitsurface" }) {
+            GameObject mesh = new GameObject(name);
+            mesh.transform.SetParent(stage.transform, false);
+            mesh.AddComponent<MeshFilter>();
+            mesh.AddComponent<MeshRenderer>();
+            if (name == "hitsurface") mesh.AddComponent<HitAttribute>();
+        }
+        return stage;
     }
 
     // The area's props: a scene with a root "props" and a row of small boxes per area.
@@ -120,10 +135,13 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
             go.transform.SetParent(root.transform, false);
             go.transform.localPosition = new Vector3((i % 6 - 2.5f) * 0.4f, 0f, 1f + i / 6 * 0.4f + area * 4f);
             go.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
+            go.layer = LayerMask.NameToLayer("Prop");
             go.AddComponent<BoxCollider>();
             AttachableProp prop = go.AddComponent<AttachableProp>();
             prop.u16MonoNameIdx = props[i];
             prop.s32KataCatchDiameter = (int)(table.startDiameter * (1 + area));
+            // The area's last prop moves (move type 0: the simulation's one path).
+            if (i == props.Length - 1) prop.s16MonoMoveTypeNo = 0;
         }
         return scene.name;
     }
@@ -210,8 +228,10 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
             growRequest = 0f;
         }
         NativeSimulation.SimTick();
-        foreach (int index in collectRequests) {
-            NativeSimulation.SimCollectProp(index >= 0 ? index : NextUnattachedProp());
+        // A "next" request takes the next prop not already asked for, so each takes another.
+        for (int i = 0; i < collectRequests.Count; i++) {
+            if (collectRequests[i] < 0) collectRequests[i] = NextUnattachedProp();
+            NativeSimulation.SimCollectProp(collectRequests[i]);
         }
         collectRequests.Clear();
         if (keySkipRequest) {
@@ -260,8 +280,11 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
         int viewMode = 0, faceMode = 0, alMode = 0, alType = 0, hitWater = 0;
         float mapLoopRate = 0f;
         SimulationNativeMethods.GetPrinceTransform(Define.PLAYER_1, ref ouji, ref viewMode, ref faceMode, ref alMode, ref alType, ref hitWater, ref mapLoopRate);
-        GameObject camera = player.mFollowCamera;
-        SimulationNativeMethods.GetCameraTransform(Define.PLAYER_1, ref camera);
+        // The mod's noclip camera is left where it flies.
+        if (!gameplay.IsNoclipActive()) {
+            GameObject camera = player.mFollowCamera;
+            SimulationNativeMethods.GetCameraTransform(Define.PLAYER_1, ref camera);
+        }
         for (; syncedCollects < simulation.collectedProps.Count; syncedCollects++) {
             int index = simulation.collectedProps[syncedCollects];
             AttachableProp prop = index < gWork.monoCtrlIndex.Length ? gWork.monoCtrlIndex[index] : null;
@@ -275,6 +298,11 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
             if (table.clearObject != 0 && prop.u16MonoNameIdx == table.clearObject) gWork.isGetClearMono = true;
             CountryScroller scroller = FindObjectOfType<CountryScroller>();
             if (scroller != null) scroller.attachedMonoCount++;
+        }
+        // Unattached props show unless the mod hides them.
+        bool isHidingUnattached = gameplay.AreUnattachedPropsHidden();
+        foreach (AttachableProp prop in gWork.monoCtrlIndex) {
+            if (prop != null) prop.isDisp = prop.IsAttachedToKatamari || !isHidingUnattached;
         }
         player.oujiState[5] = SingletonMonoBehaviour<SimulationInputHelper>.Instance.ReadInput(0).trigger.b ? 1 : 0;
     }

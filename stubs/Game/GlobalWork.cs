@@ -115,18 +115,44 @@ public class GlobalWork : SingletonMonoBehaviour<GlobalWork> {
 
     public int loadMissionDataCount;
 
-    // The game reads the mission's tables for playMission here. The stand-in's mono data is
-    // zeroes (every prop record empty) with one area table marked as having no collision.
+    // The game reads the mission's tables for playMission here. The stand-in's mono data: the area's
+    // collision (one sector: a 4 m floor square), then one prop model every prop record points to
+    // (its collision mesh: the bottom of a unit cube; one AABB: the cube).
     public void LoadMissionData() {
         loadMissionDataCount++;
-        const int PROP_RECORDS = 0x28 + 0x2C * 2048;
+        const int PROP_RECORDS = 0x28 + 0x2C * 2048, AREA = PROP_RECORDS, PROP_MESH = AREA + 0x80, PROP_AABBS = PROP_MESH + 0x80;
         if (monoData[(int)playMission] == null) {
-            byte[] data = new byte[PROP_RECORDS + 8];
-            BitConverter.GetBytes(PROP_RECORDS).CopyTo(data, 4);
-            BitConverter.GetBytes(NO_COLLISION_AREA).CopyTo(data, PROP_RECORDS);
+            byte[] data = new byte[PROP_AABBS + 0x30];
+            BitConverter.GetBytes(AREA).CopyTo(data, 4);
+            WriteMesh(data, AREA, 2f, 0f, 0f, 4f);
+            WriteMesh(data, PROP_MESH, 0.5f, -0.5f, -0.5f, 0.5f);
+            for (int i = 0; i < 2048; i++) {
+                BitConverter.GetBytes(PROP_MESH).CopyTo(data, 0x28 + 0x2C * i);
+                BitConverter.GetBytes(PROP_AABBS).CopyTo(data, 0x28 + 0x2C * i + 4);
+            }
+            BitConverter.GetBytes((ushort)1).CopyTo(data, PROP_AABBS);
+            BitConverter.GetBytes((short)0x10).CopyTo(data, PROP_AABBS + 4);
+            WriteVectors(data, PROP_AABBS + 0x10, 16, new Vector3(-0.5f, -0.5f, -0.5f), new Vector3(0.5f, 0.5f, 0.5f));
             monoData[(int)playMission] = data;
         }
     }
 
-    private const ulong NO_COLLISION_AREA = 2336358228407634254ul;
+    // A collision mesh of one sector (its AABB, then a strip of two triangles ending the sector):
+    // the square of half-width half at height y between z0 and z1, in metres.
+    private static void WriteMesh(byte[] data, int at, float half, float y, float z0, float z1) {
+        BitConverter.GetBytes((ushort)1).CopyTo(data, at);
+        BitConverter.GetBytes(0x10).CopyTo(data, at + 4);
+        BitConverter.GetBytes(0x30).CopyTo(data, at + 8);
+        WriteVectors(data, at + 0x18, 12, new Vector3(-half, y, z0), new Vector3(half, y, z1));
+        BitConverter.GetBytes((ushort)(0x80 | 2)).CopyTo(data, at + 0x30);
+        WriteVectors(data, at + 0x38, 16, new Vector3(-half, y, z0), new Vector3(half, y, z0), new Vector3(-half, y, z1), new Vector3(half, y, z1));
+        data[at + 0x7B] = 0x97;
+    }
+
+    // Points stored as the game's data has them: in cm with every axis negated, stride bytes apart.
+    private static void WriteVectors(byte[] data, int at, int stride, params Vector3[] points) {
+        for (int i = 0; i < points.Length; i++) {
+            for (int k = 0; k < 3; k++) BitConverter.GetBytes(points[i][k] * -100f).CopyTo(data, at + i * stride + 4 * k);
+        }
+    }
 }

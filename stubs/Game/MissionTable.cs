@@ -26,7 +26,8 @@ public class MissionTable {
     private static readonly MissionTable DEFAULT = Timed(10f, 100f, 5, new ushort[] { 1, 3, 9, 30, 55, 56 }, new ushort[] { 57, 94, 114, 155 });
 
     private static readonly Dictionary<GAMEINFO_MIS, MissionTable> TABLE = new Dictionary<GAMEINFO_MIS, MissionTable> {
-        [GAMEINFO_MIS.MAS1] = Timed(10f, 30f, 3, new ushort[] { 45, 47, 419, 420, 808, 813, 14, 42, 44, 66 }),
+        // The first ten, then enough of one type for the control indices the MAS1 route guide names (up to 664).
+        [GAMEINFO_MIS.MAS1] = Timed(5f, 10f, 3, new ushort[] { 45, 47, 419, 420, 808, 813, 14, 42, 44, 66 }.Concat(Enumerable.Repeat((ushort)1, 660)).ToArray()),
         [GAMEINFO_MIS.MAS2] = Timed(30f, 100f, 4, new ushort[] { 10, 11, 16, 23, 5, 12 }, new ushort[] { 68, 112, 50, 51, 52, 53 }),
         [GAMEINFO_MIS.MAS3] = Timed(50f, 150f, 5, new ushort[] { 7, 17, 18, 74, 61, 65 }, new ushort[] { 358, 359, 84, 95 }),
         [GAMEINFO_MIS.NORTH_STAR] = Timed(10f, 500f, 5, new ushort[] { 431, 1, 3, 9 }, new ushort[] { 30, 55 }),

@@ -48,7 +48,7 @@ static class NativeResolver {
 
 // Stub-only: what the host (the game's own loop) does to the stand-in simulation.
 public static class NativeSimulation {
-    // One physics tick: ticks + 1, the katamari rolls by the input state.
+    // One physics tick: ticks + 1, the katamari rolls by the input state, calling the mod back (sounds, effects, rays).
     [DllImport("openkdsim")] public static extern void SimTick();
     // The katamari picks up the prop with this control index; false if it isn't placed or already attached.
     [DllImport("openkdsim")] public static extern bool SimCollectProp(int monoControlIndex);

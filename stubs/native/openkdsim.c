@@ -15,7 +15,7 @@
 #define EXPORT __attribute__((visibility("default")))
 
 /* Layout of the block (offsets from the module base). */
-#define BLOCK_SIZE 0x300000
+#define BLOCK_SIZE 0x400000
 #define GLOBALS_OFF 0x64000
 #define MOTION_ID_ACTIONS_OFF 0x65000
 #define MOVE_TYPE_TABLE_OFF 0x66000 /* one pointer per mission to the move type records */
@@ -24,6 +24,10 @@
 #define PATHS_OFF 0x6A000
 #define PATH_POINTS_OFF 0x6A200     /* 16-byte points; a 4th float of 255 ends a path */
 #define PLAYER_OFF 0x16D720         /* the player's 0x3BD0-byte record */
+#define RAYS_OFF 0x16DFF0           /* the katamari's collision rays: 0x60-byte records, ends in cm */
+#define NUM_INTERNAL_RAYS_OFF 0x170FF0
+#define FLOOR_CONTACTS_OFF 0x171020 /* player +0x3900: int16 count, then the rays' indices */
+#define NUM_INTERNAL_RAYS 4
 #define PRINCE_OFF 0x171300
 #define CAMERA_OFF 0x171400
 #define INPUT_PTR_OFF 0x1941E8      /* pointer to the 0x28-byte input state */
@@ -32,11 +36,13 @@
 #define CONTROL_PROP_SIZE 0xBD0
 #define NEXT_PTR_OFF 0xA30          /* in a prop record: pointer to the next collected index */
 #define NEXT_IDX_OFF 0xA38
-#define MAX_PROPS 256
+#define MAX_PROPS 700
 #define NUM_MISSIONS 40
 #define NUM_MOVE_TYPES 200
 #define NUM_PATHS 16
 #define MAX_BOOST_GAUGE 240
+#define HUFF_FRAMES 240
+#define BOOST_RECHARGE_STEPS 100
 
 typedef struct {
     int32_t ticks;          /* +0x00 SIMULATION_TICKS */
@@ -103,7 +109,7 @@ static intptr_t base;
 static int cursorX, cursorY;
 static char nameBuffer[32];
 
-/* Registered callbacks; only LogPropCollected is called back (by SimCollectProp). */
+/* Registered callbacks: SimTick and SimCollectProp call them back at the simulation's moments. */
 static struct {
     void (*monoGenerate)(int, int);
     int (*motionEnd)(int);
@@ -145,6 +151,17 @@ static void update_views(void) {
     CAM->m[10] = P->pos[1] + r * 1.5f;
     CAM->m[11] = P->pos[2];
     CAM->distance = P->diameter * 3.0f;
+    /* Collision rays from the centre: 0 straight down (on the floor), then the internal ones
+       around the heading. */
+    int16_t rays = NUM_INTERNAL_RAYS, contacts = 1;
+    memcpy(blk + NUM_INTERNAL_RAYS_OFF, &rays, 2);
+    memcpy(blk + FLOOR_CONTACTS_OFF, &contacts, 2);
+    for (int i = 0; i <= NUM_INTERNAL_RAYS; i++) {
+        float a = P->dir + i * 6.2831853f / NUM_INTERNAL_RAYS, *end = (float *)(blk + RAYS_OFF + 0x60 * i);
+        end[0] = (P->pos[0] + (i ? sinf(a) * r : 0)) * 100.0f;
+        end[1] = (P->pos[1] - (i ? 0 : r)) * 100.0f;
+        end[2] = (P->pos[2] + (i ? cosf(a) * r : 0)) * 100.0f;
+    }
 }
 
 static void reset_block(void) {
@@ -160,11 +177,15 @@ static void reset_block(void) {
         put_ptr(MOVE_TYPE_TABLE_OFF + 8 * m, MOVE_TYPES_OFF);
         put_ptr(PATH_TABLE_OFF + 8 * m, PATHS_OFF);
     }
-    /* No move type has a path or motion, and every path is empty. */
+    /* Only move type 0 has a path and motion: path 0, a square loop (points in cm, axes negated,
+       a 4th float of 255 ends it); every other path is empty. */
     memset(blk + MOVE_TYPES_OFF, 0xFF, 6 * NUM_MOVE_TYPES);
+    memcpy(blk + MOVE_TYPES_OFF, (int16_t[]){ -1, 0, 0 }, 6);
     for (int i = 0; i < NUM_PATHS; i++) put_ptr(PATHS_OFF + 0x10 * i + 4, PATH_POINTS_OFF);
-    float end = 255.0f;
-    memcpy(blk + PATH_POINTS_OFF + 12, &end, 4);
+    float loop[6][4] = { { 0, 0, 0, 255 }, { -50, 0, -150, 1 }, { 50, 0, -150, 1 }, { 50, 0, -250, 1 }, { -50, 0, -250, 1 }, { 0, 0, 0, 255 } };
+    memcpy(blk + PATH_POINTS_OFF, loop, sizeof loop);
+    memcpy(blk + PATHS_OFF, &(float){ 1.0f }, 4);
+    put_ptr(PATHS_OFF + 4, PATH_POINTS_OFF + 0x10);
     P->diameter = 10.0f;
     for (int i = 0; i < 4; i++) P->speedMul[i] = P->accelMul[i] = 1.0f;
     P->rotMul = 1.0f;
@@ -245,10 +266,11 @@ EXPORT int MonoInitAddProp(float posX, float posY, float posZ, float rotX, float
     memcpy(p->scale, scale, sizeof scale);
     memcpy(p->axisAngle, aa, sizeof aa);
     memcpy(p->info, info, sizeof info);
-    /* Axis-aligned box of a unit cube scaled by the prop, in cm. */
+    /* The prop's box in its own frame (a unit cube, in cm), corners in the order the mod reads them. */
+    static const float corner[8][3] = { {-1,-1,-1}, {-1,1,-1}, {1,-1,-1}, {1,1,-1}, {1,-1,1}, {1,1,1}, {-1,-1,1}, {-1,1,1} };
     for (int v = 0; v < 8; v++)
         for (int k = 0; k < 3; k++)
-            p->bbox[v][k] = (pos[k] + ((v >> k) & 1 ? 0.5f : -0.5f) * scale[k]) * 100.0f;
+            p->bbox[v][k] = corner[v][k] * 50.0f;
     p->flags1 = 1;
     p->parent = -1;
     put_ptr(prop_off(idx) + NEXT_PTR_OFF, prop_off(idx) + NEXT_IDX_OFF);
@@ -342,6 +364,7 @@ EXPORT void SetGameStart(int player, int area) {
     G->gameStarted = 1;
     G->areaChange = 0;
     G->area = area;
+    P->dir = 0; /* the katamari faces the area's start heading */
     memset(P->speed, 0, sizeof P->speed);
     P->boostGauge = MAX_BOOST_GAUGE;
     update_views();
@@ -403,6 +426,23 @@ EXPORT void TakesCallbackSetCamera(void (*f)(float, float, float, float, float, 
 EXPORT void TakesCallbackVsVolumeDiff(void (*f)(int, int, int, float, float, int), int f1, int f2, int f3, float ratio, float time, int recover) { cb.vsVolumeDiff = f; }
 EXPORT void TakesCallbackLogPropCollected(void (*f)(int), int idx) { cb.logPropCollected = f; }
 
+static int wasSpinning;
+
+/* The katamari's ray ahead along its path (props included): a bump rumbles and throws up dust. */
+static void probe_ahead(float step) {
+    float r = P->diameter / 200.0f, reach = (r + fabsf(step)) * (step > 0 ? 1 : -1), x, y, z, nx, ny, nz;
+    int attr;
+    if (!cb.doHit || cb.doHit(P->pos[0], P->pos[1], P->pos[2], P->pos[0] + sinf(P->dir) * reach, P->pos[1],
+            P->pos[2] + cosf(P->dir) * reach, 1, 0, 0) <= 0 || !cb.getHitCount) return;
+    for (int i = 0, n = cb.getHitCount(); i < n; i++) {
+        cb.getImpactPoint(i, &x, &y, &z);
+        cb.getImpactNormal(i, &nx, &ny, &nz);
+        cb.getHitAttribute(i, &attr);
+        if (i == 0 && cb.vibration) cb.vibration(0, 0.3f, 5.0f, 0);
+        if (i == 0 && cb.playVisualFX) cb.playVisualFX(2, x, y, z, nx, ny, nz, r, -1, 0);
+    }
+}
+
 /* Host side (stub-only): one physics tick. Tank controls from the input state: both sticks
    forward roll the katamari forward, opposite sticks turn it. */
 EXPORT void SimTick(void) {
@@ -412,6 +452,20 @@ EXPORT void SimTick(void) {
     if (!G->freeze && in) {
         float ly = in[6], ry = in[10];
         float push = -(ly + ry) / 254.0f, turn = (ry - ly) / 254.0f;
+        /* Sticks going opposite ways start a spin (sound 26); both sticks clicked (L3 and R3 press
+           bytes) flip the prince (sound 32); pulling back while rolling forward brakes (sound 28,
+           dust, a rumble). */
+        int spinning = push == 0 && turn != 0;
+        if (spinning && !wasSpinning && cb.playSoundFX) cb.playSoundFX(26, 1.0f, 0);
+        if (spinning && !wasSpinning && cb.playAnimation) cb.playAnimation(0, 1, 1.0f, 1);
+        wasSpinning = spinning;
+        if (in[12] && in[16] && cb.playSoundFX) cb.playSoundFX(32, 1.0f, 0);
+        if (in[12] && in[16] && cb.playAnimation) cb.playAnimation(0, 2, 1.0f, 0);
+        if (push < 0 && P->speed[0] * sinf(P->dir) + P->speed[2] * cosf(P->dir) > 0) {
+            if (cb.playSoundFX) cb.playSoundFX(28, 1.0f, 0);
+            if (cb.playVisualFX) cb.playVisualFX(1, P->pos[0], P->pos[1], P->pos[2], 0, 1, 0, 1.0f, -1, 0);
+            if (cb.vibration) cb.vibration(0, 0.5f, 15.0f, 0);
+        }
         P->dir += turn * 0.05f * P->rotMul;
         float step = push * P->diameter * 0.0015f * (push >= 0 ? P->speedMul[0] : P->speedMul[1]);
         P->speed[0] = sinf(P->dir) * step;
@@ -419,6 +473,17 @@ EXPORT void SimTick(void) {
         P->speed[2] = cosf(P->dir) * step;
         for (int k = 0; k < 3; k++) P->pos[k] += P->speed[k];
         P->roll += step / (P->diameter / 200.0f);
+        if (step != 0) probe_ahead(step);
+        /* Boosting (the B byte) drains the gauge a unit a tick; empty, the prince huffs, then it is
+           full again. Otherwise it recharges a unit every BOOST_RECHARGE_STEPS ticks. */
+        if (P->isHuffing) {
+            if (--P->huffFramesRemaining <= 0) { P->isHuffing = 0; P->boostGauge = MAX_BOOST_GAUGE; }
+        } else if (in[36]) {
+            if (--P->boostGauge <= 0) { P->isHuffing = 1; P->huffFramesRemaining = HUFF_FRAMES; }
+        } else if (P->boostGauge < MAX_BOOST_GAUGE && ++P->boostRecharge >= BOOST_RECHARGE_STEPS) {
+            P->boostRecharge = 0;
+            P->boostGauge++;
+        }
     }
     G->ticks++;
     update_views();
@@ -435,6 +500,8 @@ EXPORT int SimCollectProp(int idx) {
     G->lastCollected = (int16_t)idx;
     G->catchCount++;
     if (cb.logPropCollected) cb.logPropCollected(idx);
+    /* A moving prop (one with a move type) asks for the first-moving-object message. */
+    if (p->info[3] >= 0 && cb.messageRequest) cb.messageRequest(idx);
     return 1;
 }
 

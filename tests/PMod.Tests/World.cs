@@ -22,8 +22,15 @@ internal static class World {
         EngineLoop.RunFrame();
     }
 
-    // Runs the static constructor.
-    public static void Boot() { }
+    // Every test starts from the same place: no attempt running, the console closed, the star
+    // screen on the earth with MAS1 hovered under Any%.
+    public static void Boot() {
+        foreach (GameManager game in UnityEngine.Object.FindObjectsOfType<GameManager>().Where(g => g.isRunning)) game.Quit();
+        Frames();
+        CloseConsole();
+        Overworld().HoverMission(GAMEINFO_MIS.MAS1);
+        for (int i = 0; i < 40 && Get<PModOverworld>().ActiveCategoryTag() != CATEGORY_TAG.ANY; i++) TapPad(KeyMap.Y);
+    }
 
     public static T Get<T>() where T : MonoBehaviour => SingletonMonoBehaviour<T>.Instance;
 

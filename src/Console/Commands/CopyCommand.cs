@@ -53,7 +53,7 @@ namespace PMod.Console.Commands
         // rows stay in line with the table order.
         foreach (RunID id in group.Runs())
         {
-          ILStat stat = ilStatsSave.FindILStat(id);
+          ILStat stat = ilStatsSave.FindILStatOrNew(id);
 
           string pbRecord = stat.HasPB() ? stat.pbScore.ToSpreadsheetString() : "";
           fullLog += $"{pbRecord}\n";
@@ -72,8 +72,9 @@ namespace PMod.Console.Commands
         SplitTimes times = splitsSave.GetSavedSplits(id);
         
         string fullLog = "";
-        // Each line is the split id, a tab, then the IGT formatted for a spreadsheet.
-        foreach (Split split in times.splits)
+        // Each line is the split id, a tab, then the IGT formatted for a spreadsheet; a run with no
+        // saved splits copies nothing.
+        foreach (Split split in times?.splits ?? new System.Collections.Generic.List<Split>())
         {
           string time = PModStrings.ConvertFramesToSpreadsheetString(split.time.igtFrames);
           fullLog += $"{split.id}\t{time}\n";

@@ -139,7 +139,7 @@ namespace PMod.Console.Commands {
                             bool hasNoValue = macroGroup.Length == 0;
                             if (hasNoValue) {
                                 // query macro
-                                string maybeMacro = hotkeyMacrosSave.GetActiveMacro(keyCode);
+                                string maybeMacro = hotkeyMacrosSave.GetActiveMacrosOfType(shouldSaveMacros).Where(data => data.key == keyCode).Select(data => data.macro).FirstOrDefault();
                                 string message = maybeMacro == null
                                     ? $"No macro is {saveVerb} to {keyCodeName}."
                                     : $"The macro {saveVerb} to {keyCodeName} is {C.Hi(maybeMacro)}.";

@@ -54,9 +54,8 @@ namespace PMod.Overworld.UI {
         public void Scroll(float stickY) {
             bool up = stickY > 0f;
 
-            // The table is built in the constructor, so this check only matters if construction
-            // failed.
-            if (table == null) {
+            // A hidden list (e.g. a category without lists) keeps the last run's data: leave it.
+            if (table == null || !tableTitle.enabled) {
                 return;
             }
 
@@ -75,6 +74,9 @@ namespace PMod.Overworld.UI {
         }
 
         public void Advance() {
+            if (!tableTitle.enabled) {
+                return;
+            }
             table.Advance();
             SyncToTable();
         }
