@@ -1,5 +1,4 @@
 using UnityEngine;
-using Rewired;
 
 //! @brief HUD関連.
 public class HUDController : MonoBehaviour

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MyGame;
 using PMod.Category;
-using PMod.Overworld.UI;
 using PMod.Recording;
 using PMod.Save;
 using PMod.Splits;

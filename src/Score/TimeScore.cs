@@ -1,4 +1,3 @@
-using PMod.Score;
 
 namespace PMod.Score 
 {

@@ -1,4 +1,3 @@
-using PMod.Console;
 using PMod.Gameplay;
 
 namespace PMod.Console.Commands

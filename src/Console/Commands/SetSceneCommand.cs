@@ -1,6 +1,5 @@
 using PMod.Overworld;
 using System.Collections;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

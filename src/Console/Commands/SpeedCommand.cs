@@ -1,5 +1,4 @@
 using PMod.Gameplay;
-using System.Linq;
 
 namespace PMod.Console.Commands {
     /// <summary>
