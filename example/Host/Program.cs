@@ -9,52 +9,56 @@ using System.Reflection;
 using DefineEnum;
 using PMod.Console;
 using PMod.Gameplay;
+using PMod.Gameplay.Noclip;
 using PMod.Overworld;
 using PMod.Recording;
 using UnityEngine;
 using KeyMap = MyGame.InputStatus.KeyMap;
 
 public static class Program {
-    private static readonly Dictionary<string, Action<string[]>> actions = new Dictionary<string, Action<string[]>> {
-        ["frames"] = a => EngineLoop.RunFrames(a.Length > 0 ? int.Parse(a[0]) : 1),
-        ["press"] = a => InputQueue.PressKey(Key(a[0])),
-        ["release"] = a => InputQueue.ReleaseKey(Key(a[0])),
-        ["tap"] = a => { InputQueue.TapKey(Key(a[0])); EngineLoop.RunFrame(); },
-        ["type"] = a => InputQueue.TypeText(string.Join(" ", a)),
-        ["enter"] = a => { InputQueue.TapKey(KeyCode.Return); EngineLoop.RunFrame(); },
-        ["click"] = a => Click(Num(a[0]), Num(a[1])),
-        ["screen"] = a => PrintScreen(),
-        ["pad"] = a => Pad(Parse<KeyMap>(a[0]), a.Length > 1 ? a[1] : "tap"),
-        ["stick"] = a => Stick(a.Select(Num).ToArray()),
-        ["boost"] = a => Pad(KeyMap.B, a[0] == "on" ? "down" : "up"),
-        ["overworld"] = a => { StartsMover.Open(a.Length > 0 ? Parse<StartsMover.STAR_KIND>(a[0]) : StartsMover.STAR_KIND.EARCH); EngineLoop.RunFrame(); },
-        ["fly"] = a => Mover().FlyTo(Parse<StartsMover.STAR_KIND>(a[0]), a.Length > 1 && a[1] == "fastest"),
-        ["hover"] = a => Mover().HoverMission(Parse<GAMEINFO_MIS>(a[0])),
-        ["confirm"] = a => Confirm(Parse<GAMEINFO_MIS>(a[0])),
-        ["exitobject"] = a => Mover().ExitEarchObject(),
-        ["nextlist"] = a => Mover().AdvanceList(),
-        ["category"] = a => Category(a[0]),
-        ["attempt"] = a => Attempt(Parse<GAMEINFO_MIS>(a[0]), a.Length > 1 ? a[1] : null),
-        ["grow"] = a => Game().growRequest += Num(a[0]),
-        ["move"] = a => Game().moveRequest = new Vector3(Num(a[0]), Num(a[1]), Num(a[2])),
-        ["collect"] = a => Collect(a.Length > 0 ? a[0] : "next"),
-        ["area"] = a => Game().ChangeArea(int.Parse(a[0])),
-        ["skip"] = a => Game().keySkipRequest = true,
-        ["pause"] = a => Game().Pause(),
-        ["unpause"] = a => Game().Unpause(),
-        ["quit"] = a => { Game().Quit(); EngineLoop.RunFrame(); },
-        ["finish"] = a => { Game().Finish(); EngineLoop.RunFrame(); },
+    // Each action with the number of arguments it needs.
+    private static readonly Dictionary<string, (int args, Action<string[]> run)> actions = new Dictionary<string, (int, Action<string[]>)> {
+        ["frames"] = (0, a => EngineLoop.RunFrames(a.Length > 0 ? int.Parse(a[0]) : 1)),
+        ["press"] = (1, a => InputQueue.PressKey(Key(a[0]))),
+        ["release"] = (1, a => InputQueue.ReleaseKey(Key(a[0]))),
+        ["tap"] = (1, a => { InputQueue.TapKey(Key(a[0])); EngineLoop.RunFrame(); }),
+        ["type"] = (1, a => InputQueue.TypeText(string.Join(" ", a))),
+        ["enter"] = (0, a => { InputQueue.TapKey(KeyCode.Return); EngineLoop.RunFrame(); }),
+        ["click"] = (2, a => Click(Num(a[0]), Num(a[1]))),
+        ["pointer"] = (2, a => { MovePointer(Num(a[0]), Num(a[1])); EngineLoop.RunFrame(); }),
+        ["scroll"] = (1, a => Scroll(Num(a[0]))),
+        ["screen"] = (0, a => PrintScreen()),
+        ["pad"] = (1, a => Pad(Parse<KeyMap>(a[0]), a.Length > 1 ? a[1] : "tap")),
+        ["stick"] = (2, a => Stick(a.Select(Num).ToArray())),
+        ["boost"] = (1, a => Pad(KeyMap.B, a[0] == "on" ? "down" : "up")),
+        ["overworld"] = (0, a => { StartsMover.Open(a.Length > 0 ? Parse<StartsMover.STAR_KIND>(a[0]) : StartsMover.STAR_KIND.EARCH); EngineLoop.RunFrame(); }),
+        ["fly"] = (1, a => Mover().FlyTo(Parse<StartsMover.STAR_KIND>(a[0]), a.Length > 1 && a[1] == "fastest")),
+        ["hover"] = (1, a => Mover().HoverMission(Parse<GAMEINFO_MIS>(a[0]))),
+        ["confirm"] = (1, a => Confirm(Parse<GAMEINFO_MIS>(a[0]))),
+        ["exitobject"] = (0, a => Mover().ExitEarchObject()),
+        ["nextlist"] = (0, a => Mover().AdvanceList()),
+        ["category"] = (1, a => Category(a[0])),
+        ["attempt"] = (1, a => Attempt(Parse<GAMEINFO_MIS>(a[0]), a.Length > 1 ? a[1] : null)),
+        ["grow"] = (1, a => Game().growRequest += Num(a[0])),
+        ["move"] = (3, a => Game().moveRequest = new Vector3(Num(a[0]), Num(a[1]), Num(a[2]))),
+        ["collect"] = (0, a => Collect(a.Length > 0 ? a[0] : "next")),
+        ["area"] = (1, a => Game().ChangeArea(int.Parse(a[0]))),
+        ["skip"] = (0, a => Game().keySkipRequest = true),
+        ["pause"] = (0, a => Game().Pause()),
+        ["unpause"] = (0, a => Game().Unpause()),
+        ["quit"] = (0, a => { Game().Quit(); EngineLoop.RunFrame(); }),
+        ["finish"] = (0, a => { Game().Finish(); EngineLoop.RunFrame(); }),
         // The game's menu that opens the recording browser (the moment is not in src).
-        ["browser"] = a => { if (a[0] == "show") SingletonMonoBehaviour<RecordingFileUI>.Instance.Show(); else SingletonMonoBehaviour<RecordingFileUI>.Instance.Hide(); },
-        ["status"] = a => PrintStatus(),
-        ["clipboard"] = a => GUIUtility.systemCopyBuffer = string.Join(" ", a),
-        ["console"] = a => System.Console.Write(TakeConsoleOutput(true)),
+        ["browser"] = (1, a => { if (a[0] == "show") SingletonMonoBehaviour<RecordingFileUI>.Instance.Show(); else SingletonMonoBehaviour<RecordingFileUI>.Instance.Hide(); }),
+        ["status"] = (0, a => PrintStatus()),
+        ["clipboard"] = (0, a => { if (a.Length > 0) GUIUtility.systemCopyBuffer = string.Join(" ", a); else System.Console.WriteLine(GUIUtility.systemCopyBuffer); }),
+        ["console"] = (0, a => System.Console.Write(TakeConsoleOutput(true))),
     };
 
-    private const string USAGE = "frames N | press/release/tap KEY | type TEXT | enter | click X Y | screen | pad BUTTON [down|up|tap] | "
+    private const string USAGE = "frames N | press/release/tap KEY | type TEXT | enter | click X Y | pointer X Y | scroll DY | screen | pad BUTTON [down|up|tap] | "
         + "stick LX LY [RX RY] | boost on|off | overworld [PLANET] | fly PLANET [fastest] | hover MISSION | confirm MISSION | exitobject | "
         + "nextlist | category TAG | attempt MISSION [TAG] | grow CM | move X Y Z | collect [INDEX|next|all] | area N | skip | pause | "
-        + "unpause | quit | finish | browser show|hide | status | clipboard TEXT | console";
+        + "unpause | quit | finish | browser show|hide | status | clipboard [TEXT] | console";
 
     private static string lastConsole = "";
 
@@ -66,16 +70,18 @@ public static class Program {
         while ((line = System.Console.ReadLine()) != null) {
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0].StartsWith("#")) continue;
-            if (!actions.TryGetValue(words[0], out Action<string[]> action)) {
+            if (!actions.TryGetValue(words[0], out var action)) {
                 System.Console.WriteLine($"unknown action: {words[0]} (actions: {USAGE})");
                 continue;
             }
+            if (words.Length - 1 < action.args) {
+                System.Console.WriteLine($"[host] {words[0]}: missing argument (actions: {USAGE})");
+                continue;
+            }
             try {
-                action(words.Skip(1).ToArray());
+                action.run(words.Skip(1).ToArray());
             } catch (HostError e) {
                 System.Console.WriteLine($"[host] {e.Message}");
-            } catch (IndexOutOfRangeException) {
-                System.Console.WriteLine($"[host] {words[0]}: missing argument (actions: {USAGE})");
             } catch (Exception e) {
                 PrintError(e);
             }
@@ -98,9 +104,21 @@ public static class Program {
 
     // The pointer moves there (a frame to hover), then presses and lets go (a frame).
     private static void Click(float x, float y) {
-        InputQueue.MoveMouse(x, y);
+        MovePointer(x, y);
         EngineLoop.RunFrame();
         InputQueue.Click(x, y);
+        EngineLoop.RunFrame();
+    }
+
+    // The Windows cursor (read by noclip turning) follows the pointer; both in GUI coordinates.
+    private static void MovePointer(float x, float y) {
+        InputQueue.MoveMouse(x, y);
+        WindowsCursor.SetCursorPos(new WindowsCursor.CursorPoint { x = (int)x, y = (int)y });
+    }
+
+    // The wheel turns where the pointer is (Input.mousePosition has its origin at the bottom left).
+    private static void Scroll(float dy) {
+        InputQueue.Scroll(Input.mousePosition.x, Screen.height - Input.mousePosition.y, dy);
         EngineLoop.RunFrame();
     }
 
@@ -136,7 +154,7 @@ public static class Program {
 
     // Star screen (when not there), hover, the category, confirm.
     private static void Attempt(GAMEINFO_MIS mission, string tag) {
-        if (UnityEngine.Object.FindObjectOfType<StartsMover>() == null) actions["overworld"](new string[0]);
+        if (UnityEngine.Object.FindObjectOfType<StartsMover>() == null) actions["overworld"].run(new string[0]);
         Mover().HoverMission(mission);
         if (tag != null) Category(tag);
         Confirm(mission);
@@ -158,6 +176,8 @@ public static class Program {
         System.Console.WriteLine($"game time {gWork.u32GameTime} remain {gWork.s32RemainTime} area {gWork.playArea} size {gWork.katamariDiameter[0]:0.##}cm goal {gWork.f32ClearDiameter:0.##}cm "
             + $"at {gWork.katamariPosition} objects {gameplay.AttachedObjectCount()} theme {gWork.u16CatchCountB} speed x{gameplay.CurrentGameSpeedMultiplier()} freeze {gameplay.IsFreezeActive()} "
             + $"recording {SingletonMonoBehaviour<RecordingManager>.Instance.GetRecordingMode()}");
+        GameObject camera = gameplay.GetPlayerCamera();
+        if (camera != null) System.Console.WriteLine($"camera at {camera.transform.position} turned {camera.transform.rotation.eulerAngles}");
     }
 
     // The lines the console's output gained since the last call: it appends, drops lines from the
@@ -189,10 +209,19 @@ public static class Program {
     private static void PrintScreen() {
         EngineLoop.RunFrame();
         System.Console.WriteLine($"--- frame {EngineLoop.FrameCount} ---");
-        foreach (GUIRecord r in GUIRecorder.Records.Where(r => !string.IsNullOrEmpty(r.Text)))
-            System.Console.WriteLine($"[{r.Kind} {r.Rect.x:0},{r.Rect.y:0}] {r.Text}");
+        // A control with no text shows its size instead (a gauge's bar).
+        foreach (GUIRecord r in GUIRecorder.Records)
+            System.Console.WriteLine($"[{r.Kind} {r.Rect.x:0},{r.Rect.y:0}] {(r.Text.Length > 0 ? r.Text : $"{r.Rect.width:0}x{r.Rect.height:0}")}");
         foreach (string text in EngineLoop.VisibleTexts()) System.Console.WriteLine($"[Text] {text}");
+        foreach (GLPrimitive p in GL.Recorded) {
+            string vertices = string.Concat(p.vertices.Take(8).Select(v => " " + v.ToString("F2")));
+            System.Console.WriteLine($"[GL {GL_MODES[p.mode]} {p.color}] {p.vertices.Count} vertices:{vertices}{(p.vertices.Count > 8 ? " …" : "")}");
+        }
     }
+
+    private static readonly Dictionary<int, string> GL_MODES = new Dictionary<int, string> {
+        [GL.LINES] = "LINES", [GL.LINE_STRIP] = "LINE_STRIP", [GL.TRIANGLES] = "TRIANGLES", [GL.TRIANGLE_STRIP] = "TRIANGLE_STRIP", [GL.QUADS] = "QUADS",
+    };
 }
 
 // A host action that cannot be done now.
