@@ -19,8 +19,11 @@ namespace PMod.Gameplay {
             return IsFreezeEnabled() && gameplay.IsEndlessCategoryActive();
         }
 
+        /// <summary>
+        /// Like the freeze, the multiplier only counts while the endless category is active.
+        /// </summary>
         public float GetSpeedMultiplier() {
-            return speedMultiplier;
+            return gameplay.IsEndlessCategoryActive() ? speedMultiplier : 1;
         }
 
         public void SetSpeedMultiplier(float speedMultiplier) {

@@ -82,6 +82,28 @@ public class AttemptTests {
     }
 
     [Fact]
+    public void TheSpeedSetInEndlessLeavesTheNextAnyPctAttemptAtNormalSpeed() {
+        GameManager game = World.Attempt(GAMEINFO_MIS.MAS1, CATEGORY_TAG.ENDLESS);
+        try {
+            World.Console("speed 2");
+            World.CloseConsole();
+            int ticks = game.ticks;
+            World.Frames(30);
+            Assert.InRange(game.ticks - ticks, 29, 31);
+            game.Quit();
+            World.Frames(2);
+            game = World.Attempt(GAMEINFO_MIS.MAS1, CATEGORY_TAG.ANY);
+            ticks = game.ticks;
+            World.Frames(30);
+            Assert.InRange(game.ticks - ticks, 14, 16);
+            game.Quit();
+            World.Frames(2);
+        } finally {
+            Gameplay.SetGameSpeedMultiplier(1);
+        }
+    }
+
+    [Fact]
     public void TheEventBusRunsHigherPrioritiesFirstWithOneRegistrationPerId() {
         EventBus bus = World.Get<EventBus>();
         var calls = new List<string>();
