@@ -32,6 +32,14 @@ namespace PMod {
                 (CATEGORY_TAG)Enum.Parse(typeof(CATEGORY_TAG), category.Trim()));
         }
 
+        /// <summary>
+        /// The run whose stats, PBs, history and splits this run's attempts count for: its
+        /// category's stat alias (Guided counts for Any%), or itself.
+        /// </summary>
+        public RunID StatRunID() {
+            return new RunID(mission, CategoryHelper.GetCategoryInstance(category).GetAliasedStatCategory() ?? category);
+        }
+
         public Score.SCORE_TAG GetScoreTag() {
             return CategoryHelper.GetCategoryScoreTag(category);
         }

@@ -36,7 +36,7 @@ namespace PMod.Save
 
         void OnPhysicsStart()
         {
-            playedSplits = new SplitTimes { runId = gameplay.ActiveRunID() };
+            playedSplits = new SplitTimes { runId = gameplay.ActiveRunID().StatRunID() };
             startArea = gameplay.CurrentLoadArea();
         }
 

@@ -365,7 +365,7 @@ namespace PMod.Stats
 		{
 			bool isPb = false;
 
-			var runId = gameplay.ActiveRunID();
+			var runId = gameplay.ActiveRunID().StatRunID();
 
 			var overallStats = gameplay.CurrentRunOverallStats();
 			// Overall stats are recorded for every run, even when the run is not part of its

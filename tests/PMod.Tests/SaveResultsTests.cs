@@ -97,6 +97,22 @@ public class SaveResultsTests {
     }
 
     [Fact]
+    public void AGuidedCompletionIsCountedUnderAnyPct() {
+        var guided = new RunID(GAMEINFO_MIS.MAS9, CATEGORY_TAG.GUIDED_ANY);
+        var any = new RunID(GAMEINFO_MIS.MAS9, CATEGORY_TAG.ANY);
+        saveFile.UpdateModOptions(o => o.ToggleCategoryGroup(CATEGORY_GROUP_TAG.GUIDED));
+        try {
+            int frames = Clear(guided, 2, 3);
+            Assert.Equal((1, 1, frames), (Stat(any).attempts, Stat(any).completions, ((TimeScore)Stat(any).pbScore).igtFrames));
+            Assert.Equal(frames, ((TimeScore)History(any).Single().score).igtFrames);
+            Assert.Single(World.Get<SplitsSave>().GetSavedSplits(any).splits);
+            Assert.Equal(0, Stat(guided).attempts);
+        } finally {
+            saveFile.UpdateModOptions(o => o.ToggleCategoryGroup(CATEGORY_GROUP_TAG.GUIDED));
+        }
+    }
+
+    [Fact]
     public void ASlowerAttemptKeepsThePbAndItsSplitsAndIsComparedWithThem() {
         Clear(MAS3_ANY, 1, 1);
         int pb = ((TimeScore)Stat(MAS3_ANY).pbScore).igtFrames;
