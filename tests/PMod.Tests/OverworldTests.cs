@@ -147,6 +147,7 @@ public class OverworldTests {
             Assert.Equal(2, Texts().Count(t => t.StartsWith("#")));
             RightStick(1);
             Assert.Equal(new[] { second }, Texts().Where(t => t.StartsWith("#")).Select(t => t.Split(' ')[1]));
+            Assert.Contains("<recentScoresShown>1</recentScoresShown>", System.IO.File.ReadAllText(XmlSaveFile.SavePath()));
             RightStick(-1);
             RightStick(-1);
             Assert.Equal(2, options.recentScoresShown);

@@ -130,9 +130,8 @@ namespace PMod.Overworld.UI {
             }
 
             int shownUpdate = GetRecentScoresShown() + delta;
-            // The clamped count goes into the save data, which GetRecentScoresList is then
-            // expected to read.
-            saveFile.saveData.modOptions.recentScoresShown = Mathf.Clamp(shownUpdate, 1, maxShown);
+            // The clamped count is saved, like the other options, and GetRecentScoresList reads it.
+            saveFile.UpdateModOptions(options => options.recentScoresShown = Mathf.Clamp(shownUpdate, 1, maxShown));
 
             table.SetData(
                 LIST_TAG.RECENT_SCORES,
