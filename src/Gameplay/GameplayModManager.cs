@@ -18,6 +18,19 @@ namespace PMod.Gameplay {
         }
 
         /// <summary>
+        /// The mods an attempt starting now applies (what its recording keeps), in update order:
+        /// during playback the recording's, otherwise forced mods always and the others only where
+        /// unforced mods can apply.
+        /// </summary>
+        public GAMEPLAY_MOD_TAG[] NextAttemptAppliedMods() {
+            var mods = overrideModsForPlayback ?? enabledModTags;
+            bool canApplyUnforced = gameplay.CanApplyUnforcedMods();
+            return GameplayModHelper.MOD_UPDATE_ORDER
+                .Where(tag => mods.TryGetValue(tag, out var type) && (canApplyUnforced || type == ACTIVE_MOD_TYPE.FORCE_NEXT_ATTEMPT))
+                .ToArray();
+        }
+
+        /// <summary>
         /// Every playback tag is treated as forced, so it applies on attempts where unforced mods
         /// would be skipped. AfterPhysicsTick clears this on the first tick.
         /// </summary>
@@ -71,15 +84,9 @@ namespace PMod.Gameplay {
         /// unforced mods can't apply, only FORCE_NEXT_ATTEMPT mods start.
         /// </summary>
         public void OnPhysicsStart() {
-            bool isFirstAttempt = gameplay.CanApplyUnforcedMods();
-            var modsToApply = overrideModsForPlayback ?? enabledModTags;
-            foreach (var tag in GameplayModHelper.MOD_UPDATE_ORDER) {
-                if (modsToApply.ContainsKey(tag)) {
-                    if (isFirstAttempt || enabledModTags[tag] == ACTIVE_MOD_TYPE.FORCE_NEXT_ATTEMPT) {
-                        var mod = GameplayModHelper.GetModInstance(tag);
-                        ActivateMod(mod, tag);
-                    }
-                }
+            foreach (var tag in NextAttemptAppliedMods()) {
+                var mod = GameplayModHelper.GetModInstance(tag);
+                ActivateMod(mod, tag);
             }
         }
 

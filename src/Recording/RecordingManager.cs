@@ -152,7 +152,7 @@ namespace PMod.Recording
                         comment = "",
                         initialRng = modOptionsSave.GetField(OPTION_TAG.ALWAYS_RESET_RNG) == 1,
                         doNotDelete = false,
-                        gameplayMods = gameplay.modManager.NextAttemptEnabledMods(),
+                        gameplayMods = gameplay.modManager.NextAttemptAppliedMods(),
                         guid = Guid.NewGuid()
                     },
                     body = new RecordingDataBody {
@@ -207,9 +207,7 @@ namespace PMod.Recording
                 // starts, or the replay can go out of sync with the recording.
                 simulationRng.SetSimulationRngValues(recordingData.body.initRng);
 
-                foreach (GAMEPLAY_MOD_TAG tag in header.gameplayMods) {
-                    gameplay.modManager.EnableMod(tag, ACTIVE_MOD_TYPE.FORCE_NEXT_ATTEMPT);
-                }
+                gameplay.modManager.SetOverrideModsForPlayback(header.gameplayMods);
             }
         }
 

@@ -173,6 +173,34 @@ public class ModsHudGuideTests {
     }
 
     [Fact]
+    public void ARecordingKeepsOnlyTheModsItsAttemptAppliedAndItsPlaybackRunsWithThoseAlone() {
+        RecordingSave recordingSave = World.Get<RecordingSave>();
+        recordingSave.SetRecEnabled(true);
+        World.Overworld();
+        World.Console("mod on drive");
+        World.CloseConsole();
+        try {
+            Quit(World.Attempt(GAMEINFO_MIS.MAS1, CATEGORY_TAG.ANY));
+            RecordingData data = World.Get<RecordingManager>().GetRecordingData();
+            Assert.Empty(data.header.gameplayMods);
+
+            World.Overworld();
+            World.Get<PModOverworld>().PlayRecordingData(data);
+            World.Frames(2);
+            GameManager game = UnityEngine.Object.FindObjectsOfType<GameManager>().First(g => g.isRunning);
+            World.Ticks(game, 2);
+            Assert.Equal(CATEGORY_TAG.ENDLESS, Gameplay.ActiveCategoryTag());
+            Assert.Equal(1, SpeedCheck());
+            Quit(game);
+        } finally {
+            recordingSave.SetRecEnabled(false);
+            World.Console("mod off drive");
+            World.CloseConsole();
+        }
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
     public void BoostGaugeDrawsTheSimulationsGaugesAndTheStatsCountBoostsAndHuffs() {
         GameManager game = World.Attempt(GAMEINFO_MIS.MAS1, CATEGORY_TAG.ENDLESS);
         World.Frames(1);
