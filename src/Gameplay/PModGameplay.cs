@@ -507,6 +507,23 @@ namespace PMod.Gameplay {
         }
 
         private void ApplyPlayerVisibility() {
+            SetRenderersAlpha(gWork.player[0].katamari, katamariAlpha);
+            foreach (AttachableProp prop in gWork.listProp) {
+                if (prop != null && prop.IsAttachedToKatamari) {
+                    SetRenderersAlpha(prop.gameObject, attachedPropAlpha);
+                }
+            }
+        }
+
+        private static void SetRenderersAlpha(GameObject obj, float alpha) {
+            if (obj == null) {
+                return;
+            }
+            foreach (UnityEngine.Renderer renderer in obj.GetComponentsInChildren<UnityEngine.Renderer>()) {
+                Color color = renderer.material.color;
+                color.a = alpha;
+                renderer.material.color = color;
+            }
         }
 
         public GameObject GetPlayerCamera() {

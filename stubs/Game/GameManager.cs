@@ -84,6 +84,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
         gWork.objStage = new[] { BuildStage() };
         GlobalWork.PlayerWork player = gWork.player[0];
         player.katamari = new GameObject("katamari");
+        player.katamari.AddComponent<MeshRenderer>();
         player.objOuji = new GameObject("ouji");
         player.mFollowCamera = new GameObject("FollowCamera");
         player.mFollowCamera.AddComponent<Camera>();
@@ -137,6 +138,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
             go.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
             go.layer = LayerMask.NameToLayer("Prop");
             go.AddComponent<BoxCollider>();
+            go.AddComponent<MeshRenderer>();
             AttachableProp prop = go.AddComponent<AttachableProp>();
             prop.u16MonoNameIdx = props[i];
             prop.s32KataCatchDiameter = (int)(table.startDiameter * (1 + area));

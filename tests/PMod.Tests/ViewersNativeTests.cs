@@ -81,13 +81,33 @@ public class ViewersNativeTests {
     }
 
     [Fact]
+    public void TheKatamariDrawingsMakeTheKatamariAndItsObjectsTransparent() {
+        GameManager game = World.Attempt(GAMEINFO_MIS.MAS2, CATEGORY_TAG.ENDLESS);
+        game.collectRequests.Add(1);
+        World.Ticks(game, 1);
+        float Alpha(GameObject o) => o.GetComponent<MeshRenderer>().material.color.a;
+        (float, float, float) Alphas() => (Alpha(gWork.player[0].katamari), Alpha(gWork.listProp[1].gameObject), Alpha(gWork.listProp[2].gameObject));
+        Run("draw katamarimotion");
+        Assert.Equal((0f, 1f, 1f), Alphas());
+        Run("draw katamarimotion katamaricollision");
+        Assert.Equal((0f, 0f, 1f), Alphas());
+        Run("draw katamaricollision");
+        Assert.Equal((1f, 1f, 1f), Alphas());
+        End(game);
+    }
+
+    [Fact]
     public void DrawChecksEveryNameBeforeTogglingAny() {
         Assert.Contains("game physics inactive", World.Console("draw objectaabbs 1"));
         GameManager game = World.Attempt(GAMEINFO_MIS.MAS2, CATEGORY_TAG.ENDLESS);
         Assert.Contains("unknown drawing", Run("draw objectboxes nosuch"));
         Assert.Contains("needs an object index", Run("draw objectboxes objectaabbs"));
         Assert.Contains("no drawing named", Run("draw"));
+        Assert.Contains("no object has the index", Run("draw objectaabbs 99"));
         Assert.Equal(0, VertexCount());
+        Run("draw objectaabbs 1");
+        Assert.NotEqual(0, VertexCount());
+        Run("draw objectaabbs 1");
         Run("draw objectboxes");
         End(game);
         Assert.Equal(0, VertexCount());

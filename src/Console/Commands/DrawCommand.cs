@@ -13,6 +13,7 @@ namespace PMod.Console.Commands {
     /// </summary>
     internal class DrawCommand : ConsoleCommand {
 
+        private static GlobalWork gWork = SingletonMonoBehaviour<GlobalWork>.Instance;
         private static PModGameplay gameplay = SingletonMonoBehaviour<PModGameplay>.Instance;
         private static GeometryViewer geomViewer = SingletonMonoBehaviour<GeometryViewer>.Instance;
         private static MonoDataViewer monoDataViewer = SingletonMonoBehaviour<MonoDataViewer>.Instance;
@@ -85,6 +86,11 @@ namespace PMod.Console.Commands {
                 }
                 if (!gameplay.ArePhysicsActive()) {
                     output.WriteError("game physics inactive.");
+                    return;
+                }
+                bool hasObject = ctrlIdx >= 0 && ctrlIdx < gWork.listProp.Length && gWork.listProp[ctrlIdx] != null;
+                if (!hasObject) {
+                    output.WriteError($"no object has the index {C.Hi(ctrlIdx.ToString())}.");
                     return;
                 }
                 i++;
