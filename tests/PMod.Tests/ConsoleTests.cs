@@ -280,6 +280,30 @@ public class ConsoleTests {
     }
 
     [Fact]
+    public void PresentTogglesAPresentOfTheLoadoutByIndexOrName() {
+        World.Overworld();
+        XmlSaveFile save = World.Get<XmlSaveFile>();
+        ModOptionsSaveData options = save.saveData.modOptions;
+        var kept = (options.presentA, options.presentB);
+        try {
+            save.UpdateModOptions(o => (o.presentA, o.presentB) = (PRESENT_TAG.NONE, PRESENT_TAG.NONE));
+            Assert.Contains("COOL_MASK</color> turned", World.Console("present 3"));
+            World.Console("present crown");
+            Assert.Equal((PRESENT_TAG.COOL_MASK, PRESENT_TAG.CROWN), (options.presentA, options.presentB));
+            Assert.Equal(new[] { PRESENT_TAG.COOL_MASK, PRESENT_TAG.CROWN }, World.Get<PMod.Loadout.LoadoutManager>().ActiveLoadout().presents);
+            Assert.Contains("slots are taken", World.Console("present ducky"));
+            World.Console("present Cool_Mask");
+            Assert.Equal((PRESENT_TAG.NONE, PRESENT_TAG.CROWN), (options.presentA, options.presentB));
+            Assert.Contains("<presentA>NONE</presentA>", File.ReadAllText(XmlSaveFile.SavePath()));
+            Assert.Contains("no present matches", World.Console("present nosuch"));
+            Assert.Contains("no present matches", World.Console("present 15"));
+        } finally {
+            save.UpdateModOptions(o => (o.presentA, o.presentB) = kept);
+        }
+        World.CloseConsole();
+    }
+
+    [Fact]
     public void ClearTrimsLeadingLinesOrEmptiesTheOutput() {
         World.Overworld();
         World.Console("clear");
