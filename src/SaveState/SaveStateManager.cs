@@ -115,6 +115,8 @@ namespace PMod.SaveState
             {
                 gWork.dicCollectedProps[0][kv.Key] = kv.Value;
             }
+            // The katamari, prince and camera are read back now, not at the next tick.
+            gameplay.SyncPlayerToSimulation();
             attemptRerecords++;
             return true;
         }
