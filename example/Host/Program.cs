@@ -48,8 +48,6 @@ public static class Program {
         ["unpause"] = (0, a => Game().Unpause()),
         ["quit"] = (0, a => { Game().Quit(); EngineLoop.RunFrame(); }),
         ["finish"] = (0, a => { Game().Finish(); EngineLoop.RunFrame(); }),
-        // The game's menu that opens the recording browser (the moment is not in src).
-        ["browser"] = (1, a => { if (a[0] == "show") SingletonMonoBehaviour<RecordingFileUI>.Instance.Show(); else SingletonMonoBehaviour<RecordingFileUI>.Instance.Hide(); }),
         ["status"] = (0, a => PrintStatus()),
         ["clipboard"] = (0, a => { if (a.Length > 0) GUIUtility.systemCopyBuffer = string.Join(" ", a); else System.Console.WriteLine(GUIUtility.systemCopyBuffer); }),
         ["console"] = (0, a => System.Console.Write(TakeConsoleOutput(true))),
@@ -58,7 +56,7 @@ public static class Program {
     private const string USAGE = "frames N | press/release/tap KEY | type TEXT | enter | click X Y | pointer X Y | scroll DY | screen | pad BUTTON [down|up|tap] | "
         + "stick LX LY [RX RY] | boost on|off | overworld [PLANET] | fly PLANET [fastest] | hover MISSION | confirm MISSION | exitobject | "
         + "nextlist | category TAG | attempt MISSION [TAG] | grow CM | move X Y Z | collect [INDEX|next|all] | area N | skip | pause | "
-        + "unpause | quit | finish | browser show|hide | status | clipboard [TEXT] | console";
+        + "unpause | quit | finish | status | clipboard [TEXT] | console";
 
     private static string lastConsole = "";
 

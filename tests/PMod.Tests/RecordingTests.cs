@@ -164,6 +164,16 @@ public class RecordingTests : IDisposable {
     }
 
     [Fact]
+    public void TheConsoleOpensTheBrowserListingTheRecordingsAndClosesIt() {
+        Cmd("recording autosave all");
+        RecordAttempt(game => { });
+        Assert.Contains("RECORDINGS opened", Cmd("recording browser"));
+        Assert.Equal(new[] { "Banksy" }, RowPlayers());
+        Assert.Contains("RECORDINGS closed", Cmd("recording browser"));
+        Assert.False(World.Get<RecordingFileUI>().enabled);
+    }
+
+    [Fact]
     public void TheBrowserListsNewestFirstAndLocksCommentsAndDeletes() {
         Cmd("recording autosave all");
         foreach (string player in new[] { "Ann", "Bo", "Cy" }) {

@@ -14,6 +14,7 @@ namespace PMod.Console.Commands {
         private static RecordingFileManager recordingFileManager = SingletonMonoBehaviour<RecordingFileManager>.Instance;
         private static RecordingSave recordingSave = SingletonMonoBehaviour<RecordingSave>.Instance;
         private static PModGameplay gameplay = SingletonMonoBehaviour<PModGameplay>.Instance;
+        private static RecordingFileUI recordingFileUI = SingletonMonoBehaviour<RecordingFileUI>.Instance;
 
         /// <summary>
         /// This list is used only in help and error text.
@@ -29,7 +30,8 @@ namespace PMod.Console.Commands {
                 C.Hi("recording player [name]") + $": sets the player name for your recordings to {C.Hi("[name]")}.",
                 C.Hi("recording autosave [mode]") + $": sets recording autosave preferences (modes: {PREFS}).",
                 C.Hi("recording off") + ": disables all recording.",
-                C.Hi("recording on") + ": enables recording."
+                C.Hi("recording on") + ": enables recording.",
+                C.Hi("recording browser") + ": opens the recordings browser, or closes it when open."
             );
         }
 
@@ -129,6 +131,16 @@ namespace PMod.Console.Commands {
                     recordingSave.SetRecEnabled(false);
                     output.WriteLine($"Recordings are {C.OnOff(false)}.");
 
+                    break;
+
+                case "browser":
+                    bool isOpen = recordingFileUI.enabled;
+                    if (isOpen) {
+                        recordingFileUI.Hide();
+                    } else {
+                        recordingFileUI.Show();
+                    }
+                    output.WriteLine($"{C.Hi(PModStrings.GetLocalString("PMOD_095"))} {(isOpen ? "closed" : "opened")}.");
                     break;
 
 
