@@ -45,6 +45,7 @@ namespace PMod.Console
         new MacroCommand(true),
         new ModCommand(),
         new NoclipCommand(),
+        new OptionCommand(),
         new OverlayCommand(),
         new PresentCommand(),
         new RandomLevelCommand(),

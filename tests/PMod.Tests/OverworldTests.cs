@@ -269,38 +269,33 @@ public class OverworldTests {
     }
 
     [Fact]
-    public void OptionsReadAndChangeTheSaveFileAndTheNextAttemptTakesTheirLoadout() {
+    public void TheOptionCommandChangesTheSaveFileAndTheNextAttemptTakesTheOptions() {
         ModOptionsSaveData options = Save.saveData.modOptions;
         var kept = (options.spawnCousins, options.cousin, options.katamariModel, options.bgm);
+        StartsMover mover = World.Overworld();
         try {
             Save.UpdateModOptions(o => (o.spawnCousins, o.cousin, o.katamariModel) = (true, COUSIN_TAG.RANDOM, KATAMARI_MODEL_TAG.MAS1));
-            var spawn = new BooleanOption(OPTION_TAG.SPAWN_COUSINS, "PMOD_034");
-            spawn.AdvanceSelectedValue(spawn.SavedValue());
-            Assert.Equal(0, spawn.SavedValue());
+            Assert.Contains("(Spawn Cousins): 0=UI_SYS_221, <color=#ffd866>1=UI_SYS_220</color>", World.Console("option"));
+            World.Console("option spawncousins");
             Assert.Contains("<spawnCousins>false</spawnCousins>", System.IO.File.ReadAllText(XmlSaveFile.SavePath()));
-
-            var cousin = new CousinOption();
-            cousin.AdvanceSelectedValue(cousin.SavedValue());
+            World.Console("option cousin");
             Assert.Equal((COUSIN_TAG)1, options.cousin);
-            Assert.Equal((25, 25, 1), (cousin.AdjacentValue(1, false), cousin.AdjacentValue(99, false), cousin.AdjacentValue(99, true)));
-
-            var model = new KatamariModelOption();
-            model.AdvanceSelectedValue(model.SavedValue());
-            Assert.Equal(KATAMARI_MODEL_TAG.MAS2, options.katamariModel);
-
-            var bgm = new BgmOption(OPTION_TAG.BGM, "PMOD_060");
-            bgm.AdvanceSelectedValue(-1);
+            Assert.Contains("Katamari Model: <color=#ffd866>UI_ERT_007", World.Console("option katamarimodel"));
+            World.Console("option bgm " + (int)BGM_M.BGM_M_BGM1);
             Assert.Equal(BGM_M.BGM_M_BGM1, World.Get<PModGameplay>().CurrentBgmIndex());
+            Assert.Contains("unknown option", World.Console("option cousins"));
+            Assert.Contains("one of its choices", World.Console("option cousin 26"));
 
-            var groups = new CategoryGroupsOption();
+            // Groups toggle one at a time, and the last one stays.
             int rba = (int)CATEGORY_GROUP_TAG.SPEED_RBA;
-            groups.AdvanceSelectedValue(rba);
-            Assert.Equal(Color.green, groups.ValueColor(rba));
-            groups.AdvanceSelectedValue(rba);
-            Assert.Equal(Color.red, groups.ValueColor(rba));
-            groups.AdvanceSelectedValue((int)CATEGORY_GROUP_TAG.SPEED_ANYPCT);
+            World.Console($"option categorygroups {rba}");
+            World.CloseConsole();
+            Select(mover, GAMEINFO_MIS.MAS1, CATEGORY_TAG.RBA_FIRST_RUN);
+            World.Console($"option categorygroups {rba}");
+            World.Console($"option categorygroups {(int)CATEGORY_GROUP_TAG.SPEED_ANYPCT}");
             Assert.Equal(SoundData.eClipGroup.GameBank, World.Get<SoundController>().played.Last().group);
             Assert.Equal(new[] { CATEGORY_GROUP_TAG.SPEED_ANYPCT }, options.enabledCategoryGroups);
+            World.CloseConsole();
 
             OverallStatsSaveData overall = Save.saveData.overallStats;
             int cousin1 = overall.attemptsByCousin[1], mas2 = overall.attemptsByKatamariModel[2];
