@@ -38,6 +38,7 @@ namespace PMod.Mod {
                 SingletonMonoBehaviour<RecordingFileUI>.Instance,
                 SingletonMonoBehaviour<LoadoutManager>.Instance,
                 SingletonMonoBehaviour<UIHelper>.Instance,
+                SingletonMonoBehaviour<PauseMenuListsUI>.Instance,
                 SingletonMonoBehaviour<OverworldUIManager>.Instance,
                 SingletonMonoBehaviour<CategoryDisplay>.Instance,
                 SingletonMonoBehaviour<SumOfIlsDisplay>.Instance,

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using DefineEnum;
 using PMod;
 using PMod.Category;
@@ -35,6 +36,20 @@ public class AttemptTests {
         Assert.True(Gameplay.isQuitting);
         Assert.False(Gameplay.ArePhysicsActive());
         Assert.True(Gameplay.CanUseConsole());
+    }
+
+    [Fact]
+    public void PausingShowsTheCategorysPauseListsAndUnpausingHidesThem() {
+        GameManager game = World.Attempt(GAMEINFO_MIS.MAS1, CATEGORY_TAG.ENDLESS);
+        game.collectRequests.Add(-1);
+        World.Ticks(game, 1);
+        string[] Shown() => game.pauseMenu.GetComponentsInChildren<UnityEngine.UI.Text>(true).Where(t => t.enabled && t.text != "").Select(t => t.text).ToArray();
+        game.Pause();
+        Assert.Equal(new[] { "Collected objects", "OT_OBJ_0046", "Collected objects<color=red> (1)</color>:", "OT_OBJ_0046 <color=red>(x1)</color>" }, Shown());
+        game.Unpause();
+        Assert.Empty(Shown());
+        game.Quit();
+        World.Frames(2);
     }
 
     [Fact]
