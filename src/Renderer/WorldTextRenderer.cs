@@ -151,7 +151,9 @@ namespace PMod.Renderer
 
         public void AddCube(Color color, Vector3 center, float sideLength)
         {
-
+            var cube = new GLRenderer.VertexMap();
+            cube.AddCube(color, center, sideLength);
+            AddSegments(cube.points);
         }
 
         /// <summary>

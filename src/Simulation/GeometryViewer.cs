@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PMod.Renderer;
 using PMod.Gameplay;
+using PMod.Simulation.MonoData;
 
 
 namespace PMod.Simulation {
@@ -260,6 +261,11 @@ namespace PMod.Simulation {
 
         public void ToggleDrawPropVaultPoints() {
             shouldDrawPropVaultPoints = !shouldDrawPropVaultPoints;
+            if (shouldDrawPropVaultPoints) {
+                glRenderer.AddSource(BatchPropVaultPoints);
+            } else {
+                glRenderer.RemoveSource(BatchPropVaultPoints);
+            }
             glRenderer.ForceRerender();
         }
 
@@ -372,6 +378,19 @@ namespace PMod.Simulation {
                     };
                 }
                 batch.lines.AddRange(bboxLines);
+            }
+        }
+
+        void BatchPropVaultPoints(GlBatch batch) {
+            foreach (var prop in gWork.listProp) {
+                if (!CanDrawPropGeometry(prop)) {
+                    continue;
+                }
+                Matrix4x4 mtxMono = GetPropMatrix(prop.monoControlIndex);
+                int numVaultPoints = GetNumPropVaultPoints(prop.u16MonoNameIdx);
+                foreach (Vector3 point in MonoDataParser.ParseVaultPoints(gWork.playMission, prop.u16MonoNameIdx, numVaultPoints)) {
+                    batch.AddCube(PROP_VAULT_POINT_COLOR, mtxMono.MultiplyPoint(point), 0.005f);
+                }
             }
         }
 

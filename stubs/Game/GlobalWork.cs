@@ -117,22 +117,25 @@ public class GlobalWork : SingletonMonoBehaviour<GlobalWork> {
 
     // The game reads the mission's tables for playMission here. The stand-in's mono data: the area's
     // collision (one sector: a 4 m floor square), then one prop model every prop record points to
-    // (its collision mesh: the bottom of a unit cube; one AABB: the cube).
+    // (its collision mesh: the bottom of a unit cube; one AABB: the cube; vault points (at record
+    // byte 32): the cube's four top corners).
     public void LoadMissionData() {
         loadMissionDataCount++;
-        const int PROP_RECORDS = 0x28 + 0x2C * 2048, AREA = PROP_RECORDS, PROP_MESH = AREA + 0x80, PROP_AABBS = PROP_MESH + 0x80;
+        const int PROP_RECORDS = 0x28 + 0x2C * 2048, AREA = PROP_RECORDS, PROP_MESH = AREA + 0x80, PROP_AABBS = PROP_MESH + 0x80, VAULT = PROP_AABBS + 0x30;
         if (monoData[(int)playMission] == null) {
-            byte[] data = new byte[PROP_AABBS + 0x30];
+            byte[] data = new byte[VAULT + 0x40];
             BitConverter.GetBytes(AREA).CopyTo(data, 4);
             WriteMesh(data, AREA, 2f, 0f, 0f, 4f);
             WriteMesh(data, PROP_MESH, 0.5f, -0.5f, -0.5f, 0.5f);
             for (int i = 0; i < 2048; i++) {
                 BitConverter.GetBytes(PROP_MESH).CopyTo(data, 0x28 + 0x2C * i);
                 BitConverter.GetBytes(PROP_AABBS).CopyTo(data, 0x28 + 0x2C * i + 4);
+                BitConverter.GetBytes(VAULT).CopyTo(data, 0x28 + 0x2C * i + 32);
             }
             BitConverter.GetBytes((ushort)1).CopyTo(data, PROP_AABBS);
             BitConverter.GetBytes((short)0x10).CopyTo(data, PROP_AABBS + 4);
             WriteVectors(data, PROP_AABBS + 0x10, 16, new Vector3(-0.5f, -0.5f, -0.5f), new Vector3(0.5f, 0.5f, 0.5f));
+            WriteVectors(data, VAULT, 16, new Vector3(-0.5f, 0.5f, -0.5f), new Vector3(0.5f, 0.5f, -0.5f), new Vector3(-0.5f, 0.5f, 0.5f), new Vector3(0.5f, 0.5f, 0.5f));
             monoData[(int)playMission] = data;
         }
     }

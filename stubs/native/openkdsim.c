@@ -23,6 +23,9 @@
 #define PATH_TABLE_OFF 0x69CE0      /* one pointer per mission to its 0x10-byte path records */
 #define PATHS_OFF 0x6A000
 #define PATH_POINTS_OFF 0x6A200     /* 16-byte points; a 4th float of 255 ends a path */
+#define NAME_PROPS_OFF 0x8A888      /* 0x30-byte records by name index: numVaultPoints at +8 */
+#define NUM_NAMES 2048
+#define NUM_VAULT_POINTS 4
 #define PLAYER_OFF 0x16D720         /* the player's 0x3BD0-byte record */
 #define RAYS_OFF 0x16DFF0           /* the katamari's collision rays: 0x60-byte records, ends in cm */
 #define NUM_INTERNAL_RAYS_OFF 0x170FF0
@@ -186,6 +189,7 @@ static void reset_block(void) {
     memcpy(blk + PATH_POINTS_OFF, loop, sizeof loop);
     memcpy(blk + PATHS_OFF, &(float){ 1.0f }, 4);
     put_ptr(PATHS_OFF + 4, PATH_POINTS_OFF + 0x10);
+    for (int i = 0; i < NUM_NAMES; i++) blk[NAME_PROPS_OFF + 0x30 * i + 8] = NUM_VAULT_POINTS;
     P->diameter = 10.0f;
     for (int i = 0; i < 4; i++) P->speedMul[i] = P->accelMul[i] = 1.0f;
     P->rotMul = 1.0f;

@@ -194,9 +194,7 @@ namespace PMod.Simulation.MonoData
                 points[i] = new Vector3();
                 for (int j = 0; j < 3; j++)
                 {
-                    // Raw floats are stored here without CM_TO_M_FACTOR, so vault points keep the
-                    // file's units and sign, unlike ParseVec3.
-                    points[i][j] = BitConverter.ToSingle(monoData, offset);
+                    points[i][j] = BitConverter.ToSingle(monoData, offset) / CM_TO_M_FACTOR;
                     offset += 4;
                 }
                 // Skips the unused fourth float of each 16-byte slot.
