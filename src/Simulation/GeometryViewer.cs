@@ -22,6 +22,7 @@ namespace PMod.Simulation {
         static EventBus eventBus = SingletonMonoBehaviour<EventBus>.Instance;
         static PModGameplay gameplay = SingletonMonoBehaviour<PModGameplay>.Instance;
         static GLRenderer glRenderer = SingletonMonoBehaviour<GLRenderer>.Instance;
+        static MonoDataViewer monoDataViewer = SingletonMonoBehaviour<MonoDataViewer>.Instance;
         static PMod.Renderer.WorldTextRenderer textRenderer = SingletonMonoBehaviour<PMod.Renderer.WorldTextRenderer>.Instance;
 
         #endregion // Singleton references
@@ -256,6 +257,11 @@ namespace PMod.Simulation {
 
         public void ToggleDrawCollisionMesh() {
             shouldDrawCollisionMesh = !shouldDrawCollisionMesh;
+            if (shouldDrawCollisionMesh) {
+                glRenderer.AddSource(BatchPropCollisionMeshes);
+            } else {
+                glRenderer.RemoveSource(BatchPropCollisionMeshes);
+            }
             glRenderer.ForceRerender();
         }
 
@@ -378,6 +384,19 @@ namespace PMod.Simulation {
                     };
                 }
                 batch.lines.AddRange(bboxLines);
+            }
+        }
+
+        void BatchPropCollisionMeshes(GlBatch batch) {
+            foreach (var prop in gWork.listProp) {
+                if (!CanDrawPropGeometry(prop)) {
+                    continue;
+                }
+                PropOffsets offsets = MonoDataParser.ParsePropOffsets(gWork.playMission, prop.u16MonoNameIdx);
+                MeshSector[] meshes = MonoDataParser.ParseAreaCollision(gWork.playMission, offsets.collisionMesh);
+                if (meshes != null) {
+                    monoDataViewer.DrawPropCollisionMesh(batch, meshes, prop.monoControlIndex, COLLISION_MESH_COLOR);
+                }
             }
         }
 

@@ -141,11 +141,15 @@ namespace PMod.Simulation {
         }
 
         void BatchPropCollisionMesh(GlBatch batch) {
+            // Alpha 0.3 keeps the mesh translucent over the prop.
+            DrawPropCollisionMesh(batch, meshes, ctrlIdx, new Color(0.3f, 0.8f, 0.3f, 0.3f));
+        }
+
+        public void DrawPropCollisionMesh(GlBatch batch, MeshSector[] meshes, int ctrlIdx, Color color) {
             Matrix4x4? mtxMono = GetPropMatrix(ctrlIdx);
             foreach (var sector in meshes) {
                 foreach (var group in sector.triangleGroups) {
-                   // Alpha 0.3 keeps the mesh translucent over the prop.
-                   group.Draw(batch, new Color(0.3f, 0.8f, 0.3f, 0.3f), mtxMono);
+                   group.Draw(batch, color, mtxMono);
                }
             }
         }

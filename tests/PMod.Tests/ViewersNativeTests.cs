@@ -46,6 +46,7 @@ public class ViewersNativeTests {
         var drawings = new (string name, Vector3 vertex)[] {
             ("objectboxes", p1 - new Vector3(0.05f, 0.05f, 0.05f)),
             ("vaultpoints", p1 + new Vector3(0.06f, 0.06f, 0.06f)),
+            ("collisionmesh", p1 + new Vector3(-0.05f, -0.05f, 0.05f)),
             ("katamaricollision", ballBottom),
             ("zones", new Vector3(2f, 0.005f, 4f)),
             ("objectpaths", new Vector3(0.5f, 0.005f, 1.5f)),
