@@ -70,7 +70,20 @@ namespace PMod.Simulation
         public void ToggleDrawRoamMotion()
         {
             shouldDrawZones = !shouldDrawZones;
+            if (shouldDrawZones)
+            {
+                glRenderer.AddSource(BatchRoamMotion);
+            }
+            else
+            {
+                glRenderer.RemoveSource(BatchRoamMotion);
+            }
             glRenderer.ForceRerender();
+        }
+
+        void BatchRoamMotion(GlBatch batch)
+        {
+            batch.AddSegments(ComputeRoamingPropZones());
         }
 
         public Dictionary<Color, List<Vector3>> ComputeRoamingPropZones()

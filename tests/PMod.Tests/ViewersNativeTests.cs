@@ -83,6 +83,17 @@ public class ViewersNativeTests {
     }
 
     [Fact]
+    public void ObjectRoamingDrawsFromTheRoamingProp() {
+        GameManager game = World.Attempt(GAMEINFO_MIS.MAS1, CATEGORY_TAG.ENDLESS);
+        Assert.Contains("Toggled drawing", Run("draw objectroaming"));
+        Assert.True(Drawn(gWork.listProp[300].transform.position));
+        Run("draw objectroaming");
+        Assert.Equal(0, VertexCount());
+        End(game);
+        Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
     public void DrawChecksEveryNameBeforeTogglingAny() {
         Assert.Contains("game physics inactive", World.Console("draw objectaabbs 1"));
         GameManager game = World.Attempt(GAMEINFO_MIS.MAS2, CATEGORY_TAG.ENDLESS);
