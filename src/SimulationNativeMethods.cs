@@ -524,18 +524,39 @@ public class SimulationNativeMethods : MonoBehaviour
 		{
 			flag = true;
 		}
+		int firstEvent = collisionEvents.events.Count;
 		result = CollisionHelper.DoHit(point, point2, hasManualCollider, flag, callType);
+		collisionEvents.RecordDoHit(point0x, point0y, point0z, point1x, point1y, point1z, includeObjects, drawHits, callType, CollisionHelper.GetHitCount());
+		CollisionHelper.LogCacheEvents(collisionEvents);
+		LogHitEvents(firstEvent);
 		int result2 = result;
 		return result2;
+	}
+
+	/// <summary>
+	/// While hit logging is on (debug loghits, which also turns the collision event recording on),
+	/// logs the events a hit callback recorded from firstEvent on.
+	/// </summary>
+	private static void LogHitEvents(int firstEvent)
+	{
+		if (DebugConfig.settings.logSimulationHitEvents)
+		{
+			for (int i = firstEvent; i < collisionEvents.events.Count; i++)
+			{
+				DebugUtil.DebugLog("Simulation hit event: " + collisionEvents.events[i]);
+			}
+		}
 	}
 
 	[MonoPInvokeCallback(typeof(myCallbackGetHitCountDelegate))]
 	private static int CallbackGetHitCount()
 	{
 		int hitCount = CollisionHelper.GetHitCount();
+		int firstEvent = collisionEvents.events.Count;
 		// Each query result is recorded after it is filled, so the collision event log matches
 		// what the simulation received.
 		collisionEvents.RecordGetHitCount(hitCount);
+		LogHitEvents(firstEvent);
 		return hitCount;
 	}
 
@@ -543,21 +564,27 @@ public class SimulationNativeMethods : MonoBehaviour
 	private static void CallbackGetImpactPoint(int hitIndex, ref float x, ref float y, ref float z)
 	{
 		CollisionHelper.GetImpactPoint(hitIndex, ref x, ref y, ref z);
+		int firstEvent = collisionEvents.events.Count;
 		collisionEvents.RecordGetImpactPoint(hitIndex, x, y, z);
+		LogHitEvents(firstEvent);
 	}
 
 	[MonoPInvokeCallback(typeof(myCallbackGetImpactNormalDelegate))]
 	private static void CallbackGetImpactNormal(int hitIndex, ref float x, ref float y, ref float z)
 	{
 		CollisionHelper.GetImpactNormal(hitIndex, ref x, ref y, ref z);
+		int firstEvent = collisionEvents.events.Count;
 		collisionEvents.RecordGetImpactNormal(hitIndex, x, y, z);
+		LogHitEvents(firstEvent);
 	}
 
 	[MonoPInvokeCallback(typeof(myCallbackGetHitAttributeDelegate))]
 	private static void CallbackGetHitAttribute(int hitIndex, ref int hitAttribute)
 	{
 		CollisionHelper.GetHitAttribute(hitIndex, ref hitAttribute);
+		int firstEvent = collisionEvents.events.Count;
 		collisionEvents.RecordGetHitAttribute(hitIndex, hitAttribute);
+		LogHitEvents(firstEvent);
 	}
 
 	[MonoPInvokeCallback(typeof(myCallbackGetCallbackPlaySoundFX))]

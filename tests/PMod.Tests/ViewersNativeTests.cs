@@ -184,6 +184,31 @@ public class ViewersNativeTests {
     }
 
     [Fact]
+    public void LoghitsLogsEachHitQueryWhileOn() {
+        GameManager game = World.Attempt(GAMEINFO_MIS.MAS2, CATEGORY_TAG.ENDLESS);
+        var log = new System.IO.StringWriter();
+        System.IO.TextWriter stderr = System.Console.Error;
+        System.Console.SetError(log);
+        Assert.Contains("Turned hit logging", Run("debug loghits"));
+        World.CloseConsole();
+        SimulationMethods.GetKatamariTranslation(0, out _, out _, out _, out float dir, out _, out _);
+        game.moveRequest = gWork.listProp[1].transform.position - new Vector3(Mathf.Sin(dir), 0, Mathf.Cos(dir)) * 0.3f;
+        World.Ticks(game, 1);
+        Stick(1, 1);
+        World.Ticks(game, 2);
+        Run("debug loghits");
+        string logged = log.ToString();
+        World.Ticks(game, 2);
+        System.Console.SetError(stderr);
+        Assert.Contains("Simulation hit event: DoHit(", logged);
+        Assert.Contains("Simulation hit event: CachedPoint(", logged);
+        Assert.Contains("Simulation hit event: GetHitCount(1)", logged);
+        Assert.Contains("Simulation hit event: GetHitAttribute(0,0)", logged);
+        Assert.Equal(logged, log.ToString());
+        End(game);
+    }
+
+    [Fact]
     public void DoHitWithoutObjectsAnswersTheNearestSurfaceTypeItAllows() {
         var boxes = new[] { 30, 26, 5 }.Select((type, i) => {
             GameObject box = new GameObject("surface");

@@ -286,6 +286,7 @@ namespace PMod.Console.Commands
         case "loghits":
           bool curHitValue = DebugConfig.settings.logSimulationHitEvents;
           DebugConfig.settings.logSimulationHitEvents = !curHitValue;
+          SimulationNativeMethods.GetCollisionEvents().enableRecording = !curHitValue;
           output.WriteLine($"Turned hit logging {C.OnOff(!curHitValue)}.");
           break;
         case "drawhits":
