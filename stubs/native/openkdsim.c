@@ -368,9 +368,10 @@ EXPORT void SetGameStart(int player, int area) {
     G->gameStarted = 1;
     G->areaChange = 0;
     G->area = area;
-    P->dir = 0; /* the katamari faces the area's start heading */
+    P->dir = P->roll = P->pitch = 0; /* the katamari faces the area's start heading, unrolled */
     memset(P->speed, 0, sizeof P->speed);
     P->boostGauge = MAX_BOOST_GAUGE;
+    P->boostRecharge = P->isHuffing = P->huffFramesRemaining = 0;
     update_views();
 }
 
