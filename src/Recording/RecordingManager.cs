@@ -128,6 +128,7 @@ namespace PMod.Recording
             // attempt only.
             recordingMode = GetNextRecordingMode();
             isNextModePlayback = false;
+            determinismTest.OnPhysicsStart();
             if (recordingMode == RECORDING_MODE.DISABLED) return;
 
             // The tick counter is reset before it is read, so initSimulationTicks starts from 0
@@ -320,6 +321,7 @@ namespace PMod.Recording
 
         public void UpdateAfterSimulationTick()
         {
+            determinismTest.OnPhysicsTick();
             if(recordingMode == RECORDING_MODE.DISABLED || recordingData == null) return;
 
             var body = recordingData.body;
@@ -471,6 +473,7 @@ namespace PMod.Recording
 
         // Called when loading a new area
         private void OnPhysicsStop() {
+            determinismTest.OnPhysicsEnd();
             switch (recordingMode)
             {
                 case RECORDING_MODE.RECORD:

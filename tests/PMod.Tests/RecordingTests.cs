@@ -164,6 +164,28 @@ public class RecordingTests : IDisposable {
     }
 
     [Fact]
+    public void TheDeterminismTestComparesAPlaybackWithItsRecordingTickByTick() {
+        var log = new StringWriter();
+        TextWriter stderr = Console.Error;
+        Console.SetError(log);
+        RecordAttempt();
+        Cmd("record");
+        World.CloseConsole();
+        GameManager game = World.Attempt(GAMEINFO_MIS.MAS1, CATEGORY_TAG.ANY);
+        World.Ticks(game, 3);
+        // A size change the recording does not have desyncs the next tick.
+        int frame = game.ticks;
+        game.growRequest = 5;
+        World.Ticks(game, 1);
+        game.Quit();
+        World.Frames(2);
+        Console.SetError(stderr);
+        string[] lines = log.ToString().Split('\n');
+        Assert.Contains($"recorded {Recorder.GetLastUnsavedAttemptData().header.ticks} frames of memory", lines);
+        Assert.Equal($"=================Desync of \"prince\" on frame {frame}:", lines.First(l => l.Contains("Desync")));
+    }
+
+    [Fact]
     public void TheBrowserListsNewestFirstAndLocksCommentsAndDeletes() {
         Cmd("recording autosave all");
         foreach (string player in new[] { "Ann", "Bo", "Cy" }) {
