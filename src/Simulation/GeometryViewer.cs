@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PMod.Renderer;
 using PMod.Gameplay;
+using PMod.Simulation.MonoData;
 
 
 namespace PMod.Simulation {
@@ -21,6 +22,7 @@ namespace PMod.Simulation {
         static EventBus eventBus = SingletonMonoBehaviour<EventBus>.Instance;
         static PModGameplay gameplay = SingletonMonoBehaviour<PModGameplay>.Instance;
         static GLRenderer glRenderer = SingletonMonoBehaviour<GLRenderer>.Instance;
+        static MonoDataViewer monoDataViewer = SingletonMonoBehaviour<MonoDataViewer>.Instance;
         static PMod.Renderer.WorldTextRenderer textRenderer = SingletonMonoBehaviour<PMod.Renderer.WorldTextRenderer>.Instance;
 
         #endregion // Singleton references
@@ -255,11 +257,21 @@ namespace PMod.Simulation {
 
         public void ToggleDrawCollisionMesh() {
             shouldDrawCollisionMesh = !shouldDrawCollisionMesh;
+            if (shouldDrawCollisionMesh) {
+                glRenderer.AddSource(BatchPropCollisionMeshes);
+            } else {
+                glRenderer.RemoveSource(BatchPropCollisionMeshes);
+            }
             glRenderer.ForceRerender();
         }
 
         public void ToggleDrawPropVaultPoints() {
             shouldDrawPropVaultPoints = !shouldDrawPropVaultPoints;
+            if (shouldDrawPropVaultPoints) {
+                glRenderer.AddSource(BatchPropVaultPoints);
+            } else {
+                glRenderer.RemoveSource(BatchPropVaultPoints);
+            }
             glRenderer.ForceRerender();
         }
 
@@ -372,6 +384,32 @@ namespace PMod.Simulation {
                     };
                 }
                 batch.lines.AddRange(bboxLines);
+            }
+        }
+
+        void BatchPropCollisionMeshes(GlBatch batch) {
+            foreach (var prop in gWork.listProp) {
+                if (!CanDrawPropGeometry(prop)) {
+                    continue;
+                }
+                PropOffsets offsets = MonoDataParser.ParsePropOffsets(gWork.playMission, prop.u16MonoNameIdx);
+                MeshSector[] meshes = MonoDataParser.ParseAreaCollision(gWork.playMission, offsets.collisionMesh);
+                if (meshes != null) {
+                    monoDataViewer.DrawPropCollisionMesh(batch, meshes, prop.monoControlIndex, COLLISION_MESH_COLOR);
+                }
+            }
+        }
+
+        void BatchPropVaultPoints(GlBatch batch) {
+            foreach (var prop in gWork.listProp) {
+                if (!CanDrawPropGeometry(prop)) {
+                    continue;
+                }
+                Matrix4x4 mtxMono = GetPropMatrix(prop.monoControlIndex);
+                int numVaultPoints = GetNumPropVaultPoints(prop.u16MonoNameIdx);
+                foreach (Vector3 point in MonoDataParser.ParseVaultPoints(gWork.playMission, prop.u16MonoNameIdx, numVaultPoints)) {
+                    batch.AddCube(PROP_VAULT_POINT_COLOR, mtxMono.MultiplyPoint(point), 0.005f);
+                }
             }
         }
 

@@ -45,6 +45,8 @@ public class ViewersNativeTests {
         Vector3 ballBottom = gWork.katamariPosition - new Vector3(0, gWork.katamariDiameter[0] / 200f, 0);
         var drawings = new (string name, Vector3 vertex)[] {
             ("objectboxes", p1 - new Vector3(0.05f, 0.05f, 0.05f)),
+            ("vaultpoints", p1 + new Vector3(0.06f, 0.06f, 0.06f)),
+            ("collisionmesh", p1 + new Vector3(-0.05f, -0.05f, 0.05f)),
             ("katamaricollision", ballBottom),
             ("zones", new Vector3(2f, 0.005f, 4f)),
             ("objectpaths", new Vector3(0.5f, 0.005f, 1.5f)),
@@ -94,6 +96,17 @@ public class ViewersNativeTests {
         Run("draw katamaricollision");
         Assert.Equal((1f, 1f, 1f), Alphas());
         End(game);
+    }
+
+    [Fact]
+    public void ObjectRoamingDrawsFromTheRoamingProp() {
+        GameManager game = World.Attempt(GAMEINFO_MIS.MAS1, CATEGORY_TAG.ENDLESS);
+        Assert.Contains("Toggled drawing", Run("draw objectroaming"));
+        Assert.True(Drawn(gWork.listProp[300].transform.position));
+        Run("draw objectroaming");
+        Assert.Equal(0, VertexCount());
+        End(game);
+        Assert.Empty(EngineLoop.Errors);
     }
 
     [Fact]
@@ -188,6 +201,31 @@ public class ViewersNativeTests {
         Assert.True(gWork.monoCtrlIndex[6].isCheck1StMessage);
         End(game);
         Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void LoghitsLogsEachHitQueryWhileOn() {
+        GameManager game = World.Attempt(GAMEINFO_MIS.MAS2, CATEGORY_TAG.ENDLESS);
+        var log = new System.IO.StringWriter();
+        System.IO.TextWriter stderr = System.Console.Error;
+        System.Console.SetError(log);
+        Assert.Contains("Turned hit logging", Run("debug loghits"));
+        World.CloseConsole();
+        SimulationMethods.GetKatamariTranslation(0, out _, out _, out _, out float dir, out _, out _);
+        game.moveRequest = gWork.listProp[1].transform.position - new Vector3(Mathf.Sin(dir), 0, Mathf.Cos(dir)) * 0.3f;
+        World.Ticks(game, 1);
+        Stick(1, 1);
+        World.Ticks(game, 2);
+        Run("debug loghits");
+        string logged = log.ToString();
+        World.Ticks(game, 2);
+        System.Console.SetError(stderr);
+        Assert.Contains("Simulation hit event: DoHit(", logged);
+        Assert.Contains("Simulation hit event: CachedPoint(", logged);
+        Assert.Contains("Simulation hit event: GetHitCount(1)", logged);
+        Assert.Contains("Simulation hit event: GetHitAttribute(0,0)", logged);
+        Assert.Equal(logged, log.ToString());
+        End(game);
     }
 
     [Fact]
