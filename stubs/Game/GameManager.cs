@@ -269,9 +269,9 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
         return prop != null ? prop.monoControlIndex : -1;
     }
 
-    // The katamari, prince and camera follow the simulation; newly attached props are counted.
-    private void SyncFromSimulation() {
-        GlobalWork.PlayerWork player = gWork.player[0];
+    // The katamari, prince and camera follow the simulation, each tick and when the mod asks (after it moved them there).
+    public void SyncKatamariToSimulation(int playerNo) {
+        GlobalWork.PlayerWork player = gWork.player[playerNo];
         SimulationMethods.GetKatamariTranslation(Define.PLAYER_1, out float x, out float y, out float z, out float dir, out float roll, out float pitch);
         gWork.katamariPosition = new Vector3(x, y, z);
         player.katamari.transform.position = gWork.katamariPosition;
@@ -285,6 +285,11 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
             GameObject camera = player.mFollowCamera;
             SimulationNativeMethods.GetCameraTransform(Define.PLAYER_1, ref camera);
         }
+    }
+
+    // Newly attached props are counted.
+    private void SyncFromSimulation() {
+        SyncKatamariToSimulation(Define.PLAYER_1);
         for (; syncedCollects < simulation.collectedProps.Count; syncedCollects++) {
             int index = simulation.collectedProps[syncedCollects];
             AttachableProp prop = index < gWork.monoCtrlIndex.Length ? gWork.monoCtrlIndex[index] : null;
@@ -304,7 +309,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
         foreach (AttachableProp prop in gWork.monoCtrlIndex) {
             if (prop != null) prop.isDisp = prop.IsAttachedToKatamari || !isHidingUnattached;
         }
-        player.oujiState[5] = SingletonMonoBehaviour<SimulationInputHelper>.Instance.ReadInput(0).trigger.b ? 1 : 0;
+        gWork.player[0].oujiState[5] = SingletonMonoBehaviour<SimulationInputHelper>.Instance.ReadInput(0).trigger.b ? 1 : 0;
     }
 
     // The attempt ends (time up, cleared, or quit): physics stop and the mod's fast exit leaves the scene.
@@ -360,9 +365,6 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 
     public _DEMO_STEP GetDemoStep() {
         return demoStep;
-    }
-
-    public void SyncKatamariToSimulation(int playerNo) {
     }
 
     public void GenerateMono(int monoCtrlIndex, int u16MonoNameIdx) {
