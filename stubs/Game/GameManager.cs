@@ -280,9 +280,12 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
         int viewMode = 0, faceMode = 0, alMode = 0, alType = 0, hitWater = 0;
         float mapLoopRate = 0f;
         SimulationNativeMethods.GetPrinceTransform(Define.PLAYER_1, ref ouji, ref viewMode, ref faceMode, ref alMode, ref alType, ref hitWater, ref mapLoopRate);
-        // The mod's noclip camera is left where it flies.
-        if (!gameplay.IsNoclipActive()) {
-            GameObject camera = player.mFollowCamera;
+        // The mod's noclip camera is left where it flies; in the prince's point of view it sits at the prince.
+        GameObject camera = player.mFollowCamera;
+        if (gameplay.IsPrincePov()) {
+            camera.transform.position = ouji.position;
+            camera.transform.rotation = ouji.rotation;
+        } else if (!gameplay.IsNoclipActive()) {
             SimulationNativeMethods.GetCameraTransform(Define.PLAYER_1, ref camera);
         }
     }
