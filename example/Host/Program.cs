@@ -178,6 +178,9 @@ public static class Program {
             + $"recording {SingletonMonoBehaviour<RecordingManager>.Instance.GetRecordingMode()}");
         GameObject camera = gameplay.GetPlayerCamera();
         if (camera != null) System.Console.WriteLine($"camera at {camera.transform.position} turned {camera.transform.rotation.eulerAngles}");
+        if (game != null) System.Console.WriteLine($"started with cousin {game.cousin?.ToString() ?? "none"} presents {(game.presents.Length > 0 ? string.Join(",", game.presents) : "none")} bgm {game.bgm?.ToString() ?? "none"} "
+            + $"| king said {game.sMsgSys.firstMessages.Count} held back {game.sMsgSys.heldBackMessages} comments {game.sMsgSys.kingComments} | hud registered {game.hudController != null} size {(game.sizeText.gameObject.activeSelf ? "shown" : "hidden")} "
+            + $"| prince at {gWork.player[0].objOuji.transform.position}");
     }
 
     // The lines the console's output gained since the last call: it appends, drops lines from the

@@ -6,7 +6,9 @@ using System.Runtime.InteropServices;
 using DefineEnum;
 using PMod;
 using PMod.Gameplay;
+using PMod.Loadout;
 using PMod.Recording;
+using PMod.Save;
 using PMod.Simulation;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -36,6 +38,12 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
     public PauseMenu pauseMenu;
     public Text timerText;
     public Text counterText;
+    public Text sizeText;
+    public Text countdownText;
+    // What the attempt started with: the cousin and presents spawned (none when null or empty), the music.
+    public COUSIN_TAG? cousin;
+    public PRESENT_TAG[] presents;
+    public BGM_M? bgm;
     public readonly List<int> collectRequests = new List<int>();
     public float growRequest;
     public Vector3? moveRequest;
@@ -89,6 +97,11 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
         player.mFollowCamera.AddComponent<Camera>();
         Array.Clear(player.oujiState, 0, player.oujiState.Length);
         BuildHud();
+        LoadoutManager loadout = SingletonMonoBehaviour<LoadoutManager>.Instance;
+        cousin = gameplay.ShouldSpawnCousins() ? (COUSIN_TAG)loadout.ActiveCousin() : null;
+        presents = gameplay.ShouldSpawnPresents() ? loadout.ActivePresents().ToArray() : new PRESENT_TAG[0];
+        bgm = gameplay.CurrentBgmIndex();
+        gWork.u8GameType = gameplay.ActiveCategoryGameType();
         if (gWork.playMission == GAMEINFO_MIS.ENDING) {
             new GameObject("CountryScroller").AddComponent<CountryScroller>();
         }
@@ -179,6 +192,8 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
         gWork.textTimeTarget = new[] { UIBuild.Text(canvas.transform, "Text_TimeTarget", 1820, 100, "") };
         timerText = UIBuild.Text(canvas.transform, "Text_Timer", 1700, 1000, "");
         counterText = UIBuild.Text(canvas.transform, "Text_Counter", 1700, 940, "");
+        sizeText = UIBuild.Text(canvas.transform, "Text_Size", 100, 1000, "");
+        countdownText = UIBuild.Text(canvas.transform, "Text_Countdown", 960, 540, "");
         canvas.AddComponent<HUDController>().objUICanvas = canvas;
     }
 
@@ -206,6 +221,11 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
             // The game's HUD asks the mod for its timer and counter.
             timerText.text = gameplay.ShouldShowTimer(gWork.playMission) ? gameplay.TimerText() : "";
             counterText.text = gameplay.HudCounterValue()?.ToString() ?? "";
+            // The size shows unless the mod hides it; the last minute counts down unless the mod turns that off.
+            sizeText.gameObject.SetActive(!gameplay.ShouldHideCurrentSize());
+            sizeText.text = StringHelper.ConvertSizeToStringNoSize(StringHelper.GetDiplayKatariSizeUnit((int)(gWork.katamariDiameter[0] * 10)));
+            bool isLastMinute = gWork.s32RemainTime > 0 && gWork.s32RemainTime <= 60 * TICKS_PER_SECOND;
+            countdownText.text = isLastMinute && gameplay.ShouldAnimate60SecondCountdown() ? (gWork.s32RemainTime / TICKS_PER_SECOND).ToString() : "";
         }
     }
 
@@ -304,6 +324,8 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
             collected[prop.u16MonoNameIdx] = collected.TryGetValue(prop.u16MonoNameIdx, out int count) ? count + 1 : 1;
             if (table.themeObject != 0 && prop.u16MonoNameIdx == table.themeObject) gWork.u16CatchCountB++;
             if (table.clearObject != 0 && prop.u16MonoNameIdx == table.clearObject) gWork.isGetClearMono = true;
+            // A moving object the mod marked for the king's message: he comments unless the mod blocks his comments.
+            if (prop.isCheck1StMessage && !gameplay.ShouldBlockKingComments()) sMsgSys.kingComments++;
             CountryScroller scroller = FindObjectOfType<CountryScroller>();
             if (scroller != null) scroller.attachedMonoCount++;
         }
@@ -402,12 +424,19 @@ public class GlobalManager : SingletonMonoBehaviour<GlobalManager> {
 }
 
 public class MsgSys : MonoBehaviour {
+    // The king's first-time messages said, and those the mod held back.
     public List<GAMEMSG_1ST> firstMessages = new List<GAMEMSG_1ST>();
+    public int heldBackMessages;
+    public int kingComments;
     public int forceEndCount;
     public int keySkipCount;
 
     public void gYm_GameMsg_1st(GAMEMSG_1ST msg) {
-        firstMessages.Add(msg);
+        if (SingletonMonoBehaviour<PModGameplay>.Instance.TryTriggerKing1stMessage(msg)) {
+            firstMessages.Add(msg);
+        } else {
+            heldBackMessages++;
+        }
     }
 
     public void gYm_MessageForceEnd() {

@@ -428,7 +428,8 @@ EXPORT void TakesCallbackLogPropCollected(void (*f)(int), int idx) { cb.logPropC
 
 static int wasSpinning;
 
-/* The katamari's ray ahead along its path (props included): a bump rumbles and throws up dust. */
+/* The katamari's ray ahead along its path (props included): a bump rumbles and throws up dust; with
+   objects attached it plays the crumble sound (16). */
 static void probe_ahead(float step) {
     float r = P->diameter / 200.0f, reach = (r + fabsf(step)) * (step > 0 ? 1 : -1), x, y, z, nx, ny, nz;
     int attr;
@@ -439,6 +440,7 @@ static void probe_ahead(float step) {
         cb.getImpactNormal(i, &nx, &ny, &nz);
         cb.getHitAttribute(i, &attr);
         if (i == 0 && cb.vibration) cb.vibration(0, 0.3f, 5.0f, 0);
+        if (i == 0 && G->catchCount > 0 && cb.playSoundFX) cb.playSoundFX(16, 1.0f, 0);
         if (i == 0 && cb.playVisualFX) cb.playVisualFX(2, x, y, z, nx, ny, nz, r, -1, 0);
     }
 }

@@ -82,6 +82,19 @@ public class AttemptTests {
     }
 
     [Fact]
+    public void TheKingsFirstMessageIsSaidOncePerAttempt() {
+        for (int round = 0; round < 2; round++) {
+            GameManager game = World.Attempt(GAMEINFO_MIS.MAS1, CATEGORY_TAG.ANY);
+            int said = game.sMsgSys.firstMessages.Count;
+            game.sMsgSys.gYm_GameMsg_1st(GAMEMSG_1ST.GAMEMSG_1ST_KUZURE);
+            game.sMsgSys.gYm_GameMsg_1st(GAMEMSG_1ST.GAMEMSG_1ST_KUZURE);
+            Assert.Equal(said + 1, game.sMsgSys.firstMessages.Count);
+            game.Quit();
+            World.Frames(2);
+        }
+    }
+
+    [Fact]
     public void TheEventBusRunsHigherPrioritiesFirstWithOneRegistrationPerId() {
         EventBus bus = World.Get<EventBus>();
         var calls = new List<string>();
