@@ -9,6 +9,7 @@ public static class GameBoot {
         SingletonMonoBehaviour<GlobalManager>.Instance.ToString();
         SingletonMonoBehaviour<MyGame.InputController>.Instance.ToString();
         SingletonMonoBehaviour<SoundController>.Instance.ToString();
+        SingletonMonoBehaviour<GameDebug>.Instance.ToString();
         new GameObject("PModController").AddComponent<PMod.Mod.PModController>();
         SceneManager.sceneLoaded += OnSceneLoaded;
         // A confirmed mission (or a recording to play) loads the game scene; the attempt starts there.

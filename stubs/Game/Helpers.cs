@@ -1,4 +1,4 @@
-// Stand-in for the game's small static helpers and flags (Define, GameBreak, GameDebug, StringHelper, MatrixHelper).
+// Stand-in for the game's small static helpers and flags (Define, GameBreak, GameDebug and its FPS label, StringHelper, MatrixHelper).
 using System;
 using UnityEngine;
 
@@ -10,8 +10,12 @@ public class GameBreak {
     public static bool isStarDust;
 }
 
-public class GameDebug {
+public class GameDebug : SingletonMonoBehaviour<GameDebug> {
     public static bool canDisplayFPS;
+
+    private void OnGUI() {
+        if (canDisplayFPS) GUI.Label(new Rect(10, 10, 120, 30), $"FPS {1f / Time.deltaTime:0}", GUIStyle.none);
+    }
 }
 
 public static class StringHelper {
