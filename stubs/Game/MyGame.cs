@@ -1,9 +1,10 @@
-// Stand-in for the game's input classes (MyGame.InputController, MyGame.InputStatus, InputPadBase): pads hold keys a host sets.
+// Stand-in for the game's input classes (MyGame.InputController, MyGame.InputStatus, InputPadBase): pads hold keys a host sets; the first pad's icons follow the last input used.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace MyGame {
     public class InputStatus {
-        public enum IconType { Keybord }
+        public enum IconType { Keybord, Pad }
 
         // B is the stand-in's boost button (the simulation input's b bytes).
         public enum KeyMap { Back, L2, R2, X, Y, B }
@@ -14,6 +15,16 @@ namespace MyGame {
 
         public InputPadBase Pad(int no) {
             return pads[no];
+        }
+
+        // The first pad's icons follow the last input used: a keyboard key, or its buttons and sticks.
+        private void Update() {
+            InputPadBase pad = pads[0];
+            if (UnityEngine.Input.anyKeyDown) {
+                pad.IconType = InputStatus.IconType.Keybord;
+            } else if (System.Enum.GetValues<InputStatus.KeyMap>().Any(pad.IsDown) || pad.leftStick.magnitude > 0f || pad.rightStick.magnitude > 0f) {
+                pad.IconType = InputStatus.IconType.Pad;
+            }
         }
     }
 }

@@ -9,6 +9,7 @@ namespace UnityEngine {
         public static bool GetKey(KeyCode key) => InputQueue.held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => InputQueue.down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => InputQueue.up.Contains(key);
+        public static bool anyKeyDown => InputQueue.down.Count > 0;
     }
 
     // Host actions queue up and take effect at the next EngineLoop frame, in the order given.

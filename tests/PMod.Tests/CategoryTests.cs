@@ -82,13 +82,12 @@ public class CategoryTests {
     }
 
     [Fact]
-    public void KeyboardTurnsDqWhenTheFirstPadShowsNoKeyboardIcons() {
+    public void KeyboardTurnsDqOnAPadPress() {
         GameManager game = World.Attempt(GAMEINFO_MIS.MAS1, CATEGORY_TAG.KEYBOARD);
         World.Ticks(game, 2);
         Assert.False(Run.dq);
-        World.Pad.IconType = (MyGame.InputStatus.IconType)1; // a pad's icons
+        World.TapPad(MyGame.InputStatus.KeyMap.X);
         World.Ticks(game, 1);
-        World.Pad.IconType = MyGame.InputStatus.IconType.Keybord;
         Assert.True(Run.dq);
         game.Quit();
         World.Frames(2);

@@ -62,6 +62,8 @@ internal static class World {
         mover.HoverMission(mission);
         for (int i = 0; i < 40 && Get<PModOverworld>().ActiveCategoryTag() != tag; i++) TapPad(KeyMap.Y);
         Assert(Get<PModOverworld>().ActiveCategoryTag() == tag, $"category {tag} is not offered for {mission}");
+        InputQueue.TapKey(KeyCode.Return); // confirmed on the keyboard, so its icons show
+        Frames();
         Assert(mover.ConfirmMission(mission), "the mission did not start");
         Frames(2);
         GameManager game = UnityEngine.Object.FindObjectsOfType<GameManager>().First(g => g.isRunning);
