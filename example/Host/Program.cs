@@ -181,6 +181,8 @@ public static class Program {
         if (game != null) System.Console.WriteLine($"started with cousin {game.cousin?.ToString() ?? "none"} presents {(game.presents.Length > 0 ? string.Join(",", game.presents) : "none")} bgm {game.bgm?.ToString() ?? "none"} "
             + $"| king said {game.sMsgSys.firstMessages.Count} held back {game.sMsgSys.heldBackMessages} comments {game.sMsgSys.kingComments} | hud registered {game.hudController != null} size {(game.sizeText.gameObject.activeSelf ? "shown" : "hidden")} "
             + $"| prince at {gWork.player[0].objOuji.transform.position}");
+        StartsMover mover = UnityEngine.Object.FindObjectOfType<StartsMover>();
+        if (mover != null) System.Console.WriteLine($"star screen on {mover.planet}: the prince walks the earth at {SingletonMonoBehaviour<PModOverworld>.Instance.EarthMovementSpeed}/s, at {mover.earthPosition}");
     }
 
     // The lines the console's output gained since the last call: it appends, drops lines from the

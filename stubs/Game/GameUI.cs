@@ -21,6 +21,8 @@ public class StartsMover : MonoBehaviour {
     public UICommon _uiCommon = new UICommon();
     public int flyToLeftPlanetCount;
     public STAR_KIND planet;
+    // Stub-only: where the prince walks on the earth (x, y), moved by the left stick.
+    public Vector3 earthPosition;
     private bool isFlyingLeft;
     private GameObject dialogMode;
     private EarchObject earchObject;
@@ -105,9 +107,13 @@ public class StartsMover : MonoBehaviour {
             isFlyingLeft = false;
             FlyTo(planet == STAR_KIND.EARCH ? STAR_KIND.NONE : STAR_KIND.EARCH, false);
         }
-        float stickY = SingletonMonoBehaviour<MyGame.InputController>.Instance.Pad(0).rightStick.y;
-        if (stickY != 0f) {
-            SingletonMonoBehaviour<OverworldUIManager>.Instance.RightStickScroll(stickY);
+        InputPadBase pad = SingletonMonoBehaviour<MyGame.InputController>.Instance.Pad(0);
+        if (pad.rightStick.y != 0f) {
+            SingletonMonoBehaviour<OverworldUIManager>.Instance.RightStickScroll(pad.rightStick.y);
+        }
+        // On the earth the prince walks at the overworld's movement speed (slower while a timed move waits).
+        if (planet == STAR_KIND.EARCH) {
+            earthPosition += (Vector3)pad.leftStick * (overworld.EarthMovementSpeed * Time.deltaTime);
         }
     }
 }
