@@ -183,6 +183,13 @@ public static class Program {
             + $"| prince at {gWork.player[0].objOuji.transform.position}");
         StartsMover mover = UnityEngine.Object.FindObjectOfType<StartsMover>();
         if (mover != null) System.Console.WriteLine($"star screen on {mover.planet}: the prince walks the earth at {SingletonMonoBehaviour<PModOverworld>.Instance.EarthMovementSpeed}/s, at {mover.earthPosition}");
+        CoroCoroHitter ball = UnityEngine.Object.FindObjectOfType<CoroCoroHitter>();
+        if (ball != null) System.Console.WriteLine($"title: slot {UnityEngine.Object.FindObjectOfType<Title2Manager>().selectedSlot}, the ball at {ball.transform.position} holds [{Shown(ball)}]");
+    }
+
+    // The objects shown under c (each with its turn about z, if turned).
+    private static string Shown(Component c) {
+        return string.Join(" ", c.GetComponentsInChildren<Transform>().Skip(1).Select(t => t.name + (t.eulerAngles.z != 0f ? $"@{t.eulerAngles.z:0}" : "")));
     }
 
     // The lines the console's output gained since the last call: it appends, drops lines from the

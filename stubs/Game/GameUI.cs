@@ -257,6 +257,22 @@ public class SaveManager2 {
 
 public class Title2Manager : MonoBehaviour {
     public SaveManager2.Slot selectedSlot;
+    public CoroCoroController roller;
+
+    // The left stick moves the title's ball to the next slot, or rolls it forward.
+    private void Update() {
+        Vector2 stick = SingletonMonoBehaviour<MyGame.InputController>.Instance.Pad(0).leftStick;
+        if (roller == null || roller.MovingSideway()) {
+            return;
+        }
+        if (stick.x < -0.5f) {
+            roller.Left();
+        } else if (stick.x > 0.5f) {
+            roller.Right();
+        } else if (stick.y > 0.5f) {
+            roller.Forward(false);
+        }
+    }
 
     public void SetupSelectedSlot(SaveManager2.Slot slot) {
         selectedSlot = slot;

@@ -62,4 +62,27 @@ public class GameSideTests {
         Assert.Equal(DefineEnum.GAMEINFO_MIS.MAS1, SingletonMonoBehaviour<GlobalWork>.Instance.playMission);
         Assert.Empty(EngineLoop.Errors);
     }
+
+    [Fact]
+    public void TheTitleBallRollsToTheNextSlotPickingUpWhatItTouches() {
+        World.Boot();
+        World.Console("setscene Title");
+        World.CloseConsole();
+        World.Frames(2);
+        Object.FindObjectOfType<CoroCoroController>().Right();
+        World.Frames(310);
+        Assert.Equal((SaveManager2.Slot)2, Object.FindObjectOfType<Title2Manager>().selectedSlot);
+        Assert.Same(Object.FindObjectOfType<CoroCoroHitter>().transform, GameObject.Find("box").transform.parent);
+    }
+
+    [Fact]
+    public void TheFlightToTheMoonEndsInTheMoonsScene() {
+        World.Boot();
+        World.Console("setscene GoToMoon");
+        World.CloseConsole();
+        World.Frames(120);
+        Assert.Equal("GoToMoon", SceneManager.GetActiveScene().name);
+        World.Frames(60);
+        Assert.Equal(StartsMover.SCENE, SceneManager.GetActiveScene().name);
+    }
 }
