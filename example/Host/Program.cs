@@ -182,7 +182,8 @@ public static class Program {
             + $"| king said {game.sMsgSys.firstMessages.Count} held back {game.sMsgSys.heldBackMessages} comments {game.sMsgSys.kingComments} | hud registered {game.hudController != null} size {(game.sizeText.gameObject.activeSelf ? "shown" : "hidden")} "
             + $"| prince at {gWork.player[0].objOuji.transform.position}");
         StartsMover mover = UnityEngine.Object.FindObjectOfType<StartsMover>();
-        if (mover != null) System.Console.WriteLine($"star screen on {mover.planet}: the prince walks the earth at {SingletonMonoBehaviour<PModOverworld>.Instance.EarthMovementSpeed}/s, at {mover.earthPosition}");
+        if (mover != null) System.Console.WriteLine($"star screen on {mover.planet}: the prince walks the earth at {SingletonMonoBehaviour<PModOverworld>.Instance.EarthMovementSpeed}/s, at {mover.earthPosition} "
+            + $"| star points shown: {string.Join(" ", mover.starPoints.Values.Select(p => $"{p.name} [{Shown(p)}]"))}");
         CoroCoroHitter ball = UnityEngine.Object.FindObjectOfType<CoroCoroHitter>();
         if (ball != null) System.Console.WriteLine($"title: slot {UnityEngine.Object.FindObjectOfType<Title2Manager>().selectedSlot}, the ball at {ball.transform.position} holds [{Shown(ball)}]");
     }

@@ -1,6 +1,7 @@
-// Stand-in for the game's scene and UI components the mod touches (overworld, title, tutorial, pause): plain state; StartsMover builds the star screen and makes the overworld's calls into the mod.
+// Stand-in for the game's scene and UI components the mod touches (overworld, title, tutorial, pause): plain state; StartsMover builds the star screen (with star points) and makes the overworld's calls into the mod.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using DefineEnum;
 using PMod.Overworld;
 using PMod.Overworld.UI;
@@ -21,8 +22,10 @@ public class StartsMover : MonoBehaviour {
     public UICommon _uiCommon = new UICommon();
     public int flyToLeftPlanetCount;
     public STAR_KIND planet;
-    // Stub-only: where the prince walks on the earth (x, y), moved by the left stick.
+    // Stub-only: where the prince walks on the earth (x, y), moved by the left stick; the sky's star
+    // points by the mission they stand for.
     public Vector3 earthPosition;
+    public readonly Dictionary<GAMEINFO_MIS, IStarPoint> starPoints = new Dictionary<GAMEINFO_MIS, IStarPoint>();
     private bool isFlyingLeft;
     private GameObject dialogMode;
     private EarchObject earchObject;
@@ -36,8 +39,8 @@ public class StartsMover : MonoBehaviour {
         SceneManager.LoadScene(SCENE);
     }
 
-    // The star screen's UI, with the names the mod looks up under the title text's parent; then
-    // the star screen starts.
+    // The star screen's UI, with the names the mod looks up under the title text's parent, and two
+    // star points in its sky; then the star screen starts.
     internal static void Build() {
         GameObject canvas = new GameObject("Canvas_StarUI");
         StartsMover mover = canvas.AddComponent<StartsMover>();
@@ -48,6 +51,15 @@ public class StartsMover : MonoBehaviour {
         mover.dialogMode = BuildMode(earchUI, "GO_dialogMode", 700).gameObject;
         mover.dialogMode.SetActive(false);
         mover.earchObject = new GameObject("EarchObject").AddComponent<EarchObject>();
+        Transform cancer = UIBuild.Node(canvas.transform, "CANCER");
+        mover.starPoints[GAMEINFO_MIS.CANCER] = GameBoot.Serialized(cancer.gameObject.AddComponent<ConstellationStarPoint>(),
+            "_go_starLine", UIBuild.Node(cancer, "line").gameObject, "_go_star", new[] { UIBuild.Node(cancer, "star").gameObject },
+            "_go_flare", new[] { UIBuild.Node(cancer, "flare").gameObject }, "flareArray", new[] { true }, "_line_material", new Material(Shader.Find("Standard")));
+        Transform northStar = UIBuild.Node(canvas.transform, "NORTH_STAR"), body = UIBuild.Node(northStar, "body");
+        Animator animator = body.gameObject.AddComponent<Animator>();
+        animator.enabled = false;
+        mover.starPoints[GAMEINFO_MIS.NORTH_STAR] = GameBoot.Serialized(northStar.gameObject.AddComponent<HokkyokuStarPoint>(),
+            "_animator", animator, "_go_ozon", UIBuild.Node(northStar, "ozon").gameObject, "_obj_rotate", UIBuild.Node(body, "rotate").gameObject);
         mover.planet = startPlanet;
         mover.overworld.StartOverworld(mover, startPlanet);
     }
@@ -71,12 +83,27 @@ public class StartsMover : MonoBehaviour {
     public void FlyTo(STAR_KIND planet, bool fastest) {
         this.planet = planet;
         dialogMode.SetActive(false);
+        // The star points show from the earth.
+        foreach (IStarPoint point in starPoints.Values) {
+            if (planet == STAR_KIND.EARCH) {
+                point.Show();
+            } else {
+                point.Hide();
+            }
+        }
         overworld.ChangePlanet(planet, fastest);
     }
 
     // The prince stands at a mission's object on the earth: its dialog opens.
     public void HoverMission(GAMEINFO_MIS mission) {
         dialogMode.SetActive(true);
+        foreach (KeyValuePair<GAMEINFO_MIS, IStarPoint> point in starPoints) {
+            if (point.Key == mission) {
+                point.Value.Selected();
+            } else {
+                point.Value.NotSelected();
+            }
+        }
         overworld.HoverMission(mission);
     }
 
@@ -88,6 +115,9 @@ public class StartsMover : MonoBehaviour {
 
     public void ExitEarchObject() {
         dialogMode.SetActive(false);
+        foreach (IStarPoint point in starPoints.Values) {
+            point.NotSelected();
+        }
         overworld.ExitEarchObject(earchObject);
     }
 

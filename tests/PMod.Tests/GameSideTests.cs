@@ -1,3 +1,4 @@
+using DefineEnum;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -73,6 +74,23 @@ public class GameSideTests {
         World.Frames(310);
         Assert.Equal((SaveManager2.Slot)2, Object.FindObjectOfType<Title2Manager>().selectedSlot);
         Assert.Same(Object.FindObjectOfType<CoroCoroHitter>().transform, GameObject.Find("box").transform.parent);
+    }
+
+    [Fact]
+    public void TheHoveredMissionsStarPointIsSelectedAndStarPointsHideOffTheEarth() {
+        World.Boot();
+        StartsMover mover = World.Overworld();
+        Transform cancer = mover.starPoints[GAMEINFO_MIS.CANCER].transform, northStar = mover.starPoints[GAMEINFO_MIS.NORTH_STAR].transform;
+        mover.HoverMission(GAMEINFO_MIS.NORTH_STAR);
+        World.Frames(3);
+        Assert.NotEqual(0f, northStar.Find("body/rotate").eulerAngles.z);
+        Assert.False(cancer.Find("line").gameObject.activeSelf);
+        mover.HoverMission(GAMEINFO_MIS.CANCER);
+        Assert.True(cancer.Find("line").gameObject.activeSelf);
+        mover.FlyTo(StartsMover.STAR_KIND.NONE, true);
+        Assert.False(cancer.Find("star").gameObject.activeSelf);
+        Assert.False(northStar.Find("body").gameObject.activeSelf);
+        mover.FlyTo(StartsMover.STAR_KIND.EARCH, true);
     }
 
     [Fact]
