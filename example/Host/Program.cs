@@ -150,11 +150,13 @@ public static class Program {
         System.Console.WriteLine($"category: {overworld.ActiveCategoryTag()}");
     }
 
-    // Star screen (when not there), hover, the category, confirm.
+    // Star screen (when not there), hover, the category, confirm (after a Return: the keyboard's icons show).
     private static void Attempt(GAMEINFO_MIS mission, string tag) {
         if (UnityEngine.Object.FindObjectOfType<StartsMover>() == null) actions["overworld"].run(new string[0]);
         Mover().HoverMission(mission);
         if (tag != null) Category(tag);
+        InputQueue.TapKey(KeyCode.Return);
+        EngineLoop.RunFrame();
         Confirm(mission);
     }
 
@@ -176,6 +178,19 @@ public static class Program {
             + $"recording {SingletonMonoBehaviour<RecordingManager>.Instance.GetRecordingMode()}");
         GameObject camera = gameplay.GetPlayerCamera();
         if (camera != null) System.Console.WriteLine($"camera at {camera.transform.position} turned {camera.transform.rotation.eulerAngles}");
+        if (game != null) System.Console.WriteLine($"started with cousin {game.cousin?.ToString() ?? "none"} presents {(game.presents.Length > 0 ? string.Join(",", game.presents) : "none")} bgm {game.bgm?.ToString() ?? "none"} "
+            + $"| king said {game.sMsgSys.firstMessages.Count} held back {game.sMsgSys.heldBackMessages} comments {game.sMsgSys.kingComments} | hud registered {game.hudController != null} size {(game.sizeText.gameObject.activeSelf ? "shown" : "hidden")} "
+            + $"| prince at {gWork.player[0].objOuji.transform.position}");
+        StartsMover mover = UnityEngine.Object.FindObjectOfType<StartsMover>();
+        if (mover != null) System.Console.WriteLine($"star screen on {mover.planet}: the prince walks the earth at {SingletonMonoBehaviour<PModOverworld>.Instance.EarthMovementSpeed}/s, at {mover.earthPosition} "
+            + $"| star points shown: {string.Join(" ", mover.starPoints.Values.Select(p => $"{p.name} [{Shown(p)}]"))}");
+        CoroCoroHitter ball = UnityEngine.Object.FindObjectOfType<CoroCoroHitter>();
+        if (ball != null) System.Console.WriteLine($"title: slot {UnityEngine.Object.FindObjectOfType<Title2Manager>().selectedSlot}, the ball at {ball.transform.position} holds [{Shown(ball)}]");
+    }
+
+    // The objects shown under c (each with its turn about z, if turned).
+    private static string Shown(Component c) {
+        return string.Join(" ", c.GetComponentsInChildren<Transform>().Skip(1).Select(t => t.name + (t.eulerAngles.z != 0f ? $"@{t.eulerAngles.z:0}" : "")));
     }
 
     // The lines the console's output gained since the last call: it appends, drops lines from the

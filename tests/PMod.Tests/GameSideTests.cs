@@ -1,3 +1,4 @@
+using DefineEnum;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -61,5 +62,45 @@ public class GameSideTests {
         Assert.True(SingletonMonoBehaviour<GlobalWork>.Instance.siTutorial.GoTutorialB);
         Assert.Equal(DefineEnum.GAMEINFO_MIS.MAS1, SingletonMonoBehaviour<GlobalWork>.Instance.playMission);
         Assert.Empty(EngineLoop.Errors);
+    }
+
+    [Fact]
+    public void TheTitleBallRollsToTheNextSlotPickingUpWhatItTouches() {
+        World.Boot();
+        World.Console("setscene Title");
+        World.CloseConsole();
+        World.Frames(2);
+        Object.FindObjectOfType<CoroCoroController>().Right();
+        World.Frames(310);
+        Assert.Equal((SaveManager2.Slot)2, Object.FindObjectOfType<Title2Manager>().selectedSlot);
+        Assert.Same(Object.FindObjectOfType<CoroCoroHitter>().transform, GameObject.Find("box").transform.parent);
+    }
+
+    [Fact]
+    public void TheHoveredMissionsStarPointIsSelectedAndStarPointsHideOffTheEarth() {
+        World.Boot();
+        StartsMover mover = World.Overworld();
+        Transform cancer = mover.starPoints[GAMEINFO_MIS.CANCER].transform, northStar = mover.starPoints[GAMEINFO_MIS.NORTH_STAR].transform;
+        mover.HoverMission(GAMEINFO_MIS.NORTH_STAR);
+        World.Frames(3);
+        Assert.NotEqual(0f, northStar.Find("body/rotate").eulerAngles.z);
+        Assert.False(cancer.Find("line").gameObject.activeSelf);
+        mover.HoverMission(GAMEINFO_MIS.CANCER);
+        Assert.True(cancer.Find("line").gameObject.activeSelf);
+        mover.FlyTo(StartsMover.STAR_KIND.NONE, true);
+        Assert.False(cancer.Find("star").gameObject.activeSelf);
+        Assert.False(northStar.Find("body").gameObject.activeSelf);
+        mover.FlyTo(StartsMover.STAR_KIND.EARCH, true);
+    }
+
+    [Fact]
+    public void TheFlightToTheMoonEndsInTheMoonsScene() {
+        World.Boot();
+        World.Console("setscene GoToMoon");
+        World.CloseConsole();
+        World.Frames(120);
+        Assert.Equal("GoToMoon", SceneManager.GetActiveScene().name);
+        World.Frames(60);
+        Assert.Equal(StartsMover.SCENE, SceneManager.GetActiveScene().name);
     }
 }

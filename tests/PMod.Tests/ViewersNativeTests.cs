@@ -279,6 +279,7 @@ public class ViewersNativeTests {
         Assert.Contains("Savestate loaded.", Run("loadstate"));
         SimulationMethods.GetKatamariTranslation(0, out float x, out float y, out float z, out _, out _, out _);
         Assert.Equal(at, new Vector3(x, y, z));
+        Assert.Equal((at, 30f), (gWork.katamariPosition, gWork.katamariDiameter[0]));
         Assert.Equal(30f, NativeSimulation.SimGetKatamariDiameter(0));
         Assert.Equal(time, gWork.u32GameTime);
         Assert.Equal(p3, gWork.listProp[3].transform.position);
