@@ -180,7 +180,7 @@ public static class Program {
         if (camera != null) System.Console.WriteLine($"camera at {camera.transform.position} turned {camera.transform.rotation.eulerAngles}");
         if (game != null) System.Console.WriteLine($"started with cousin {game.cousin?.ToString() ?? "none"} presents {(game.presents.Length > 0 ? string.Join(",", game.presents) : "none")} bgm {game.bgm?.ToString() ?? "none"} "
             + $"| king said {game.sMsgSys.firstMessages.Count} held back {game.sMsgSys.heldBackMessages} comments {game.sMsgSys.kingComments} | hud registered {game.hudController != null} size {(game.sizeText.gameObject.activeSelf ? "shown" : "hidden")} "
-            + $"| prince at {gWork.player[0].objOuji.transform.position}");
+            + $"| prince at {gWork.player[0].objOuji.transform.position} | katamari alpha {gWork.player[0].katamari.GetComponent<MeshRenderer>().material.color.a}");
         StartsMover mover = UnityEngine.Object.FindObjectOfType<StartsMover>();
         if (mover != null) System.Console.WriteLine($"star screen on {mover.planet}: the prince walks the earth at {SingletonMonoBehaviour<PModOverworld>.Instance.EarthMovementSpeed}/s, at {mover.earthPosition} "
             + $"| star points shown: {string.Join(" ", mover.starPoints.Values.Select(p => $"{p.name} [{Shown(p)}]"))}");
