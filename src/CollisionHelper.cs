@@ -192,6 +192,13 @@ public class CollisionHelper : MonoBehaviour {
 		hitPointCache.Add(hitData);
 	}
 
+	// Keeps the ray of the DoHit that just ran, with its nearest hit, while hits are drawn.
+	private static void CacheHitData(Vector3 point0, Vector3 point1, bool includeObjects, int callType)
+	{
+		if (DebugConfig.settings.drawSimulationHitEvents)
+			AddToCache(new HitData() { point0 = point0, point1 = point1, includeObjects = includeObjects ? 1 : 0, callType = callType, contactPt = GetClosestPoint() });
+	}
+
 	public static void ClearHitPointCache()
 	{
 		hitPointCache.Clear();
@@ -352,6 +359,7 @@ public class CollisionHelper : MonoBehaviour {
 			}
 			LogEvent("includeObjects: closestHitIdx", $"{closestHitIdx}");
 			LogEvent("includeObjects: cacheNum", $"{cacheNum}");
+			CacheHitData(point0, point1, includeObjects, callType);
 			return cacheNum;
 		}
 		else
@@ -392,6 +400,7 @@ public class CollisionHelper : MonoBehaviour {
 				cacheNum++;
 			}
 			LogEvent("noObjects: closestHitIdx", $"minHitIdx={minHitIdx}, cacheNum={cacheNum}");
+			CacheHitData(point0, point1, includeObjects, callType);
 			// Unlike the other branch this returns the hit type and not a count, and -1 when no
 			// hit qualified.
 			return minHitType;

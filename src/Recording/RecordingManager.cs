@@ -213,6 +213,8 @@ namespace PMod.Recording
         }
 
         public void UpdateBeforeSimulationTick() {
+            // The hit drawing shows only the rays of the tick about to run.
+            CollisionHelper.ClearHitPointCache();
             if(recordingMode == RECORDING_MODE.DISABLED || recordingData == null) return;
 
             var body = recordingData.body;

@@ -208,6 +208,8 @@ namespace PMod.Simulation {
             });
             // The labels are empty while they are off.
             textRenderer.AddSource(LabelKatamariMeshBoundaryPoints);
+            // Stays registered: it draws nothing while hit drawing is off.
+            glRenderer.AddSource(BatchHits);
         }
 
 
@@ -518,6 +520,11 @@ namespace PMod.Simulation {
                 });
             }
             return meshLabels;
+        }
+
+        void BatchHits(GlBatch batch) {
+            GLRenderer.VertexMap hits = ComputeHitsVertexMap();
+            if (hits != null) batch.AddSegments(hits.points);
         }
 
         GLRenderer.VertexMap ComputeHitsVertexMap() {

@@ -56,7 +56,13 @@ namespace UnityEngine {
 
         public static void BeginFrame() { Recorded.Clear(); stack.Clear(); model = Matrix4x4.identity; open = null; }
         public static void Begin(int mode) { open = new GLPrimitive { mode = mode, color = current }; }
-        public static void Color(UnityEngine.Color c) { current = c; if (open != null) open.color = c; }
+        // A colour change after vertices starts a new run of the same mode, so each recorded
+        // primitive holds the vertices of one colour.
+        public static void Color(UnityEngine.Color c) {
+            if (open != null && open.vertices.Count > 0 && !open.color.Equals(c)) { int mode = open.mode; End(); Begin(mode); }
+            current = c;
+            if (open != null) open.color = c;
+        }
         // Vertices are recorded after the current model matrix (MultMatrix), i.e. in world space.
         public static void Vertex(Vector3 v) { open?.vertices.Add(model.MultiplyPoint(v)); }
         public static void Vertex3(float x, float y, float z) => Vertex(new Vector3(x, y, z));

@@ -31,6 +31,15 @@ public class ViewersNativeTests {
         World.Pad.rightStick = new Vector2(0, ry);
     }
 
+    // Sets the katamari just before object 1, facing it, and rolls it into the object for two ticks.
+    private static void RollIntoProp1(GameManager game) {
+        SimulationMethods.GetKatamariTranslation(0, out _, out _, out _, out float dir, out _, out _);
+        game.moveRequest = gWork.listProp[1].transform.position - new Vector3(Mathf.Sin(dir), 0, Mathf.Cos(dir)) * 0.3f;
+        World.Ticks(game, 1);
+        Stick(1, 1);
+        World.Ticks(game, 2);
+    }
+
     private static void End(GameManager game) {
         Stick(0, 0);
         World.CloseConsole();
@@ -211,11 +220,7 @@ public class ViewersNativeTests {
         System.Console.SetError(log);
         Assert.Contains("Turned hit logging", Run("debug loghits"));
         World.CloseConsole();
-        SimulationMethods.GetKatamariTranslation(0, out _, out _, out _, out float dir, out _, out _);
-        game.moveRequest = gWork.listProp[1].transform.position - new Vector3(Mathf.Sin(dir), 0, Mathf.Cos(dir)) * 0.3f;
-        World.Ticks(game, 1);
-        Stick(1, 1);
-        World.Ticks(game, 2);
+        RollIntoProp1(game);
         Run("debug loghits");
         string logged = log.ToString();
         World.Ticks(game, 2);
@@ -225,6 +230,23 @@ public class ViewersNativeTests {
         Assert.Contains("Simulation hit event: GetHitCount(1)", logged);
         Assert.Contains("Simulation hit event: GetHitAttribute(0,0)", logged);
         Assert.Equal(logged, log.ToString());
+        End(game);
+    }
+
+    [Fact]
+    public void DrawhitsDrawsTheLatestTicksRayAndACubeWhereItHitsAnObject() {
+        GameManager game = World.Attempt(GAMEINFO_MIS.MAS2, CATEGORY_TAG.ENDLESS);
+        Assert.Contains("Turned hit drawing", Run("debug drawhits"));
+        World.CloseConsole();
+        RollIntoProp1(game);
+        World.Frames(1);
+        GLPrimitive[] drawn = GL.Recorded.Where(p => p.vertices.Count > 0).ToArray();
+        Assert.Equal(new[] { Color.cyan, Color.green }, drawn.Select(p => p.color));
+        Assert.Equal(24, drawn[0].vertices.Count);
+        Assert.Equal(2, drawn[1].vertices.Count);
+        Run("debug drawhits");
+        World.Frames(1);
+        Assert.Equal(0, VertexCount());
         End(game);
     }
 
