@@ -203,7 +203,7 @@ namespace PMod {
           roots => {
             // Needs gameplay and ilStats, which are set only in OnOverworldStart. Resolving this
             // string before the overworld starts throws a null reference.
-            var runId = gameplay.ActiveRunID();
+            var runId = gameplay.ActiveRunID().StatRunID();
             // The {#6} and {#0} markers wrap only the PB time, so the colour switch lands on the
             // time and not on the sentence around it.
             var str = ilStats.HasPB( runId ) ? string.Format( roots[0], "{#6}" + ilStats.PBString( runId ) + "{#0}" ) : roots[1];

@@ -68,7 +68,7 @@ namespace PMod.Overworld
         /// </summary>
         public bool UpdatePbImport(InputController input)
         {
-            RunID runId = overworld.ActiveRunID();
+            RunID runId = overworld.ActiveRunID().StatRunID();
             InputPadBase pad = input.Pad(0);
 
             // The start and cancel checks share the Back key. The start check runs first and
@@ -179,7 +179,7 @@ namespace PMod.Overworld
         {
             if (importingPb)
             {
-                CancelPbImport(overworld.ActiveRunID());
+                CancelPbImport(overworld.ActiveRunID().StatRunID());
             }
         }
 

@@ -181,6 +181,32 @@ public class OverworldTests {
     }
 
     [Fact]
+    public void GuidedShowsAndImportsTheStatsKeptUnderAnyPct() => CategoryTests.WithGroup(CATEGORY_GROUP_TAG.GUIDED, () => {
+        RunID any = new RunID(GAMEINFO_MIS.MTM, CATEGORY_TAG.ANY);
+        GameManager game = World.Attempt(GAMEINFO_MIS.MTM, CATEGORY_TAG.GUIDED_ANY);
+        World.Ticks(game, 4);
+        game.ChangeArea(1);
+        World.Ticks(game, 2);
+        game.growRequest = 100;
+        World.Ticks(game, 1);
+        game.Finish();
+        World.Frames(2);
+        StartsMover mover = World.Overworld();
+        Select(mover, GAMEINFO_MIS.MTM, CATEGORY_TAG.ANY);
+        string[] underAny = Texts();
+        Select(mover, GAMEINFO_MIS.MTM, CATEGORY_TAG.GUIDED_ANY);
+        Assert.Equal(underAny.Where(t => t != "Any%"), Texts().Where(t => t != "Any% (Guided)"));
+
+        World.TapPad(KeyMap.Back);
+        TypeKeys(KeyCode.Alpha1, KeyCode.Semicolon, KeyCode.Alpha2, KeyCode.Alpha3, KeyCode.Period, KeyCode.Alpha4, KeyCode.Alpha5);
+        World.TapPad(KeyMap.X);
+        Assert.Equal(2503, ((TimeScore)Pb(any)).igtFrames);
+        Assert.Contains(Texts(), t => t.Contains("1:23.43"));
+        Assert.Equal("Try to beat {#6}1:23.43{#0}.", King());
+        Reset(mover);
+    });
+
+    [Fact]
     public void AnUnfinishedPbIsRefusedBackOrAFlightCancelsAndEndlessOffersNoImport() {
         RunID mas7 = new RunID(GAMEINFO_MIS.MAS7, CATEGORY_TAG.KEYBOARD);
         StartsMover mover = World.Overworld();

@@ -113,7 +113,8 @@ namespace PMod.Overworld.UI {
                 return; //dont show UI when the timer is up
             }
             showing = true;
-            uis.ForEach(ui => ui.Show(runId));
+            // The panels show the stats the run's attempts are kept under (Guided's are Any%'s).
+            uis.ForEach(ui => ui.Show(runId.StatRunID()));
         }
 
         void HideAll() {

@@ -44,7 +44,7 @@ namespace PMod.Overworld.UI {
                 return;
             }
             // A null result clears the text, so an old total is never left showing.
-            sumOfIlsText.text = ilStatsSave.SumOfILsEarthString(runId) ?? "";
+            sumOfIlsText.text = ilStatsSave.SumOfILsEarthString(runId.StatRunID()) ?? "";
         }
     }
 
