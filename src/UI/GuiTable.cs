@@ -178,8 +178,15 @@ namespace PMod.UI
 
         public void InitGui()
         {
-            // Allocates new Texture2D objects on every call. Existing textures are replaced, not
+            // Allocates new Texture2D objects on every call. Existing textures are destroyed, not
             // reused.
+            foreach (Texture2D texture in new[] { backgroundTexture, entryTexture, hoveredEntryTexture, selectedEntryTexture, scrollBoxTexture })
+            {
+                if (texture != null)
+                {
+                    UnityEngine.Object.Destroy(texture);
+                }
+            }
             InitGuiTextures((int)this.bounds.width, (int)this.bounds.height);
 
             InitGuiRects((int)bounds.x, (int)bounds.y, (int)bounds.width, (int)bounds.height, (int)padding.x, (int)padding.y);
@@ -204,6 +211,8 @@ namespace PMod.UI
             // table.
             this.rows = rows.ToList();
             numDataRows = this.rows.Count;
+            // A shorter set pulls the cursor back within the new rows.
+            ChangeCursor(0);
 
             // if we specified we want to keep our last-applied sort in place, re-sort the new rows
             // by that column
@@ -442,16 +451,17 @@ namespace PMod.UI
 
             int newHoveredRow = ComputeHoveredRowIdx(mousePos);
             int newHoveredCol = ComputeHoveredColIdx(mousePos);
-            // Computed from the hover state of the previous call, before it is overwritten below.
-            isTableHovered = hoveredRow >= 0 && hoveredCol >= 0;
+            // The previous call's hover state, before it is overwritten below.
+            bool wasTableHovered = hoveredRow >= 0 && hoveredCol >= 0;
+            isTableHovered = newHoveredRow >= 0 && newHoveredCol >= 0;
 
             // check for new entries being hovered over
             bool hasChangedHovered = (newHoveredCol != hoveredCol) || (newHoveredRow != hoveredRow);
-            if (onCellHover != null && hasChangedHovered && isTableHovered)
+            if (onCellHover != null && hasChangedHovered && (wasTableHovered || isTableHovered))
             {
                 // A dehover handler is required whenever onCellHover is set, because it is invoked
-                // without a null check.
-                onCellDehover(GetRow(cursor + hoveredRow - 1), hoveredCol);
+                // without a null check. The header and the outside have no row.
+                onCellDehover(hoveredRow > 0 ? GetRow(cursor + hoveredRow - 1) : null, hoveredCol);
 
                 Rect? r = GetEntryRect(newHoveredRow - 1, newHoveredCol);
                 if (r != null)

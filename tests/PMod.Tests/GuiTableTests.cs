@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using PMod.UI;
 using UnityEngine;
@@ -65,5 +66,28 @@ public class GuiTableTests : IDisposable {
         ClickAt(50, 50);
         Assert.Equal("c", selected.values[0].rendered);
         Assert.Same(selected, table.GetSelectedRow());
+    }
+
+    [Fact]
+    public void FewerRowsAfterScrollingDownAreDrawnFromTheTop() {
+        table.SetRows(Enumerable.Range(0, 10).Select(i => Row("r" + i, i)));
+        InputQueue.Scroll(50, 50, 1);
+        EngineLoop.RunFrame();
+        table.SetRows(new[] { Row("x", 5) });
+        EngineLoop.RunFrame();
+        Assert.Contains(GUIRecorder.Records, r => r.Text == "Name");
+        Assert.Contains(GUIRecorder.Records, r => r.Text == "x");
+    }
+
+    [Fact]
+    public void HoverReportsTheFirstCellEnteredFromOutside() {
+        var hovered = new List<string>();
+        table.onCellHover = (row, col, rect) => hovered.Add(row.values[col].rendered);
+        table.onCellDehover = (row, col) => { };
+        InputQueue.MoveMouse(500, 500);
+        EngineLoop.RunFrame();
+        InputQueue.MoveMouse(150, 30);
+        EngineLoop.RunFrame();
+        Assert.Equal(new[] { "30" }, hovered);
     }
 }
