@@ -154,11 +154,12 @@ namespace PMod.Console
     public void OnGUI()
     {
       // Checked on every GUI event, so the console closes as soon as gameplay stops allowing it,
-      // even while it is open.
+      // even while it is open, and that event is not handled.
       bool cannotUseConsole = !gameplay.CanUseConsole();
       if (cannotUseConsole)
       {
         ForceClose();
+        return;
       }
 
       GUI.depth = TOP_LAYER_DEPTH; // Draw above the actual game level

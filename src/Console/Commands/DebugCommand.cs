@@ -230,6 +230,7 @@ namespace PMod.Console.Commands
           GetPropMatrix(Int32.Parse(tokens[1]), ptr3);
           float[] mData = new float[16];
           Marshal.Copy(ptr3, mData, 0, 16);
+          Marshal.FreeHGlobal(ptr3);
           output.WriteLine($"result: {mData[0]} {mData[1]} {mData[2]} {mData[15]}");
           break;
         case "dlltest4":
@@ -252,6 +253,7 @@ namespace PMod.Console.Commands
           IntPtr localAttchdPtr = new IntPtr(natAttachedPtr.ToInt64());
           byte[] attData = new byte[12000];
           Marshal.Copy(localAttchdPtr, attData, 0, 12000);
+          Marshal.FreeHGlobal(natAttachedPtr);
           for (int i = 0; i < 10; i++)
           {
             output.WriteLine($"prop {i}: status={attData[3 * i]} {attData[3 * i + 1]} {attData[3 * i + 2]}");

@@ -85,6 +85,9 @@ namespace PMod.Console.Commands {
 
                             break;
 
+                        default:
+                            output.WriteError($"invalid action. Use {C.Hi("mod help")} for more info.");
+                            break;
                     }
                 }
             }

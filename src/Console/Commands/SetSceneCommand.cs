@@ -19,15 +19,19 @@ namespace PMod.Console.Commands {
 
         public void Run(ConsoleOutput output, string argument) {
             // The command is not a MonoBehaviour, so the coroutine runs on the PModOverworld
-            // instance. Run returns straight away and prints nothing.
-            SingletonMonoBehaviour<PModOverworld>.Instance.StartCoroutine(LoadScene(argument.Trim()));
+            // instance. Run returns straight away and prints nothing unless the scene can't load.
+            SingletonMonoBehaviour<PModOverworld>.Instance.StartCoroutine(LoadScene(output, argument.Trim()));
         }
         
         /// <summary>
         /// Yields one frame at a time until the async load finishes.
         /// </summary>
-        private IEnumerator LoadScene(string sceneName) {
+        private IEnumerator LoadScene(ConsoleOutput output, string sceneName) {
             AsyncOperation operation = SceneManager.LoadSceneAsync(sceneName);
+            if (operation == null) {
+                output.WriteError($"no scene named {C.Hi(sceneName)} can be loaded.");
+                yield break;
+            }
 
             while (!operation.isDone) {
                 yield return null;

@@ -33,7 +33,7 @@ namespace PMod.Console.Commands {
                 }
             } else {
                 string[] arguments = argument.Split();
-                if (arguments.Length < 1) {
+                if (arguments.Length < 2) {
                     output.WriteError("what???");
                     return;
                 }
@@ -47,7 +47,7 @@ namespace PMod.Console.Commands {
                 object typedValue = null;
 
                 // Conversion depends on the field's declared type. Only Int32, Single and String
-                // are converted; any other type leaves typedValue null.
+                // are converted; any other type is refused.
                 string tname = env.GetFieldType(name).FullName;
                 switch (tname) {
                     case "System.Int32":
@@ -59,6 +59,9 @@ namespace PMod.Console.Commands {
                     case "System.String":
                         typedValue = value;
                         break;
+                    default:
+                        output.WriteError($"a value of type {C.Hi(tname)} can't be set.");
+                        return;
                 }
 
                 // The record is updated before the field is set.
