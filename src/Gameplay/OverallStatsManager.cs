@@ -21,7 +21,7 @@ namespace PMod.Gameplay {
         public override string ToString() {
             string line =
                 $"{runId.ToSplitsLine()}:{katamariModel}" +
-                $"cf={controlFrames}" +
+                $":cf={controlFrames}" +
                 $":boosts={boostCount}" +
                 $":huff={huffCount}" +
                 $":spin={spinCount}" +

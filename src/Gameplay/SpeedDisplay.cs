@@ -91,13 +91,14 @@ namespace PMod.Gameplay {
         private void OnPhysicsTick() {
             // Calculate velocity angle
             float currVelAngle = CurrentVelAngle();
-            float currVelDiff = Math.Abs(currVelAngle - lastVelAngle);
+            // The attempt's first tick has no previous heading, so it counts as no turn.
+            float currVelDiff = lastVelSpeeds.Count == 0 ? 0 : Math.Abs(currVelAngle - lastVelAngle);
             lastVelAngle = currVelAngle;
             lastVelSpeeds.AddLast(currVelDiff);
 
             // Calculate facing angle
             float currAngle = CurrentFacingAngle();
-            float currDiff = Math.Abs(currAngle - lastFacingAngle);
+            float currDiff = lastFacingSpeeds.Count == 0 ? 0 : Math.Abs(currAngle - lastFacingAngle);
             lastFacingAngle = currAngle;
             lastFacingSpeeds.AddLast(currDiff);
 

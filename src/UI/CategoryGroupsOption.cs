@@ -54,9 +54,8 @@ namespace PMod.UI
 
         public override Color ValueColor(int choiceIdx)
         {
-            // The value is used as a position in categoryGroups, which only matches when tag
-            // values run 0, 1, 2… without gaps.
-            CapturedTag tag = categoryGroups[choiceIdx];
+            // The value is a key of the string map, which is the group's tag value.
+            CapturedTag tag = (CapturedTag)choiceIdx;
             var isEnabled = saveFile.saveData.modOptions.enabledCategoryGroups.FindIndex(t => t == tag) >= 0;
             return isEnabled ? UnityEngine.Color.green : UnityEngine.Color.red;
         }

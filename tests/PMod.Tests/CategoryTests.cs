@@ -130,6 +130,12 @@ public class CategoryTests {
         Assert.Equal("UI_GameBreak", Finish(game));
 
         WithGroup(CATEGORY_GROUP_TAG.COW_BEAR_OBJS, () => {
+            // The goal category's times are not listed under the every-object category.
+            World.Overworld().HoverMission(GAMEINFO_MIS.CANCER);
+            for (int i = 0; i < 40 && World.Get<PModOverworld>().ActiveCategoryTag() != CATEGORY_TAG.THEME_OBJECTS_ALL; i++) World.TapPad(KeyMap.Y);
+            World.Frames();
+            Assert.Contains("Recent scores", EngineLoop.VisibleTexts());
+            Assert.DoesNotContain(EngineLoop.VisibleTexts(), t => t.StartsWith("#"));
             game = World.Attempt(GAMEINFO_MIS.CANCER, CATEGORY_TAG.THEME_OBJECTS_ALL);
             Collect(game, 39);
             Assert.False(Run.completed);

@@ -97,6 +97,7 @@ namespace PMod.Gameplay.Noclip
                 return;
             }
             allRows = ComputeObjectListData().ToArray();
+            ChangeCursor(0);
         }
 
         private void InitGuiTextures(int tableWidth, int tableHeight)
@@ -133,7 +134,7 @@ namespace PMod.Gameplay.Noclip
                 new ObjectListColumn(name: "Type", width: charWidth * 8, getValue: (AttachableProp prop) => prop.u16MonoNameIdx),
                 new ObjectListColumn(name: "Type Name", width: charWidth * 24, getValue: (AttachableProp prop) => PModStrings.GetLocalPropName(prop.u16MonoNameIdx)),
                 new ObjectListColumn(name: "Anim", width: charWidth * 10, getValue: (AttachableProp prop) => prop.s16MonoMoveTypeNo, shouldHideValue: (IComparable v) => (short)v == -1, renderValue: renderMonoStat),
-                new ObjectListColumn(name: "Link", width: charWidth * 10, getValue: (AttachableProp prop) => prop.u8MonoLinkActNo, shouldHideValue: (IComparable v) => (ushort)v == 0, renderValue: renderMonoLink),
+                new ObjectListColumn(name: "Link", width: charWidth * 10, getValue: (AttachableProp prop) => prop.u8MonoLinkActNo, shouldHideValue: (IComparable v) => (ushort)Convert.ChangeType(v, typeof(ushort)) == 0, renderValue: renderMonoLink),
                 new ObjectListColumn(name: "flags1", width: charWidth * 10, getValue: (AttachableProp prop) =>
                 {
                     var byteGetter = SimulationValues.CONTROL_PROP_0xBD0_FIELDS["flags1"];
@@ -338,7 +339,10 @@ namespace PMod.Gameplay.Noclip
                 {
                     // Clicked on a row, jump to object in noclip
                     var rowIdx = cursor + hoveredRow - 1;
-                    OnObjectRowClick(rowIdx);
+                    if (rowIdx < allRows.Length)
+                    {
+                        OnObjectRowClick(rowIdx);
+                    }
                 }
                 else
                 {
@@ -373,7 +377,8 @@ namespace PMod.Gameplay.Noclip
             GUIStyle followedLabelStyle = GetFollowedObjectTextStyle();
             int entryRectIndex = 0;
 
-            for (int rowIdx = 0; rowIdx < ROWS; rowIdx++)
+            // Rows past the last object are left empty.
+            for (int rowIdx = 0; rowIdx < ROWS && cursor + rowIdx - 1 < allRows.Length; rowIdx++)
             {
                 ObjectListRow? row = rowIdx > 0 ? allRows[cursor + rowIdx - 1] : (ObjectListRow?)null;
 
@@ -489,9 +494,9 @@ namespace PMod.Gameplay.Noclip
         private void ChangeCursor(int delta)
         {
             // Clamps the cursor so the last page is full. The upper bound is the number of data
-            // rows that don't fit in the 34 visible ones. With 100 objects it is 66, and the
-            // visible rows are then 66 to 99.
-            cursor = Mathf.Clamp(value: cursor + delta, min: 0, max: numObjects - ROWS + 1);
+            // rows that don't fit in the 34 visible ones, or 0 when all fit. With 100 objects it
+            // is 66, and the visible rows are then 66 to 99.
+            cursor = Mathf.Clamp(value: cursor + delta, min: 0, max: Mathf.Max(0, numObjects - ROWS + 1));
         }
 
         private void OnObjectRowClick(int rowIdx)
