@@ -217,7 +217,15 @@ namespace PMod.Overworld
             }
             else if (!CategoryHelper.IsMissionInCategory(activeCategoryTag, mission))
             {
-                gWork.playMission = CategoryHelper.GetCategoryMissions(activeCategoryTag)[0];
+                if (hoveredMission != null)
+                {
+                    // The hovered mission wins, so the category follows it, as on a hover.
+                    SetActiveCategory(CategoryHelper.GetInitialCategoryTag(activeCategoryGroupTags, mission));
+                }
+                else
+                {
+                    gWork.playMission = CategoryHelper.GetCategoryMissions(activeCategoryTag)[0];
+                }
             }
         }
     }

@@ -185,6 +185,11 @@ namespace PMod.Overworld
 
         private void OnMissionChange(RunID runId)
         {
+            // Before OnOverworldStart has found the prompt there is nothing to show or hide.
+            if (importUiText == null)
+            {
+                return;
+            }
             bool show = CategoryHelper.CanCompleteCategory(runId.category);
             if (show)
             {

@@ -321,7 +321,18 @@ public class OverworldTests {
             World.Console($"option categorygroups {(int)CATEGORY_GROUP_TAG.SPEED_ANYPCT}");
             Assert.Equal(SoundData.eClipGroup.GameBank, World.Get<SoundController>().played.Last().group);
             Assert.Equal(new[] { CATEGORY_GROUP_TAG.SPEED_ANYPCT }, options.enabledCategoryGroups);
+            // Turning off the hovered mission's category: the category follows the hovered mission.
+            int cowBear = (int)CATEGORY_GROUP_TAG.COW_BEAR_OBJS, anyPct = (int)CATEGORY_GROUP_TAG.SPEED_ANYPCT;
             World.CloseConsole();
+            Select(mover, GAMEINFO_MIS.MAS4, CATEGORY_TAG.ANY);
+            World.Console($"option categorygroups {cowBear}");
+            World.Console($"option categorygroups {anyPct}");
+            RunID shown = Overworld.ActiveRunID();
+            World.Console($"option categorygroups {anyPct}");
+            World.Console($"option categorygroups {cowBear}");
+            World.CloseConsole();
+            Assert.Equal(GAMEINFO_MIS.MAS4, shown.mission);
+            Assert.True(CategoryHelper.IsMissionInCategory(shown.category, GAMEINFO_MIS.MAS4));
 
             OverallStatsSaveData overall = Save.saveData.overallStats;
             int cousin1 = overall.attemptsByCousin[1], mas2 = overall.attemptsByKatamariModel[2];

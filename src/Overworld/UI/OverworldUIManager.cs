@@ -108,8 +108,9 @@ namespace PMod.Overworld.UI {
         }
 
         void ShowAll(RunID runId) {
-            // Showing is left false, so AdvanceListIndex stays a no-op while the timer runs.
-            if (earthMovementTimer.IsRunning()) {
+            // Showing is left false, so AdvanceListIndex stays a no-op while the timer runs or
+            // before OnOverworldStart has built the panels.
+            if (earthMovementTimer.IsRunning() || uis == null) {
                 return; //dont show UI when the timer is up
             }
             showing = true;
@@ -119,23 +120,23 @@ namespace PMod.Overworld.UI {
 
         void HideAll() {
             showing = false;
-            uis.ForEach(ui => ui.Hide());
+            uis?.ForEach(ui => ui.Hide());
         }
 
         void OnPbImportStart(RunID runId) {
-            pbImportUIs.ForEach(ui => ui.StartPbImport(runId));
+            pbImportUIs?.ForEach(ui => ui.StartPbImport(runId));
         }
 
         void OnPbImportConfirm(RunID runId) {
-            pbImportUIs.ForEach(ui => ui.ConfirmPbImport(runId));
+            pbImportUIs?.ForEach(ui => ui.ConfirmPbImport(runId));
         }
 
         void OnPbImportCancel(RunID runId) {
-            pbImportUIs.ForEach(ui => ui.CancelPbImport(runId));
+            pbImportUIs?.ForEach(ui => ui.CancelPbImport(runId));
         }
 
         void OnPbImportValueChange(StringEventData data) {
-            pbImportUIs.ForEach(ui => ui.PbImportValueChange(data));
+            pbImportUIs?.ForEach(ui => ui.PbImportValueChange(data));
         }
     }
 }
