@@ -127,7 +127,7 @@ namespace PMod.Recording
             public int gameTimeMs;
             public override string ToString()
             {
-                var str = string.Format("PlayerState(pos={0},spd={1}, gtms={2}",
+                var str = string.Format("PlayerState(pos={0},spd={1}, gtms={2})",
                     ByteString.Vector3(position), ByteString.Vector3(speed), gameTimeMs);
                 return str;
             }

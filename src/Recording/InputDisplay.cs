@@ -11,10 +11,12 @@ namespace PMod.Recording
             var theta = 0.0f;
             var dTheta = 2 * Mathf.PI / segments;
 
+            // Each step is one line from the point at theta to the next one.
             for (int i = 0; i < segments; i++)
             {
                 GL.Vertex3(cx + r * Mathf.Cos(theta), cy + r * Mathf.Sin(theta), 0);
                 theta += dTheta;
+                GL.Vertex3(cx + r * Mathf.Cos(theta), cy + r * Mathf.Sin(theta), 0);
             }
         }
 

@@ -98,6 +98,7 @@ namespace PMod.Recording
                     File.Delete(h.filePath);
                 }
             }
+            cachedHeaders.RemoveAll(h => !h.doNotDelete);
         }
 
         public void WriteRecordingHeader(RecordingDataHeader header)
@@ -158,7 +159,7 @@ namespace PMod.Recording
             {
                 if (data == null)
                 {
-                    onComplete(new DownloadRecordingResult() { type = DOWNLOAD_REC_RESULT.INVALID_URL });
+                    onComplete?.Invoke(new DownloadRecordingResult() { type = DOWNLOAD_REC_RESULT.INVALID_URL });
                     return;
                 }
                 using (StringReader reader = new StringReader(data))
@@ -166,20 +167,20 @@ namespace PMod.Recording
                     var header = this.ParseRecordingHeader(reader.ReadLine());
                     if (header == null || header.filePath == null)
                     {
-                        onComplete(new DownloadRecordingResult() { type = DOWNLOAD_REC_RESULT.PARSE_ERROR });
+                        onComplete?.Invoke(new DownloadRecordingResult() { type = DOWNLOAD_REC_RESULT.PARSE_ERROR });
                         return;
                     }
 
                     var maybeReplay = FindCachedHeaderWithId(header.guid);
                     if (maybeReplay != null)
                     {
-                        onComplete(new DownloadRecordingResult() { type = DOWNLOAD_REC_RESULT.DUPLICATE });
+                        onComplete?.Invoke(new DownloadRecordingResult() { type = DOWNLOAD_REC_RESULT.DUPLICATE });
                         return;
                     }
                     File.WriteAllText(header.filePath, data);
                     cachedHeaders.Add(header);
 
-                    onComplete(new DownloadRecordingResult() { type = DOWNLOAD_REC_RESULT.SUCCESS, header = header });
+                    onComplete?.Invoke(new DownloadRecordingResult() { type = DOWNLOAD_REC_RESULT.SUCCESS, header = header });
                  }
             }));
         }

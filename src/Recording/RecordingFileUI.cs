@@ -674,7 +674,11 @@ namespace PMod.Recording
 
         void OnCellDehover(TableRow row, int colIdx)
         {
-            popupContext = POPUP_CONTEXT.CLOSED;
+            // As on a hover, a download popup is left in place.
+            if (popupContext == POPUP_CONTEXT.COMMENT || popupContext == POPUP_CONTEXT.GAMEPLAY_MODS)
+            {
+                popupContext = POPUP_CONTEXT.CLOSED;
+            }
         }
 
         GUIStyle GetTextFieldStyle()
