@@ -64,9 +64,8 @@ public class HitAttribute : MonoBehaviour
 			color = MakeColor(255,128,128);break;
 			case eHitAttribute._255_128_255:
 			color = MakeColor(255,128,255);break;
-			// This case returns Color.green (0,1,0), not the yellow its name encodes.
 			case eHitAttribute._255_255_0:
-			color = Color.green;break;
+			color = MakeColor(255,255,0);break;
 			case eHitAttribute._255_255_128:
 			color = MakeColor(255,255,128);break;
 			case eHitAttribute._48_0_48_MapLoop:

@@ -286,15 +286,15 @@ namespace PMod.Renderer
             }
 
             /// <summary>
-            /// Offsets are unit corners scaled by twice sideLength, so the drawn edge is four times
-            /// sideLength; with sideLength 1 the corners lie at center plus or minus 2.
+            /// Offsets are unit corners scaled by half sideLength, so the drawn edge is sideLength;
+            /// with sideLength 1 the corners lie at center plus or minus 0.5.
             /// </summary>
             public void AddCube(Color color, Vector3 center, float sideLength)
             {
                 List<Vector3> colorPoints = GetColorPoints(color);
                 for(int i = 0; i < BOX_SEGMENT_DELTAS.Length; i++)
                 {
-                    colorPoints.Add(center + BOX_SEGMENT_DELTAS[i] * sideLength * 2);
+                    colorPoints.Add(center + BOX_SEGMENT_DELTAS[i] * sideLength / 2);
                 }
             }
 

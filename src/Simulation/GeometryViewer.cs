@@ -535,15 +535,15 @@ namespace PMod.Simulation {
 
             hitVertexMap.Clear();
             List<CollisionHelper.HitData> hitCache = CollisionHelper.GetHitDataCache();
-            Color color = Color.clear;
             foreach (CollisionHelper.HitData hit in hitCache) {
+                Color color = Color.clear;
                 if (hit.includeObjects == 0 || hit.callType == 0) {
                     color = COLLISION_MESH_COLOR;
                 } else if (hit.callType == 1) {
                     color = Color.blue;
                 }
 
-                // Color.clear has alpha 0 and is the starting value, so only hits that have
+                // Color.clear has alpha 0 and is each hit's starting value, so only hits that have
                 // matched a colour branch are drawn.
                 if (color.a > 0) {
                     hitVertexMap.AddSegment(color, hit.point0, hit.point1);

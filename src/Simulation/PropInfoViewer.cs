@@ -97,8 +97,8 @@ namespace PMod.Simulation
                 }
 
                 var worldText = worldTextBuffer[i];
-                // Index 26 becomes "1a", giving a label such as "0x1a/3".
-                string modelIndexHex = i.ToString("X4").ToLower().TrimStart('0');
+                // Index 26 becomes "1a", giving a label such as "0x1a/3"; index 0 gives "0x0/3".
+                string modelIndexHex = i.ToString("x");
                 worldText.text = $"0x{modelIndexHex}/{prop.s16MonoMoveTypeNo}";
                 worldText.worldPosition = worldPosition;
                 propTexts.Add(worldText);

@@ -253,8 +253,8 @@ namespace PMod.Simulation
       List<FrameState> b = InactiveList();
 
       int i = a.Count - 1;
-      // Compares only the latest tick, and assumes the inactive list has at least as many entries.
-      return !a[i].Equals(b[i]);
+      // Compares only the latest tick; a tick the other attempt did not reach is no difference.
+      return i < b.Count && !a[i].Equals(b[i]);
     }
 
     private List<FrameState> ActiveList() {

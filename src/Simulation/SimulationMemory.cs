@@ -194,7 +194,10 @@ namespace PMod.Simulation
             IntPtr nRead;
             var baseAddr = new IntPtr(ptr);
             // A failed read returns the buffer with its zero bytes unchanged.
-            ReadProcessMemory(Process.GetCurrentProcess().Handle, baseAddr, buffer, bytes, out nRead);
+            using (Process process = Process.GetCurrentProcess())
+            {
+                ReadProcessMemory(process.Handle, baseAddr, buffer, bytes, out nRead);
+            }
 
             return buffer;
         }
@@ -244,7 +247,10 @@ namespace PMod.Simulation
             IntPtr nRead;
             // The absolute address is the base plus the offset.
             var baseAddr = new IntPtr(baseAddress.ToInt64() + offset);
-            ReadProcessMemory(Process.GetCurrentProcess().Handle, baseAddr, buffer, bytes, out nRead);
+            using (Process process = Process.GetCurrentProcess())
+            {
+                ReadProcessMemory(process.Handle, baseAddr, buffer, bytes, out nRead);
+            }
 
             return buffer;
         }
@@ -253,7 +259,10 @@ namespace PMod.Simulation
         {
             IntPtr nWrite;
             var baseAddr = new IntPtr(baseAddress.ToInt64() + offset);
-            WriteProcessMemory(Process.GetCurrentProcess().Handle, baseAddr, data, bytes, out nWrite);
+            using (Process process = Process.GetCurrentProcess())
+            {
+                WriteProcessMemory(process.Handle, baseAddr, data, bytes, out nWrite);
+            }
         }
     }
 

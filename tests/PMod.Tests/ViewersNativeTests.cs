@@ -54,7 +54,7 @@ public class ViewersNativeTests {
         Vector3 ballBottom = gWork.katamariPosition - new Vector3(0, gWork.katamariDiameter[0] / 200f, 0);
         var drawings = new (string name, Vector3 vertex)[] {
             ("objectboxes", p1 - new Vector3(0.05f, 0.05f, 0.05f)),
-            ("vaultpoints", p1 + new Vector3(0.06f, 0.06f, 0.06f)),
+            ("vaultpoints", p1 + new Vector3(0.0525f, 0.0525f, 0.0525f)),
             ("collisionmesh", p1 + new Vector3(-0.05f, -0.05f, 0.05f)),
             ("katamaricollision", ballBottom),
             ("zones", new Vector3(2f, 0.005f, 4f)),

@@ -167,7 +167,7 @@ namespace PMod.Simulation.MonoData
                     // before it holds the terminator, and 0x97 ends this sector. The loop has no
                     // other exit, so the data must contain that marker.
                     offset += 0xC + 0x10 * colGroup.vertices.Length;
-                    int terminator = BitConverter.ToChar(monoData, offset - 1);
+                    int terminator = monoData[offset - 1];
                     if (terminator == 0x97) break;
                 }
 
