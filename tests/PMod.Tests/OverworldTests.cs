@@ -321,9 +321,10 @@ public class OverworldTests {
             World.Console($"option categorygroups {(int)CATEGORY_GROUP_TAG.SPEED_ANYPCT}");
             Assert.Equal(SoundData.eClipGroup.GameBank, World.Get<SoundController>().played.Last().group);
             Assert.Equal(new[] { CATEGORY_GROUP_TAG.SPEED_ANYPCT }, options.enabledCategoryGroups);
+            World.CloseConsole();
+
             // Turning off the hovered mission's category: the category follows the hovered mission.
             int cowBear = (int)CATEGORY_GROUP_TAG.COW_BEAR_OBJS, anyPct = (int)CATEGORY_GROUP_TAG.SPEED_ANYPCT;
-            World.CloseConsole();
             Select(mover, GAMEINFO_MIS.MAS4, CATEGORY_TAG.ANY);
             World.Console($"option categorygroups {cowBear}");
             World.Console($"option categorygroups {anyPct}");
