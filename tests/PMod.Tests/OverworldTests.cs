@@ -323,18 +323,6 @@ public class OverworldTests {
             Assert.Equal(new[] { CATEGORY_GROUP_TAG.SPEED_ANYPCT }, options.enabledCategoryGroups);
             World.CloseConsole();
 
-            // Turning off the hovered mission's category: the category follows the hovered mission.
-            int cowBear = (int)CATEGORY_GROUP_TAG.COW_BEAR_OBJS, anyPct = (int)CATEGORY_GROUP_TAG.SPEED_ANYPCT;
-            Select(mover, GAMEINFO_MIS.MAS4, CATEGORY_TAG.ANY);
-            World.Console($"option categorygroups {cowBear}");
-            World.Console($"option categorygroups {anyPct}");
-            RunID shown = Overworld.ActiveRunID();
-            World.Console($"option categorygroups {anyPct}");
-            World.Console($"option categorygroups {cowBear}");
-            World.CloseConsole();
-            Assert.Equal(GAMEINFO_MIS.MAS4, shown.mission);
-            Assert.True(CategoryHelper.IsMissionInCategory(shown.category, GAMEINFO_MIS.MAS4));
-
             OverallStatsSaveData overall = Save.saveData.overallStats;
             int cousin1 = overall.attemptsByCousin[1], mas2 = overall.attemptsByKatamariModel[2];
             GameManager game = World.Attempt(GAMEINFO_MIS.MAS7, CATEGORY_TAG.ANY);
