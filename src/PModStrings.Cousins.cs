@@ -4,8 +4,7 @@ namespace PMod {
     /// Gives a two-digit asset name. For example, 7 gives "ouji07".
     /// </summary>
     public static string GetCousinAssetName( int cousin ) {
-      var name = string.Format( "ouji{0:D2}", cousin );
-      return name;
+      return string.Format( "ouji{0:D2}", cousin );
     }
 
     public static string GetCousinAssetName( global::PMod.Save.COUSIN_TAG cousin ) {

@@ -117,25 +117,22 @@ namespace PMod {
         LoadPropUniqueTags();
       }
 
-      var uname = propUniqueTags.ContainsKey( u16MonoNameIndex ) ? propUniqueTags[ u16MonoNameIndex ] : null;
-      return uname;
+      return propUniqueTags.ContainsKey( u16MonoNameIndex ) ? propUniqueTags[ u16MonoNameIndex ] : null;
     }
 
     public static string GetLocalPropUniqueName( int u16MonoNameIndex ) {
-      var oname = GetLocalPropName( u16MonoNameIndex );
-      var uname = GetLocalPropUniqueTag( u16MonoNameIndex );
+      var name = GetLocalPropName( u16MonoNameIndex );
+      var tag = GetLocalPropUniqueTag( u16MonoNameIndex );
       // For example, a tagged object shows as "Name [Tag]", and an untagged one shows only its
       // name.
-      var name = uname == null ? oname : $"{oname} [{uname}]";
-      return name;
+      return tag == null ? name : $"{name} [{tag}]";
     }
 
     public static string GetLocalPropTrueName( int u16MonoNameIndex ) {
       var gm = GlobalManager.Instance;
       // Maps the index to its true name index first, so variants resolve to the base object's name
       // and tag.
-      var name = GetLocalPropUniqueName( gm.gYm_MonoGetTrueNameIndex( u16MonoNameIndex ) ); 
-      return name;
+      return GetLocalPropUniqueName( gm.gYm_MonoGetTrueNameIndex( u16MonoNameIndex ) );
     }
   }
 }

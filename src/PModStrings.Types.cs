@@ -28,8 +28,7 @@ namespace PMod {
         string found;
         // The fallback uses key 1, which is taken to be the int value of LANGUAGE.ENGLISH, because
         // that is the only key the constructors always add.
-        string str = translations.TryGetValue( lang, out found ) ? found : translations[ 1 ];
-        return str;
+        return translations.TryGetValue( lang, out found ) ? found : translations[ 1 ];
       }
 
       private void AddTranslation( DefineEnum.LANGUAGE lang, string str ) {

@@ -206,8 +206,7 @@ namespace PMod {
             var runId = gameplay.ActiveRunID().StatRunID();
             // The {#6} and {#0} markers wrap only the PB time, so the colour switch lands on the
             // time and not on the sentence around it.
-            var str = ilStats.HasPB( runId ) ? string.Format( roots[0], "{#6}" + ilStats.PBString( runId ) + "{#0}" ) : roots[1];
-            return str;
+            return ilStats.HasPB( runId ) ? string.Format( roots[0], "{#6}" + ilStats.PBString( runId ) + "{#0}" ) : roots[1];
           }
         ),
       };
@@ -245,13 +244,11 @@ namespace PMod {
     /// language.
     /// </summary>
     public static string GetOnOffString( bool status ) {
-      var str = GetLocalString( status ? "UI_PRN_031" : "UI_PRN_032" );
-      return str;
+      return GetLocalString( status ? "UI_PRN_031" : "UI_PRN_032" );
     }
 
     public static string GetLocalString( string stringID, int lang ) {
-      var str = gWork.localKingText.GetLocaliseText( stringID, lang );
-      return str;
+      return gWork.localKingText.GetLocaliseText( stringID, lang );
     }
 
     /// <summary>
@@ -259,24 +256,21 @@ namespace PMod {
     /// after a language change.
     /// </summary>
     public static string GetLocalString( string stringID ) {
-      var str = gWork.localKingText.GetLocaliseText( stringID, (int)gWork.language );
-      return str;
+      return gWork.localKingText.GetLocaliseText( stringID, (int)gWork.language );
     }
 
     /// <summary>
     /// Defaults to hundredths. For example, 1845 frames gives "1:01.50".
     /// </summary>
     public static string ConvertFramesToString( int frames ) {
-      var str = ConvertFramesToString( frames, TIMER_FORMAT_TAG.HUNDREDTHS );
-      return str;
+      return ConvertFramesToString( frames, TIMER_FORMAT_TAG.HUNDREDTHS );
     }
 
     /// <summary>
     /// Only Back is renamed, to "Select". Every other key shows its enum name.
     /// </summary>
     public static string KeyMapToString( MyGame.InputStatus.KeyMap key ) {
-      var text = key == MyGame.InputStatus.KeyMap.Back ? "Select" : key.ToString();
-      return text;
+      return key == MyGame.InputStatus.KeyMap.Back ? "Select" : key.ToString();
     }
 
     /// <summary>
@@ -379,8 +373,7 @@ namespace PMod {
 
       // Rounds to the nearest frame, so "0.02" gives 1 frame.
       int frames = ( int )Math.Round( float.Parse( str ) * 30f );
-      int timeFrames = ( hours * MINUTE_FRAMES ) + frames;
-      return timeFrames;
+      return ( hours * MINUTE_FRAMES ) + frames;
     }
 
     /// <summary>
@@ -409,8 +402,7 @@ namespace PMod {
           break;
       }
 
-      str = AddColor( color, sign + str );
-      return str;
+      return AddColor( color, sign + str );
     }
 
     /// <summary>
@@ -496,9 +488,8 @@ namespace PMod {
     }
 
     public static string GetLocalCategoryName( RunID runId ) {
-      var s = global::PMod.Category.CategoryHelper.GetCategoryInstance( runId.category );
-      var name = s == null ? "???" : s.GetName( runId );
-      return name;
+      var category = global::PMod.Category.CategoryHelper.GetCategoryInstance( runId.category );
+      return category == null ? "???" : category.GetName( runId );
     }
 
     public static string GetLocalCategoryGroupName( global::PMod.Category.CATEGORY_GROUP_TAG categoryGroup ) {
@@ -506,8 +497,7 @@ namespace PMod {
       // An unmapped group leaves code null, so the method returns null. It also returns the string
       // id itself, not text looked up from that id.
       CATEGORY_GROUP_STRING_IDS.TryGetValue( categoryGroup, out code );
-      var name = code;
-      return name;
+      return code;
     }
 
     public static string GetLocalRunIDName( RunID runId ) {
@@ -531,15 +521,13 @@ namespace PMod {
     }
 
     public static string GetLocalPropName( int u16MonoNameIndex ) {
-      var str = GetLocalString( GetPropNameStringID( u16MonoNameIndex ) );
-      return str;
+      return GetLocalString( GetPropNameStringID( u16MonoNameIndex ) );
     }
 
     public static string GetCousinNameId( global::PMod.Save.COUSIN_TAG cousin ) {
       // Cousin ids are offset by 2 into the OT_KNG ids. For example, cousin value 3 gives
       // "OT_KNG_005".
-      var id = cousin == global::PMod.Save.COUSIN_TAG.RANDOM ? "PMOD_053" : string.Format( "OT_KNG_{0:D3}", (int)cousin + 2 );
-      return id;
+      return cousin == global::PMod.Save.COUSIN_TAG.RANDOM ? "PMOD_053" : string.Format( "OT_KNG_{0:D3}", (int)cousin + 2 );
     }
 
     public static string GetKatamariModelNameId( global::PMod.Save.KATAMARI_MODEL_TAG model ) {
@@ -563,8 +551,7 @@ namespace PMod {
     /// Each item is converted with ToString, so a null item throws.
     /// </summary>
     public static string ListToString<T>( IEnumerable<T> items, string separator = ", " ) {
-      string str = string.Join( separator, items.Select( i => i.ToString() ).ToArray() );
-      return str;
+      return string.Join( separator, items.Select( i => i.ToString() ).ToArray() );
     }
   }
 }
