@@ -298,8 +298,8 @@ namespace PMod {
 
       // Seconds are padded to two digits only when a minute part comes before them. For example,
       // "1:05.00" is padded, while "5.00" stands alone.
-      string format0 = ( minutes > 0 ? "00" : "0" ) + formatPrecision;
-      string secStr = seconds.ToString( format0 );
+      string secondsFormat = ( minutes > 0 ? "00" : "0" ) + formatPrecision;
+      string secStr = seconds.ToString( secondsFormat );
       int hours = minutes / 60;
 
       // Times of an hour or more become h:mm:ss. For example, 110000 frames gives "1:01:06.66".
@@ -357,23 +357,23 @@ namespace PMod {
     }
 
     /// <summary>
-    /// Accepts at most one colon and reads the part before it as minutes, even though the variable
-    /// is named hours. For example, "1:30.5" gives 1*1800 + 915 = 2715 frames.
+    /// Accepts at most one colon and reads the part before it as minutes. For example, "1:30.5"
+    /// gives 1*1800 + 915 = 2715 frames.
     /// </summary>
     public static int ConvertStringToFrames( string str ) {
-      int hours = 0;
+      int minutes = 0;
 
       if ( str.Contains( ":" ) ) {
         int idx = str.IndexOf( ':' );
         // Uses the current culture through int.Parse and float.Parse. Bad input throws a
         // FormatException.
-        hours = int.Parse( str.Substring( 0, idx ) );
+        minutes = int.Parse( str.Substring( 0, idx ) );
         str = str.Substring( idx + 1 );
       }
 
       // Rounds to the nearest frame, so "0.02" gives 1 frame.
       int frames = ( int )Math.Round( float.Parse( str ) * 30f );
-      return ( hours * MINUTE_FRAMES ) + frames;
+      return ( minutes * MINUTE_FRAMES ) + frames;
     }
 
     /// <summary>
