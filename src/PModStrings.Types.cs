@@ -26,9 +26,8 @@ namespace PMod {
 
       public string GetLocaliseText( int lang ) {
         string found;
-        // The fallback uses key 1, which is taken to be the int value of LANGUAGE.ENGLISH, because
-        // that is the only key the constructors always add.
-        return translations.TryGetValue( lang, out found ) ? found : translations[ 1 ];
+        // The fallback is English, because that is the only key the constructors always add.
+        return translations.TryGetValue( lang, out found ) ? found : translations[ (int)DefineEnum.LANGUAGE.ENGLISH ];
       }
 
       private void AddTranslation( DefineEnum.LANGUAGE lang, string str ) {

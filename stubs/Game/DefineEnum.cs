@@ -29,6 +29,6 @@ namespace DefineEnum {
 
     public enum GI_GMODE { GI_GMODE_NORMAL, GI_GMODE_TUTORIAL }
 
-    // The mod takes ENGLISH to be 1 (its fallback key).
+    // ENGLISH is the mod's fallback language.
     public enum LANGUAGE { JAPANESE, ENGLISH }
 }
