@@ -492,10 +492,9 @@ namespace PMod {
       return category == null ? "???" : category.GetName( runId );
     }
 
-    public static string GetLocalCategoryGroupName( global::PMod.Category.CATEGORY_GROUP_TAG categoryGroup ) {
+    public static string GetCategoryGroupNameId( global::PMod.Category.CATEGORY_GROUP_TAG categoryGroup ) {
       string code;
-      // An unmapped group leaves code null, so the method returns null. It also returns the string
-      // id itself, not text looked up from that id.
+      // An unmapped group leaves code null, so the method returns null.
       CATEGORY_GROUP_STRING_IDS.TryGetValue( categoryGroup, out code );
       return code;
     }

@@ -25,7 +25,7 @@ namespace PMod.UI
             GetEnabledCategoryGroups().OrderBy(tag => (int)tag).ToList();
 
         private static Dictionary<int, string> categoryGroupStringMap =
-            categoryGroups.ToDictionary(group => (int)group, PModStrings.GetLocalCategoryGroupName);
+            categoryGroups.ToDictionary(group => (int)group, PModStrings.GetCategoryGroupNameId);
 
         public CategoryGroupsOption() : base(OPTION_TAG.CATEGORY_GROUP, "PMOD_078", categoryGroupStringMap) { }
 
