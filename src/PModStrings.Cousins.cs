@@ -7,11 +7,11 @@ namespace PMod {
       return string.Format( "ouji{0:D2}", cousin );
     }
 
-    public static string GetCousinAssetName( global::PMod.Save.COUSIN_TAG cousin ) {
+    public static string GetCousinAssetName( PMod.Save.COUSIN_TAG cousin ) {
       return GetCousinAssetName( (int)cousin );
     }
 
-    public static string GetPresentChildObjectName( global::PMod.Save.COUSIN_TAG cousin ) {
+    public static string GetPresentChildObjectName( PMod.Save.COUSIN_TAG cousin ) {
       return $"ouji{(int)cousin:D2}";
     }
   }

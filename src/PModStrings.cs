@@ -482,17 +482,17 @@ namespace PMod {
       return levelNameStringIDs.ContainsKey( mission ) ? GetLocalString( levelNameStringIDs[ mission ] ) : "???";
     }
 
-    public static string GetLocalCategoryBaseName( global::PMod.Category.CATEGORY_TAG category ) {
+    public static string GetLocalCategoryBaseName( PMod.Category.CATEGORY_TAG category ) {
       // Unlike GetLocalCategoryName, this does not check for a null instance.
-      return global::PMod.Category.CategoryHelper.GetCategoryInstance( category ).GetBaseName();
+      return PMod.Category.CategoryHelper.GetCategoryInstance( category ).GetBaseName();
     }
 
     public static string GetLocalCategoryName( RunID runId ) {
-      var category = global::PMod.Category.CategoryHelper.GetCategoryInstance( runId.category );
+      var category = PMod.Category.CategoryHelper.GetCategoryInstance( runId.category );
       return category == null ? "???" : category.GetName( runId );
     }
 
-    public static string GetCategoryGroupNameId( global::PMod.Category.CATEGORY_GROUP_TAG categoryGroup ) {
+    public static string GetCategoryGroupNameId( PMod.Category.CATEGORY_GROUP_TAG categoryGroup ) {
       string code;
       // An unmapped group leaves code null, so the method returns null.
       CATEGORY_GROUP_STRING_IDS.TryGetValue( categoryGroup, out code );
@@ -514,7 +514,7 @@ namespace PMod {
         return string.Format( OT_OBJ, extendedPropId.ToString( "0000" ) );
       } else {
         // Negative indexes stand for union types. An unknown union falls back to the "??" id.
-        var union = global::PMod.Category.UnionObjectTypes.GetUnion( u16MonoNameIndex );
+        var union = PMod.Category.UnionObjectTypes.GetUnion( u16MonoNameIndex );
         return union == null ? "PMOD_013" : union.Value.nameId;
       }
     }
@@ -523,22 +523,22 @@ namespace PMod {
       return GetLocalString( GetPropNameStringID( u16MonoNameIndex ) );
     }
 
-    public static string GetCousinNameId( global::PMod.Save.COUSIN_TAG cousin ) {
+    public static string GetCousinNameId( PMod.Save.COUSIN_TAG cousin ) {
       // Cousin ids are offset by 2 into the OT_KNG ids. For example, cousin value 3 gives
       // "OT_KNG_005".
-      return cousin == global::PMod.Save.COUSIN_TAG.RANDOM ? "PMOD_053" : string.Format( "OT_KNG_{0:D3}", (int)cousin + 2 );
+      return cousin == PMod.Save.COUSIN_TAG.RANDOM ? "PMOD_053" : string.Format( "OT_KNG_{0:D3}", (int)cousin + 2 );
     }
 
-    public static string GetKatamariModelNameId( global::PMod.Save.KATAMARI_MODEL_TAG model ) {
+    public static string GetKatamariModelNameId( PMod.Save.KATAMARI_MODEL_TAG model ) {
       switch ( model ) {
-        case global::PMod.Save.KATAMARI_MODEL_TAG.DEFAULT:
+        case PMod.Save.KATAMARI_MODEL_TAG.DEFAULT:
           return "PMOD_024";
-        case global::PMod.Save.KATAMARI_MODEL_TAG.RANDOM:
+        case PMod.Save.KATAMARI_MODEL_TAG.RANDOM:
           return "PMOD_053";
-        case global::PMod.Save.KATAMARI_MODEL_TAG.MARCY:
-          return GetCousinNameId( global::PMod.Save.COUSIN_TAG.MARCY );
-        case global::PMod.Save.KATAMARI_MODEL_TAG.KURO:
-          return GetCousinNameId( global::PMod.Save.COUSIN_TAG.KURO );
+        case PMod.Save.KATAMARI_MODEL_TAG.MARCY:
+          return GetCousinNameId( PMod.Save.COUSIN_TAG.MARCY );
+        case PMod.Save.KATAMARI_MODEL_TAG.KURO:
+          return GetCousinNameId( PMod.Save.COUSIN_TAG.KURO );
         default:
           // Any other model value is cast straight to a mission. A value with no matching mission
           // entry throws KeyNotFoundException.
