@@ -22,7 +22,7 @@ public class CollisionHelper : MonoBehaviour {
 	/// when no hit qualified.
 	/// </summary>
 	private static int closestHitIdx = -1;
-	private static DeterminismTest dt = SingletonMonoBehaviour<DeterminismTest>.Instance;
+	private static DeterminismTest determinismTest = SingletonMonoBehaviour<DeterminismTest>.Instance;
 	private static PModGameplay gameplay = SingletonMonoBehaviour<PModGameplay>.Instance;
 	/// <summary>
 	/// Allocated on the first DoHit together with the layer masks, so every static here stays unset
@@ -47,9 +47,8 @@ public class CollisionHelper : MonoBehaviour {
 
 		public override string ToString()
 		{
-			string s = string.Format("DoHit(p0={0}, p1={1}, iO={2}, callType={3})",
+			return string.Format("DoHit(p0={0}, p1={1}, iO={2}, callType={3})",
 				point0, point1, includeObjects, callType);
-			return s;
 		}
 	}
 
@@ -385,8 +384,8 @@ public class CollisionHelper : MonoBehaviour {
 				// Keeps only the nearest hit that passes the type filter below; a closer filtered
 				// hit does not hide a farther allowed one.
 				if (minHitIdx != -1 && nextHit.distance >= hmin) continue;
-				// Types of 25 and above are skipped, except type 26.
-				if (hitType >= 25 && hitType != 26) continue;
+				// KingWarp and the types after it are skipped, except CameraHit.
+				if (hitType >= (int)HitAttribute.eHitAttribute.KingWarp && hitType != (int)HitAttribute.eHitAttribute.CameraHit) continue;
 				hmin = nextHit.distance;
 				minHitIdx = i;
 				minHitType = hitType;
@@ -409,8 +408,7 @@ public class CollisionHelper : MonoBehaviour {
 
 	// return total number of hits cached by the last CollisionHelper.DoHit
 	public static int GetHitCount() {
-		int retval = cacheNum;
-		return retval;
+		return cacheNum;
 	}
 
 	public static void GetImpactPoint(int hitIndex, ref float x, ref float y, ref float z)

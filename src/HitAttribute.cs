@@ -11,8 +11,7 @@ public class HitAttribute : MonoBehaviour
     {
 		// Converts 0-255 channels to Unity's 0-1 range, for example 128 gives about 0.502; alpha
 		// stays at 1.
-		var color = new Color( (float)r/255.0f, (float)g/255.0f, (float)b/255.0f) ;
-        return color;
+		return new Color( r/255.0f, g/255.0f, b/255.0f) ;
     }
 
     public Color GetColor()
