@@ -115,28 +115,27 @@ public class SimulationNativeMethods : MonoBehaviour
 		var modGameplay = SingletonMonoBehaviour<PMod.Gameplay.PModGameplay>.Instance;
 		int numGeneratedProps = 0;
 		int numGeneratedReserveProps = 0;
-		int randomPropIndex = 0;
+		int areaIndex = 0;
 		gWork.objSceneTop = new GameObject[gWork.areaNum];
-		GameObject[] componentsInChildren2;
+		GameObject[] areaRoots;
 		if (gWork.mission.COMBINE_NAME.Equals(string.Empty))
 		{
-			for (randomPropIndex = 0; randomPropIndex < gWork.areaNum; randomPropIndex++)
+			for (areaIndex = 0; areaIndex < gWork.areaNum; areaIndex++)
 			{
-				gWork.objSceneTop[randomPropIndex] = null;
+				gWork.objSceneTop[areaIndex] = null;
 				// Outside versus mode, areas after the current one are skipped entirely; in versus
 				// mode they are loaded but their first root object is deactivated below.
-				if ((gWork.u8GameInfoMode != DefineEnum.GAMEINFO_MODE.GAMEINFO_MODE_VS && randomPropIndex > nowArea) || gWork.missionPropSceneName[randomPropIndex].Equals(string.Empty)) continue;
-				string missionPropSceneName = gWork.missionPropSceneName[randomPropIndex];
-				UnityEngine.GameObject[] rootObjects = UnityEngine.SceneManagement.SceneManager.GetSceneByName(gWork.missionPropSceneName[randomPropIndex]).GetRootGameObjects();
-				foreach (UnityEngine.GameObject val in rootObjects)
+				if ((gWork.u8GameInfoMode != DefineEnum.GAMEINFO_MODE.GAMEINFO_MODE_VS && areaIndex > nowArea) || gWork.missionPropSceneName[areaIndex].Equals(string.Empty)) continue;
+				UnityEngine.GameObject[] rootObjects = UnityEngine.SceneManagement.SceneManager.GetSceneByName(gWork.missionPropSceneName[areaIndex]).GetRootGameObjects();
+				foreach (UnityEngine.GameObject root in rootObjects)
 				{
-					if (val.name.Equals("props"))
+					if (root.name.Equals("props"))
 					{
-						gWork.objSceneTop[randomPropIndex] = val;
+						gWork.objSceneTop[areaIndex] = root;
 						break;
 					}
 				}
-				if (gWork.u8GameInfoMode == DefineEnum.GAMEINFO_MODE.GAMEINFO_MODE_VS && randomPropIndex > nowArea)
+				if (gWork.u8GameInfoMode == DefineEnum.GAMEINFO_MODE.GAMEINFO_MODE_VS && areaIndex > nowArea)
 				{
 					// This deactivates the scene's first root object, which may differ from the
 					// "props" root found above.
@@ -146,22 +145,22 @@ public class SimulationNativeMethods : MonoBehaviour
 		}
 		else
 		{
-			UnityEngine.SceneManagement.Scene sceneByName2 = UnityEngine.SceneManagement.SceneManager.GetSceneByName(gWork.mission.COMBINE_NAME);
-			UnityEngine.GameObject[] rootGameObjects = sceneByName2.GetRootGameObjects();
+			UnityEngine.SceneManagement.Scene combinedScene = UnityEngine.SceneManagement.SceneManager.GetSceneByName(gWork.mission.COMBINE_NAME);
+			UnityEngine.GameObject[] rootGameObjects = combinedScene.GetRootGameObjects();
 			// In a combined scene, root objects are assumed to map to areas by
 			// PropMaterialController.areaNo; roots without that component are ignored, and there
 			// must be at least areaNum roots.
-			for (randomPropIndex = 0; randomPropIndex < gWork.areaNum; randomPropIndex++)
+			for (areaIndex = 0; areaIndex < gWork.areaNum; areaIndex++)
 			{
-				PropMaterialController propMaterialController = rootGameObjects[randomPropIndex].GetComponent<PropMaterialController>();
-				if ((bool)propMaterialController)
+				PropMaterialController propMaterialController = rootGameObjects[areaIndex].GetComponent<PropMaterialController>();
+				if (propMaterialController)
 				{
-					gWork.objSceneTop[propMaterialController.areaNo] = rootGameObjects[randomPropIndex];
+					gWork.objSceneTop[propMaterialController.areaNo] = rootGameObjects[areaIndex];
 				}
 			}
 		}
-		randomPropIndex = 0;
-		componentsInChildren2 = gWork.objSceneTop;
+		areaIndex = 0;
+		areaRoots = gWork.objSceneTop;
 
 		// Randomize before generating props so we don't have to worry about UID on every prop
 		if (randomizer.SHOULD_RANDOMIZE)
@@ -169,28 +168,28 @@ public class SimulationNativeMethods : MonoBehaviour
 			randomizer.Randomize();
 		}
 
-		foreach (UnityEngine.GameObject val2 in componentsInChildren2)
+		foreach (UnityEngine.GameObject areaRoot in areaRoots)
 		{
-			if (val2 == null)
+			if (areaRoot == null)
 			{
-				randomPropIndex++;
+				areaIndex++;
 				continue;
 			}
 
 			// Don't generate if we're not on the correct area
-			if (randomPropIndex > nowArea)
+			if (areaIndex > nowArea)
 			{
-				val2.SetActive(value: false);
+				areaRoot.SetActive(value: false);
 				continue;
 			}
-			if (!val2.activeSelf)
+			if (!areaRoot.activeSelf)
 			{
-				val2.SetActive(value: true);
+				areaRoot.SetActive(value: true);
 			}
-			AttachableProp[] componentsInChildrenEnabled = val2.GetComponentsInChildren<AttachableProp>(includeInactive: true);
+			AttachableProp[] areaProps = areaRoot.GetComponentsInChildren<AttachableProp>(includeInactive: true);
 			// Only the current area's props are sent to the simulation; earlier areas are walked
 			// only so their indices and reserve props are counted toward the array sizes.
-			if (randomPropIndex == nowArea)
+			if (areaIndex == nowArea)
 			{
 				Dictionary<AttachableProp, int> propsToGenerate = new Dictionary<AttachableProp, int>();
 
@@ -199,13 +198,12 @@ public class SimulationNativeMethods : MonoBehaviour
 				// To change the generation order, we store each prop's index in the scene's root
 				// in a dictionary, then sort the dictionary by index values so we're generating
 				// child props after their parent props based on hierarchy, not based on UID.
-				var componentsInChilden = componentsInChildrenEnabled;
-				foreach (AttachableProp componentsEnabled in componentsInChilden)
+				foreach (AttachableProp prop in areaProps)
 				{
 					// The key is the sibling index within the prop's own parent, so props under
 					// different parents can share a value; the sort only orders siblings relative
 					// to each other.
-					propsToGenerate.Add(componentsEnabled, componentsEnabled.gameObject.transform.GetSiblingIndex());
+					propsToGenerate.Add(prop, prop.gameObject.transform.GetSiblingIndex());
 				}
 				List<KeyValuePair<AttachableProp, int>> orderedPropsToGenerate = new List<KeyValuePair<AttachableProp, int>>(propsToGenerate);
 				// List.Sort is not stable, so props with equal sibling indices may be generated in
@@ -225,7 +223,7 @@ public class SimulationNativeMethods : MonoBehaviour
 						gWork.listReserveMono.Add(attachableProp);
 						continue;
 					}
-					if ((bool)attachableProp.parentProp)
+					if (attachableProp.parentProp)
 					{
 						attachableProp.parentInverse = Quaternion.Inverse(attachableProp.parentProp.gameObject.transform.rotation);
 					}
@@ -308,7 +306,6 @@ public class SimulationNativeMethods : MonoBehaviour
 					// The Z scale is taken from localScale.y, so the simulation always receives
 					// equal Y and Z scale.
 					float scaleZ = localScale.y;
-					Vector3 forward = transform.localScale;
 					attachableProp.monoControlIndex = SimulationMethods.MonoInitAddProp(posX, posY, posZ, rotX, rotY, rotZ, rotAngle, scaleX, scaleY, scaleZ, attachableProp.u16MonoNameIdx, attachableProp.u8LocPosType, attachableProp.s8RandomLocGroupNo, attachableProp.s16MonoMoveTypeNo, attachableProp.s8MonoHitOnAreaNo, attachableProp.u8MonoLinkActNo, attachableProp.u8MonoExActTypeNo, attachableProp.u8MonoIdNameNo, attachableProp.s8MonoDispOffAreaNo, attachableProp.u8VsMonoDropFlag, attachableProp.s8MonoCommentNo, attachableProp.s8MonoCommentGroupNo, attachableProp.s8MonoTwinsNo, attachableProp.u8MonoShakeOffFlag);
 
 					// Only record initial state when the category is supported (it uses SaveState)
@@ -328,10 +325,9 @@ public class SimulationNativeMethods : MonoBehaviour
 			}
 			else
 			{
-				var that = componentsInChildrenEnabled;
-				foreach (AttachableProp attachableProp in that)
+				foreach (AttachableProp attachableProp in areaProps)
 				{
-					if ((bool)attachableProp)
+					if (attachableProp)
 					{
 						if (numGeneratedProps < attachableProp.monoControlIndex)
 						{
@@ -344,7 +340,7 @@ public class SimulationNativeMethods : MonoBehaviour
 					}
 				}
 			}
-			randomPropIndex++;
+			areaIndex++;
 		}
 		// Arrays are sized to the highest control index seen plus one, plus a slot per reserve
 		// prop. Example: highest index 130 and 4 reserve props gives 135 entries.
@@ -358,48 +354,48 @@ public class SimulationNativeMethods : MonoBehaviour
 			gWork.listProp[i] = null;
 			gWork.activeProp[i] = false;
 		}
-		randomPropIndex = 0;
-		componentsInChildren2 = gWork.objSceneTop;
-		foreach (UnityEngine.GameObject val3 in componentsInChildren2)
+		areaIndex = 0;
+		areaRoots = gWork.objSceneTop;
+		foreach (UnityEngine.GameObject areaRoot in areaRoots)
 		{
-			if (val3 == null)
+			if (areaRoot == null)
 			{
-				randomPropIndex++;
+				areaIndex++;
 				continue;
 			}
-			AttachableProp[] componentsInChildren8 = val3.GetComponentsInChildren<AttachableProp>(includeInactive: true);
-			foreach (AttachableProp attachableProp2 in componentsInChildren8)
+			AttachableProp[] areaProps = areaRoot.GetComponentsInChildren<AttachableProp>(includeInactive: true);
+			foreach (AttachableProp attachableProp in areaProps)
 			{
 				// -1 marks props never registered with the simulation, such as reserve props or
 				// those in areas not yet generated.
-				if (attachableProp2.monoControlIndex == -1)
+				if (attachableProp.monoControlIndex == -1)
 				{
 					continue;
 				}
 				// The parent link is sent only for the current area and only when the prop belongs
 				// to the same scene as its area root.
-				if (randomPropIndex == nowArea && val3.scene == attachableProp2.gameObject.scene)
+				if (areaIndex == nowArea && areaRoot.scene == attachableProp.gameObject.scene)
 				{
-					if ((bool)attachableProp2.parentProp)
+					if (attachableProp.parentProp)
 					{
-						SimulationMethods.MonoInitAddPropSetParent(attachableProp2.monoControlIndex, attachableProp2.parentProp.monoControlIndex);
-						attachableProp2.parentPropID = attachableProp2.parentProp.monoControlIndex;
+						SimulationMethods.MonoInitAddPropSetParent(attachableProp.monoControlIndex, attachableProp.parentProp.monoControlIndex);
+						attachableProp.parentPropID = attachableProp.parentProp.monoControlIndex;
 					}
 					else
 					{
-						SimulationMethods.MonoInitAddPropSetParent(attachableProp2.monoControlIndex, -1);
+						SimulationMethods.MonoInitAddPropSetParent(attachableProp.monoControlIndex, -1);
 					}
 				}
 				// Props in a random location group are left out of the lookup tables; the length
 				// check avoids writing past the arrays sized above.
-				if (attachableProp2.s8RandomLocGroupNo == -1 && attachableProp2.monoControlIndex < gWork.listProp.Length)
+				if (attachableProp.s8RandomLocGroupNo == -1 && attachableProp.monoControlIndex < gWork.listProp.Length)
 				{
-					gWork.listProp[attachableProp2.monoControlIndex] = attachableProp2;
-					gWork.activeProp[attachableProp2.monoControlIndex] = true;
-					gWork.monoCtrlIndex[attachableProp2.monoControlIndex] = attachableProp2;
+					gWork.listProp[attachableProp.monoControlIndex] = attachableProp;
+					gWork.activeProp[attachableProp.monoControlIndex] = true;
+					gWork.monoCtrlIndex[attachableProp.monoControlIndex] = attachableProp;
 				}
 			}
-			randomPropIndex++;
+			areaIndex++;
 		}
 
 		// MonoInitEnd must follow every MonoInitAddProp and MonoInitAddPropSetParent call for this
@@ -645,7 +641,7 @@ public class SimulationNativeMethods : MonoBehaviour
 		{
 			DebugUtil.DebugLog(string.Format("Simulation VFX event: ID={0}, scale={1}, attachID={2}, position=({3},{4},{5}), direction=({6},{7},{8})", vfxID, scale, attachID, posX, posY, posZ, dirX, dirY, dirZ));
 		}
-		if ((bool)mParticleManager)
+		if (mParticleManager)
 		{
 			mParticleManager.PlayVisualFX(vfxID, posX, posY, posZ, dirX, dirY, dirZ, scale, attachID, playerID);
 		}
