@@ -413,15 +413,15 @@ public class SimulationNativeMethods : MonoBehaviour
 		mGameManager = Object.FindObjectOfType(typeof(GameManager)) as GameManager;
 
 
-		float CallbackGetImpactPointx = 0f;
-		float CallbackGetImpactPointy = 0f;
-		float CallbackGetImpactPointz = 0f;
-		int CallbackGetHitAttributeHitAttribute = 0;
+		float x = 0f;
+		float y = 0f;
+		float z = 0f;
+		int hitAttribute = 0;
 
 		const int CALLBACKGENERATE = -1;
 		const int CALLBACKMOTIONEND = -1;
 		const int CALLBACKMESSAGEREQUEST = -1;
-		const int CALLBACKDODHIT = 0;
+		const int CALLBACKDOHIT = 0;
 		const int CALLBACKVSVOLUMEDIFF = -1;
 		const int CALLBACKLOGPROPCOLLECTED = -1;
 
@@ -430,11 +430,11 @@ public class SimulationNativeMethods : MonoBehaviour
 		SimulationMethods.TakesCallbackMonoGenerate(CallbackMonoGenerate, CALLBACKGENERATE, CALLBACKGENERATE);
 		SimulationMethods.TakesCallbackMotionEnd(CallbackMotionEnd, CALLBACKMOTIONEND);
 		SimulationMethods.TakesCallbackMessageRequest(CallbackMessageRequest, CALLBACKMESSAGEREQUEST);
-		SimulationMethods.TakesCallbackDoHit(CallbackDoHit, CALLBACKDODHIT, CALLBACKDODHIT, CALLBACKDODHIT, CALLBACKDODHIT, CALLBACKDODHIT, CALLBACKDODHIT, 0, 0, 0);
+		SimulationMethods.TakesCallbackDoHit(CallbackDoHit, CALLBACKDOHIT, CALLBACKDOHIT, CALLBACKDOHIT, CALLBACKDOHIT, CALLBACKDOHIT, CALLBACKDOHIT, 0, 0, 0);
 		SimulationMethods.TakesCallbackGetHitCount(CallbackGetHitCount);
-		SimulationMethods.TakesCallbackGetImpactPoint(CallbackGetImpactPoint, 0, ref CallbackGetImpactPointx, ref CallbackGetImpactPointy, ref CallbackGetImpactPointz);
-		SimulationMethods.TakesCallbackGetImpactNormal(CallbackGetImpactNormal, 0, ref CallbackGetImpactPointx, ref CallbackGetImpactPointy, ref CallbackGetImpactPointz);
-		SimulationMethods.TakesCallbackGetHitAttribute(CallbackGetHitAttribute, 0, ref CallbackGetHitAttributeHitAttribute);
+		SimulationMethods.TakesCallbackGetImpactPoint(CallbackGetImpactPoint, 0, ref x, ref y, ref z);
+		SimulationMethods.TakesCallbackGetImpactNormal(CallbackGetImpactNormal, 0, ref x, ref y, ref z);
+		SimulationMethods.TakesCallbackGetHitAttribute(CallbackGetHitAttribute, 0, ref hitAttribute);
 		SimulationMethods.TakesCallbackPlaySoundFX(CallbackPlaySoundFX, 0, 0.0f, 0);
 		SimulationMethods.TakesCallbackPlayVisualFX(CallbackPlayVisualFX, 0, 0f, 0f, 0f, 0f, 0f, 0f, 0f, 0, 0);
 		SimulationMethods.TakesCallbackVibration(CallbackVibration, 0, 0f, 0f, 0);
@@ -507,26 +507,25 @@ public class SimulationNativeMethods : MonoBehaviour
 	[MonoPInvokeCallback(typeof(myCallbackDoHitDelegate))]
 	private static int CallbackDoHit(float point0x, float point0y, float point0z, float point1x, float point1y, float point1z, int includeObjects, int drawHits, int callType)
 	{
-		Vector3 point = new Vector3(point0x, point0y, point0z);
-		Vector3 point2 = new Vector3(point1x, point1y, point1z);
-		bool hasManualCollider = false;
-		bool flag = false;
+		Vector3 point0 = new Vector3(point0x, point0y, point0z);
+		Vector3 point1 = new Vector3(point1x, point1y, point1z);
+		bool shouldIncludeObjects = false;
+		bool shouldDrawHits = false;
 		int result;
 		if (includeObjects == 1)
 		{
-			hasManualCollider = true;
+			shouldIncludeObjects = true;
 		}
 		if (drawHits == 1)
 		{
-			flag = true;
+			shouldDrawHits = true;
 		}
 		int firstEvent = collisionEvents.events.Count;
-		result = CollisionHelper.DoHit(point, point2, hasManualCollider, flag, callType);
+		result = CollisionHelper.DoHit(point0, point1, shouldIncludeObjects, shouldDrawHits, callType);
 		collisionEvents.RecordDoHit(point0x, point0y, point0z, point1x, point1y, point1z, includeObjects, drawHits, callType, CollisionHelper.GetHitCount());
 		CollisionHelper.LogCacheEvents(collisionEvents);
 		LogHitEvents(firstEvent);
-		int result2 = result;
-		return result2;
+		return result;
 	}
 
 	/// <summary>
@@ -610,20 +609,20 @@ public class SimulationNativeMethods : MonoBehaviour
 				break;
 			}
 		}
-		if (soundID == 49)
+		if (soundID == (int)SOUND_ID.POLICEMAN_GUNSHOT)
 		{
 			// Only the gunshot ID is scaled by the user's gun volume option.
 			volume *= saveFile.saveData.gameOptions.gunVolume;
 		}
 		switch (soundID)
 		{
-		case 26:
+		case (int)SOUND_ID.PLAYER_SPIN:
 			eventBus.Emit(VOID_EVENT.GAME_PLAYER_SPIN);
 			break;
-		case 32:
+		case (int)SOUND_ID.PLAYER_FLIP:
 			eventBus.Emit(VOID_EVENT.GAME_PLAYER_FLIP);
 			break;
-		case 28:
+		case (int)SOUND_ID.PLAYER_BRAKE:
 			eventBus.Emit(VOID_EVENT.GAME_PLAYER_BRAKE);
 			break;
 		}
