@@ -58,17 +58,17 @@ public class GoToMoonAnimator : MonoBehaviour
 		}
 		_tran_parent.rotation = Quaternion.Euler(18.3f,180.0f,0.0f);
 		
-		var another = false;
+		var loadStarted = false;
 		startPos = _tran_parent.position;
 		timer = 0f;
 		while (timer < 1f)
 		{
 			timer += (1f * Time.deltaTime);
-			// The 'another' flag makes LoadMoonScene start only once, about 0.2 s into the second
+			// The loadStarted flag makes LoadMoonScene start only once, about 0.2 s into the second
 			// leg, so the fade overlaps the flight.
-			if (timer > 0.2f && !another)
+			if (timer > 0.2f && !loadStarted)
 			{
-				another = true;
+				loadStarted = true;
 				StartCoroutine(LoadMoonScene());
 			}
 			_tran_parent.position = Vector3.Lerp(startPos, _tran_moon.position, timer);
