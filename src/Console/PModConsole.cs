@@ -410,8 +410,8 @@ namespace PMod.Console
       // focuses the prompt and scrolls to the latest output.
       gameObject.SetActive(!gameObject.activeSelf);
 
-      bool canBeActive = gameObject.activeSelf;
-      if (canBeActive)
+      bool wasOpened = gameObject.activeSelf;
+      if (wasOpened)
       {
         justActive = true;
         gameplay.ForceDq();

@@ -35,8 +35,8 @@ namespace PMod.Console.Commands
         StringSplitOptions.RemoveEmptyEntries
       );
 
-      bool isIlAttempt = tokens.Length == 2 && tokens[0] == "ils";
-      if (isIlAttempt)
+      bool wantsCopyIls = tokens.Length == 2 && tokens[0] == "ils";
+      if (wantsCopyIls)
       {
         RUN_GROUP_TAG? runGroupTag = ParseRunGroup(tokens[1]);
         bool wrongRunGroup = !runGroupTag.HasValue;

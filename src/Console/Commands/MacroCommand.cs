@@ -100,9 +100,9 @@ namespace PMod.Console.Commands {
                     // Sorting by the numeric KeyCode gives a stable listing order.
                     IEnumerable<MacroData> orderedMacros = setMacros.OrderBy(data => (int)data.key);
 
-                    foreach (var kvp in orderedMacros) {
-                        string keyText = C.Hi(kvp.key.KeyCodeToString());
-                        string macroText = C.Hi(kvp.macro);
+                    foreach (var macroData in orderedMacros) {
+                        string keyText = C.Hi(macroData.key.KeyCodeToString());
+                        string macroText = C.Hi(macroData.macro);
                         output.WriteLine($"  {keyText}: {macroText}");
                     }
                 }

@@ -28,8 +28,8 @@ namespace PMod.Console.Commands {
             } else {
                 // Selection is refused while physics is active or when the current planet is not
                 // EARCH.
-                bool isEnding = gameplay.ArePhysicsActive() || overworld.CurrentPlanet() != StartsMover.STAR_KIND.EARCH;
-                if (isEnding) {
+                bool isNotOnEarth = gameplay.ArePhysicsActive() || overworld.CurrentPlanet() != StartsMover.STAR_KIND.EARCH;
+                if (isNotOnEarth) {
                     output.WriteError($"random levels can only be selected from Earth.");
                 } else {
                     // For AllCountries the only relevant mission is ENDING, so that category

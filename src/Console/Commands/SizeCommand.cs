@@ -26,11 +26,11 @@ namespace PMod.Console.Commands {
             if (noPhysicsOrNotEndless) {
                 C.EndlessModeWarning(output);
             } else {
-                // Named sizes are tried first. If none matches, the untrimmed argument is parsed
-                // as a number.
+                // Sizes written with units (such as "1m30cm") are tried first. If none matches, the
+                // untrimmed argument is parsed as a number.
                 float? parsedWord = PModStrings.SizeStringToCm(argument.Trim().ToLower());
-                bool wasSmallCakeOrSomething = parsedWord.HasValue;
-                if (wasSmallCakeOrSomething) {
+                bool isSizeWithUnits = parsedWord.HasValue;
+                if (isSizeWithUnits) {
                     newSize = parsedWord.Value;
                 } else if (float.TryParse(argument, out newSize) == false) {
                     output.WriteError($"can't parse size: {C.Hi(argument)}.");
