@@ -147,8 +147,8 @@ namespace PMod.Console.Commands
         case "monoinitstart":
           // The array is pinned so native code gets a stable address. The handle is never freed in
           // this code.
-          GCHandle gcHandle2 = GCHandle.Alloc(gWork.monoData[1], GCHandleType.Pinned);
-          MonoInitStart(gcHandle2.AddrOfPinnedObject(), 1, 2, 3, 4, 5, 6);
+          GCHandle gcHandle = GCHandle.Alloc(gWork.monoData[1], GCHandleType.Pinned);
+          MonoInitStart(gcHandle.AddrOfPinnedObject(), 1, 2, 3, 4, 5, 6);
           output.WriteLine("ran MonoInitStart");
           break;
         case "internalname":
@@ -225,12 +225,12 @@ namespace PMod.Console.Commands
           int propCount = 10;
           // The buffer is sized for ten 4x4 float matrices (640 bytes), but only the first
           // matrix's 16 floats are read back.
-          int size = System.Runtime.InteropServices.Marshal.SizeOf(typeof(Matrix4x4)) * propCount;
-          IntPtr ptr3 = Marshal.AllocHGlobal(size);
-          GetPropMatrix(Int32.Parse(tokens[1]), ptr3);
+          int size = Marshal.SizeOf(typeof(Matrix4x4)) * propCount;
+          IntPtr matrixPtr = Marshal.AllocHGlobal(size);
+          GetPropMatrix(Int32.Parse(tokens[1]), matrixPtr);
           float[] mData = new float[16];
-          Marshal.Copy(ptr3, mData, 0, 16);
-          Marshal.FreeHGlobal(ptr3);
+          Marshal.Copy(matrixPtr, mData, 0, 16);
+          Marshal.FreeHGlobal(matrixPtr);
           output.WriteLine($"result: {mData[0]} {mData[1]} {mData[2]} {mData[15]}");
           break;
         case "dlltest4":
@@ -250,9 +250,8 @@ namespace PMod.Console.Commands
           // for each of the first ten props.
           IntPtr natAttachedPtr = Marshal.AllocHGlobal(12000);
           GetPropAttached(natAttachedPtr);
-          IntPtr localAttchdPtr = new IntPtr(natAttachedPtr.ToInt64());
           byte[] attData = new byte[12000];
-          Marshal.Copy(localAttchdPtr, attData, 0, 12000);
+          Marshal.Copy(natAttachedPtr, attData, 0, 12000);
           Marshal.FreeHGlobal(natAttachedPtr);
           for (int i = 0; i < 10; i++)
           {
@@ -303,9 +302,8 @@ namespace PMod.Console.Commands
       if (argument.StartsWith("drawmesh "))
       {
         string ctrlIdxStr = argument.Substring("drawmesh ".Length);
-        int tmpCtrlIdx = Convert.ToInt32(ctrlIdxStr);
 
-        monoDataViewer.ctrlIdx = tmpCtrlIdx;
+        monoDataViewer.ctrlIdx = Convert.ToInt32(ctrlIdxStr);
         monoDataViewer.offsets = null;
       }
       else if (argument.StartsWith("copymatrix "))
