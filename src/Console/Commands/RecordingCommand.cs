@@ -151,8 +151,7 @@ namespace PMod.Console.Commands {
                     bool enabled = recordingSave.GetRecEnabled();
                     string status = $"Enabled: {C.OnOff(enabled)}";
 
-                    bool isEnabled = enabled == true;
-                    if (isEnabled) {
+                    if (enabled) {
                         string username = recordingSave.IsPlayerNameNull()
                                                     ? "<color=red>none</color>"
                                                     : C.Hi(recordingSave.GetPlayerName());
