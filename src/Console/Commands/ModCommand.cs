@@ -1,5 +1,4 @@
 using PMod.Gameplay;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
