@@ -10,7 +10,7 @@ using static PMod.Category.CategoryHelper;
 namespace PMod.UI
 {
     // hacky way to make sure we don't use full path names unless necessary
-    using CapturedTag = Category.CATEGORY_GROUP_TAG;
+    using CATEGORY_GROUP_TAG = Category.CATEGORY_GROUP_TAG;
     using SaveFile = Save.XmlSaveFile;
 
     public class CategoryGroupsOption : ModOption
@@ -21,7 +21,7 @@ namespace PMod.UI
         /// Built once when the type is first used. Category groups enabled after that are not
         /// shown.
         /// </summary>
-        private static List<CapturedTag> categoryGroups =
+        private static List<CATEGORY_GROUP_TAG> categoryGroups =
             GetEnabledCategoryGroups().OrderBy(tag => (int)tag).ToList();
 
         private static Dictionary<int, string> categoryGroupStringMap =
@@ -35,7 +35,7 @@ namespace PMod.UI
             {
                 // A null result means the toggle was refused and plays the error sound. True means
                 // the group is now enabled, false that it is now disabled.
-                var change = data.ToggleCategoryGroup((CapturedTag)currentValue);
+                var change = data.ToggleCategoryGroup((CATEGORY_GROUP_TAG)currentValue);
                 if (change == null)
                 {
                     PModAudio.PlaySFX(SOUND.GAME_BONK_RANDOM, 1.0f, 1.0f);
@@ -52,10 +52,10 @@ namespace PMod.UI
         }
 
 
-        public override Color ValueColor(int choiceIdx)
+        public override Color ValueColor(int value)
         {
             // The value is a key of the string map, which is the group's tag value.
-            CapturedTag tag = (CapturedTag)choiceIdx;
+            CATEGORY_GROUP_TAG tag = (CATEGORY_GROUP_TAG)value;
             var isEnabled = saveFile.saveData.modOptions.enabledCategoryGroups.FindIndex(t => t == tag) >= 0;
             return isEnabled ? UnityEngine.Color.green : UnityEngine.Color.red;
         }

@@ -44,10 +44,10 @@ namespace PMod.UI
             return valueOrder.Select(v => stringMap[v]).Select(ToLocal).ToList();
         }
 
-        public string GetChoice(int choiceIdx)
+        public string GetChoice(int value)
         {
-            // Despite its name, choiceIdx is a key of stringMap, not a position in the order.
-            return ToLocal(stringMap[choiceIdx]);
+            // value is a key of stringMap, not a position in the order.
+            return ToLocal(stringMap[value]);
         }
 
         public int AdjacentValue(int currentValue, bool increased)
@@ -106,7 +106,7 @@ namespace PMod.UI
             }
         }
 
-        public virtual Color ValueColor(int optionIdx)
+        public virtual Color ValueColor(int value)
         {
             return Color.white;
         }
