@@ -198,8 +198,8 @@ namespace PMod.Gameplay
                 boostEnergyGauge.SetGaugeRatio(boostGauge / MAX_BOOST_GAUGE);
 
                 // The recharge bar shows empty while the gauge is full.
-                float boostGaugeRatio = boostGauge == MAX_BOOST_GAUGE ? 0f : boostRecharge / MAX_BOOST_RECHARGE;
-                boostRechargeGauge.SetGaugeRatio(boostGaugeRatio);
+                float boostRechargeRatio = boostGauge == MAX_BOOST_GAUGE ? 0f : boostRecharge / MAX_BOOST_RECHARGE;
+                boostRechargeGauge.SetGaugeRatio(boostRechargeRatio);
                 lastBoostGauge = boostGauge;
             }
         }

@@ -128,8 +128,8 @@ namespace PMod.Gameplay {
             int reqCount = listData.rows.Length;
             // Counts the objects already attached, so the title reads attached/required, e.g. 2 of
             // 5 gives "(2/5)".
-            int remaining = requiredObjects.Count(gameplay.HasObjectTypeAttached);
-            string fmtCount = $"{remaining}/{reqCount}";
+            int attached = requiredObjects.Count(gameplay.HasObjectTypeAttached);
+            string fmtCount = $"{attached}/{reqCount}";
             listData.title = $"{title} ({fmtCount})";
             return listData;
         }

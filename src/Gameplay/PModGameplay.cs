@@ -68,8 +68,8 @@ namespace PMod.Gameplay {
         public bool isAfterFirstAttempt = true;
 
         public void ForceDq() {
-            bool isRunCompleted = IsEndlessCategoryActive();
-            if (!isRunCompleted) {
+            bool isEndless = IsEndlessCategoryActive();
+            if (!isEndless) {
                 runState?.ForceDq();
             }
         }
@@ -615,10 +615,10 @@ namespace PMod.Gameplay {
 
         public void SetStageMeshRenderersEnabled(bool enabled) {
             // this is a list of different stages that are loaded
-            foreach (GameObject gObjects in gWork.objStage) {
-                if (gObjects == null)
+            foreach (GameObject stage in gWork.objStage) {
+                if (stage == null)
                     continue;
-                MeshRenderer[] fullActiveObjs = gObjects.GetComponentsInChildren<MeshRenderer>();
+                MeshRenderer[] fullActiveObjs = stage.GetComponentsInChildren<MeshRenderer>();
                 foreach (MeshRenderer fullObj in fullActiveObjs) {
                     if (fullObj != null) {
                         HitAttribute activeObjHit = fullObj.gameObject.GetComponent<HitAttribute>();

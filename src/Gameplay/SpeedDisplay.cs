@@ -43,10 +43,10 @@ namespace PMod.Gameplay {
             float height = Screen.height * 0.05f;
             float xOffs = Screen.width * 0.5f - width / 2;
             float yOffs = Screen.height * 0.8f;
-            Rect positionSpeed = new Rect(xOffs, yOffs, width, height);
-            Rect positionVel = new Rect(xOffs, yOffs + height, width, height);
-            velocityAngleGauge = new GuiGauge(positionSpeed, BOOST_DRAIN_COLOR, true, ORIGIN_KIND.ZERO);
-            facingAngleGauge = new GuiGauge(positionVel, BOOST_DRAIN_COLOR, true, ORIGIN_KIND.ZERO);
+            Rect velocityRect = new Rect(xOffs, yOffs, width, height);
+            Rect facingRect = new Rect(xOffs, yOffs + height, width, height);
+            velocityAngleGauge = new GuiGauge(velocityRect, BOOST_DRAIN_COLOR, true, ORIGIN_KIND.ZERO);
+            facingAngleGauge = new GuiGauge(facingRect, BOOST_DRAIN_COLOR, true, ORIGIN_KIND.ZERO);
             velocityAngleGauge.fontSize = Screen.height / 25;
             facingAngleGauge.fontSize = Screen.height / 25;
         }

@@ -122,8 +122,8 @@ namespace PMod.Gameplay.Noclip
 
             Func<IComparable, string> renderMonoLink = (IComparable v) =>
             {
-                var hex = (ushort)Convert.ChangeType(v, typeof(ushort));
-                string str = hex == 0 ? "" : hex.ToString();
+                var monoLink = (ushort)Convert.ChangeType(v, typeof(ushort));
+                string str = monoLink == 0 ? "" : monoLink.ToString();
                 return str;
             };
 
@@ -261,8 +261,8 @@ namespace PMod.Gameplay.Noclip
         {
             for (int i = 0; i < allRows.Length; i++)
             {
-                var row = allRows[i].prop;
-                if (prop == row)
+                var rowProp = allRows[i].prop;
+                if (prop == rowProp)
                 {
                     // The delta sets the cursor to i - 17, so the matching row lands near the
                     // middle of the 34 data rows. For example, with i = 50 and cursor 0 the cursor
