@@ -13,8 +13,7 @@ namespace PMod.Gameplay {
         private Dictionary<GAMEPLAY_MOD_TAG, ACTIVE_MOD_TYPE> overrideModsForPlayback;
 
         public GAMEPLAY_MOD_TAG[] NextAttemptEnabledMods() {
-            var tags = enabledModTags.Keys.ToArray();
-            return tags;
+            return enabledModTags.Keys.ToArray();
         }
 
         /// <summary>

@@ -58,14 +58,13 @@ namespace PMod.Gameplay {
             var order = propsInDisplayOrder.ToList();
             var rowQuantities = ValueQuantity.CollapseDuplicates(order);
             var rows = rowQuantities.Select(vq => vq.ToString()).ToArray();
-            var listData = new ScrollableListData {
+            return new ScrollableListData {
                 title = PModStrings.GetLocalString("PMOD_038"), // Objects
                 rows = rows,
                 startAtBottom = true,
                 textAlignment = TextAnchor.MiddleLeft,
                 tag = LIST_TAG.COLLECTED_OBJS
             };
-            return listData;
         }
 
         /// <summary>
@@ -85,8 +84,7 @@ namespace PMod.Gameplay {
                     attachedObjectCounts[idx].ToString() :
                     "?";
                 string fmtQty = PModStrings.AddColor(Colors.RED, $"(x{quantity})");
-                string line = $"{uniqueName} {fmtQty}";
-                return line;
+                return $"{uniqueName} {fmtQty}";
             }
             string[] rows = uniqueNames.Select(FormatCell)
                                        .ToArray();
@@ -94,13 +92,12 @@ namespace PMod.Gameplay {
             // The number in the title is the count of distinct types, e.g. three types give "
             // (3):".
             title += PModStrings.AddColor(Colors.RED, $" ({rows.Length})") + ":";
-            var listData = new ScrollableListData {
+            return new ScrollableListData {
                 title = title, // Objects
                 rows = rows,
                 textAlignment = TextAnchor.MiddleLeft,
                 tag = LIST_TAG.COLLECTED_OBJ_TYPES
             };
-            return listData;
         }
         public ScrollableListData GetAbsoluteObjectListData(IEnumerable<int> requiredObjects) {
             var listData = new ScrollableListData();

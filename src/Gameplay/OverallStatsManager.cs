@@ -19,14 +19,12 @@ namespace PMod.Gameplay {
         public int flipCount;
 
         public override string ToString() {
-            string line =
-                $"{runId.ToSplitsLine()}:{katamariModel}" +
+            return $"{runId.ToSplitsLine()}:{katamariModel}" +
                 $":cf={controlFrames}" +
                 $":boosts={boostCount}" +
                 $":huff={huffCount}" +
                 $":spin={spinCount}" +
                 $":flip={flipCount}";
-            return line;
         }
     }
 

@@ -67,8 +67,7 @@ namespace PMod.Gameplay {
         /// </summary>
         private float CurrentVelAngle() {
             Vector3 vel = gameplay.CurrentObservedVelocity();
-            float angle = Vector2.Angle(Vector2.right, new Vector2(vel.x, vel.z));
-            return angle;
+            return Vector2.Angle(Vector2.right, new Vector2(vel.x, vel.z));
         }
 
         /// <summary>
@@ -79,13 +78,11 @@ namespace PMod.Gameplay {
             Vector3 pos = gWork.player[0].katamari.transform.position;
             Vector3 oujiPos = gWork.player[0].objOuji.transform.position;
             Vector3 flatProjectOuji = new Vector3(oujiPos.x, pos.y, oujiPos.z);
-            float angle = XzAngle(pos - flatProjectOuji);
-            return angle;
+            return XzAngle(pos - flatProjectOuji);
         }
 
         private float XzAngle(Vector3 vec) {
-            float angle = Vector2.Angle(Vector2.right, new Vector2(vec.x, vec.z));
-            return angle;
+            return Vector2.Angle(Vector2.right, new Vector2(vec.x, vec.z));
         }
 
         private void OnPhysicsTick() {

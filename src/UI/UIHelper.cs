@@ -90,8 +90,7 @@ namespace PMod.UI
 			// and the position read throws when they don't.
 			Vector3 upperLeft = overworldCanvas.Find("go_earchUI/Text_L1<<").transform.position;
 			Vector3 lowerRight = overworldCanvas.Find("Text_title").transform.position;
-			UIRect contentArea = new UIRect(upperLeft, lowerRight);
-			return contentArea;
+			return new UIRect(upperLeft, lowerRight);
 		}
 
 		public Vector3 GetOverworldPosition(float x, float y)
@@ -128,8 +127,7 @@ namespace PMod.UI
 
 		public Vector3 CloneVec3(Vector3 v)
 		{
-			Vector3 n = new Vector3(v.x, v.y, v.z);
-			return n;
+			return new Vector3(v.x, v.y, v.z);
 		}
 
 		public void SetTextPosition(Text text, float x, float y)
@@ -164,8 +162,7 @@ namespace PMod.UI
 		{
 			Vector3 upperLeft = gWork.manHUD.mCollectedPropName.transform.position;
 			Vector3 lowerRight = gWork.textTimeTarget[0].transform.position;   // 'Target'
-			UIRect contentArea = new UIRect(upperLeft, lowerRight);
-			return contentArea;
+			return new UIRect(upperLeft, lowerRight);
 		}
 
 		public Vector3 GetHUDPosition(float x, float y)

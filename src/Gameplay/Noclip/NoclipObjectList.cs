@@ -116,15 +116,13 @@ namespace PMod.Gameplay.Noclip
                 // Convert.ChangeType accepts any convertible boxed number. A value of -1 is shown
                 // as an empty cell.
                 var monoStat = (short)Convert.ChangeType(v, typeof(short));
-                string str = monoStat == -1 ? "" : monoStat.ToString();
-                return str;
+                return monoStat == -1 ? "" : monoStat.ToString();
             };
 
             Func<IComparable, string> renderMonoLink = (IComparable v) =>
             {
                 var monoLink = (ushort)Convert.ChangeType(v, typeof(ushort));
-                string str = monoLink == 0 ? "" : monoLink.ToString();
-                return str;
+                return monoLink == 0 ? "" : monoLink.ToString();
             };
 
             var charWidth = tableWidth * 0.01f;
@@ -141,15 +139,13 @@ namespace PMod.Gameplay.Noclip
                     var rawBytes = simMemory.ReadControlPropField(prop.monoControlIndex, byteGetter);
                     // Only the first byte of the field is used, rendered as lowercase hex with no
                     // padding.
-                    var modFlags = Convert.ToString(rawBytes[0], 16);
-                    return modFlags;
+                    return Convert.ToString(rawBytes[0], 16);
                 }),
                 new ObjectListColumn(name: "flags2", width: charWidth * 10, getValue: (AttachableProp prop) =>
                 {
                     var byteGetter = SimulationValues.CONTROL_PROP_0xBD0_FIELDS["flags2"];
                     var rawBytes = simMemory.ReadControlPropField(prop.monoControlIndex, byteGetter);
-                    var modFlags = Convert.ToString(rawBytes[0], 16);
-                    return modFlags;
+                    return Convert.ToString(rawBytes[0], 16);
                 }),
                 new ObjectListColumn(name: "PmotAct", width: charWidth * 12, getValue: (AttachableProp prop) =>
                 {
@@ -690,8 +686,7 @@ namespace PMod.Gameplay.Noclip
 
         private static string RenderName(string name)
         {
-            string renderedName = $"<b><color=black>{name}</color></b>";
-            return renderedName;
+            return $"<b><color=black>{name}</color></b>";
         }
 
         public string RenderValue(AttachableProp prop)
