@@ -24,7 +24,7 @@ namespace PMod.UI {
             // Each segment gets an equal share of the inner width minus 2 px of gap. For example,
             // an inner width of 96 and maxValue 4 gives segments 22 px wide that start every 24
             // px.
-            var segmentWidth = ((float) innerBgRect.width / maxValue) - SEGMENT_PADDING;
+            var segmentWidth = (innerBgRect.width / maxValue) - SEGMENT_PADDING;
             // A maxValue of 0 divides by zero and builds no segments.
             segmentRects = new Rect[maxValue];
             
