@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using PMod.UI;
@@ -58,14 +57,13 @@ namespace PMod.Gameplay {
             var order = propsInDisplayOrder.ToList();
             var rowQuantities = ValueQuantity.CollapseDuplicates(order);
             var rows = rowQuantities.Select(vq => vq.ToString()).ToArray();
-            var listData = new ScrollableListData {
+            return new ScrollableListData {
                 title = PModStrings.GetLocalString("PMOD_038"), // Objects
                 rows = rows,
                 startAtBottom = true,
                 textAlignment = TextAnchor.MiddleLeft,
                 tag = LIST_TAG.COLLECTED_OBJS
             };
-            return listData;
         }
 
         /// <summary>
@@ -85,8 +83,7 @@ namespace PMod.Gameplay {
                     attachedObjectCounts[idx].ToString() :
                     "?";
                 string fmtQty = PModStrings.AddColor(Colors.RED, $"(x{quantity})");
-                string line = $"{uniqueName} {fmtQty}";
-                return line;
+                return $"{uniqueName} {fmtQty}";
             }
             string[] rows = uniqueNames.Select(FormatCell)
                                        .ToArray();
@@ -94,13 +91,12 @@ namespace PMod.Gameplay {
             // The number in the title is the count of distinct types, e.g. three types give "
             // (3):".
             title += PModStrings.AddColor(Colors.RED, $" ({rows.Length})") + ":";
-            var listData = new ScrollableListData {
+            return new ScrollableListData {
                 title = title, // Objects
                 rows = rows,
                 textAlignment = TextAnchor.MiddleLeft,
                 tag = LIST_TAG.COLLECTED_OBJ_TYPES
             };
-            return listData;
         }
         public ScrollableListData GetAbsoluteObjectListData(IEnumerable<int> requiredObjects) {
             var listData = new ScrollableListData();
@@ -128,8 +124,8 @@ namespace PMod.Gameplay {
             int reqCount = listData.rows.Length;
             // Counts the objects already attached, so the title reads attached/required, e.g. 2 of
             // 5 gives "(2/5)".
-            int remaining = requiredObjects.Count(gameplay.HasObjectTypeAttached);
-            string fmtCount = $"{remaining}/{reqCount}";
+            int attached = requiredObjects.Count(gameplay.HasObjectTypeAttached);
+            string fmtCount = $"{attached}/{reqCount}";
             listData.title = $"{title} ({fmtCount})";
             return listData;
         }

@@ -43,10 +43,10 @@ namespace PMod.Gameplay {
             float height = Screen.height * 0.05f;
             float xOffs = Screen.width * 0.5f - width / 2;
             float yOffs = Screen.height * 0.8f;
-            Rect positionSpeed = new Rect(xOffs, yOffs, width, height);
-            Rect positionVel = new Rect(xOffs, yOffs + height, width, height);
-            velocityAngleGauge = new GuiGauge(positionSpeed, BOOST_DRAIN_COLOR, true, ORIGIN_KIND.ZERO);
-            facingAngleGauge = new GuiGauge(positionVel, BOOST_DRAIN_COLOR, true, ORIGIN_KIND.ZERO);
+            Rect velocityRect = new Rect(xOffs, yOffs, width, height);
+            Rect facingRect = new Rect(xOffs, yOffs + height, width, height);
+            velocityAngleGauge = new GuiGauge(velocityRect, BOOST_DRAIN_COLOR, true, ORIGIN_KIND.ZERO);
+            facingAngleGauge = new GuiGauge(facingRect, BOOST_DRAIN_COLOR, true, ORIGIN_KIND.ZERO);
             velocityAngleGauge.fontSize = Screen.height / 25;
             facingAngleGauge.fontSize = Screen.height / 25;
         }
@@ -67,8 +67,7 @@ namespace PMod.Gameplay {
         /// </summary>
         private float CurrentVelAngle() {
             Vector3 vel = gameplay.CurrentObservedVelocity();
-            float angle = Vector2.Angle(Vector2.right, new Vector2(vel.x, vel.z));
-            return angle;
+            return Vector2.Angle(Vector2.right, new Vector2(vel.x, vel.z));
         }
 
         /// <summary>
@@ -79,13 +78,11 @@ namespace PMod.Gameplay {
             Vector3 pos = gWork.player[0].katamari.transform.position;
             Vector3 oujiPos = gWork.player[0].objOuji.transform.position;
             Vector3 flatProjectOuji = new Vector3(oujiPos.x, pos.y, oujiPos.z);
-            float angle = XzAngle(pos - flatProjectOuji);
-            return angle;
+            return XzAngle(pos - flatProjectOuji);
         }
 
         private float XzAngle(Vector3 vec) {
-            float angle = Vector2.Angle(Vector2.right, new Vector2(vec.x, vec.z));
-            return angle;
+            return Vector2.Angle(Vector2.right, new Vector2(vec.x, vec.z));
         }
 
         private void OnPhysicsTick() {
