@@ -32,14 +32,14 @@ namespace PMod.Loadout {
             SingletonMonoBehaviour<PModGameplay>.Instance.SetLoadout((KATAMARI_MODEL_TAG)(loadout.katamariModel ?? (int)KATAMARI_MODEL_TAG.DEFAULT), (COUSIN_TAG)loadout.cousin, loadout.presents ?? new PRESENT_TAG[0]);
         }
 
-        void OnOverworldStart(StartsMover a) {
+        void OnOverworldStart(StartsMover startsMover) {
             // Random choices are made once here, so the same model and cousin stay until the next
             // start or options save.
             nextLoadout = GetNextLoadout();
         }
 
         // called when loadout is saved
-        void OnModOptionsChanged(ModOptionsSaveData a) {
+        void OnModOptionsChanged(ModOptionsSaveData options) {
             nextLoadout = GetNextLoadout();
         }
 
@@ -97,9 +97,8 @@ namespace PMod.Loadout {
         }
         
         int GetNextCousin() {
-            var cost = saveFile.saveData.modOptions.cousin ;
-            int cousin = (int)(cost == COUSIN_TAG.RANDOM ? PModUtil.RandomCousin() : cost);
-            return cousin;
+            var cousinTag = saveFile.saveData.modOptions.cousin;
+            return (int)(cousinTag == COUSIN_TAG.RANDOM ? PModUtil.RandomCousin() : cousinTag);
         }
 
         IEnumerable<PRESENT_TAG> GetNextPresents() {
@@ -109,8 +108,7 @@ namespace PMod.Loadout {
             };
             // A present slot set to -1 is left out, so the result can hold 0, 1 or 2 presents, and
             // both may be the same.
-            var ret = presents.Where(i => i != -1).Select(i => (PRESENT_TAG)i);
-            return ret;
+            return presents.Where(i => i != -1).Select(i => (PRESENT_TAG)i);
         }
     }
 }
