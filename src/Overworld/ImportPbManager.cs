@@ -73,18 +73,18 @@ namespace PMod.Overworld
 
             // The start and cancel checks share the Back key. The start check runs first and
             // requires no import in progress, so one Back press never both starts and cancels.
-            if (pad.IsDown(InputStatus.KeyMap.Back) && CanStartPbImport())
+            if (pad.IsDown(START_IMPORT_KEY) && CanStartPbImport())
             {
                 StartPbImport(runId);
             }
             else if (importingPb)
             {
-                if (pad.IsDown(InputStatus.KeyMap.Back))
+                if (pad.IsDown(CANCEL_IMPORT_KEY))
                 {
                     PModAudio.PlaySFX(SOUND.COMMON_ACK_NEGATIVE,1f,1f);
                     CancelPbImport(runId);
                 }
-                else if (pad.IsDown(InputStatus.KeyMap.X))
+                else if (pad.IsDown(CONFIRM_IMPORT_KEY))
                 {
                     // Confirmation needs a non-empty value that parses for this run's score tag;
                     // otherwise a brake sound plays and input continues.
@@ -175,7 +175,7 @@ namespace PMod.Overworld
         /// <summary>
         /// Moving to another planet cancels an unfinished import.
         /// </summary>
-        private void OnPlanetChange(PlanetChangeEventData starKind)
+        private void OnPlanetChange(PlanetChangeEventData data)
         {
             if (importingPb)
             {

@@ -87,7 +87,7 @@ namespace PMod.Overworld.UI {
             }
         }
 
-        void OnOverworldPlanetChange(PlanetChangeEventData starKind) {
+        void OnOverworldPlanetChange(PlanetChangeEventData data) {
             HideAll();
         }
 
