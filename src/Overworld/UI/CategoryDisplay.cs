@@ -35,26 +35,26 @@ namespace PMod.Overworld.UI {
 
             float earthBottomTextDx = OverworldUIManager.earthBottomTextDx;
             
-            var junk = parent.Find("go_earchUI/GO_moonMode/Text_kettei/Image_aButton");
-            shownObjects.Add(junk.gameObject);
+            var found = parent.Find("go_earchUI/GO_moonMode/Text_kettei/Image_aButton");
+            shownObjects.Add(found.gameObject);
             // Changes the button prompt from A to Y on this text.
-            junk.GetComponent<KeyImageCheck>().iconKeyType = MyGame.InputStatus.KeyMap.Y;
+            found.GetComponent<KeyImageCheck>().iconKeyType = MyGame.InputStatus.KeyMap.Y;
 
-            junk = parent.Find("go_earchUI/GO_moonMode/Text_kettei");
-            shownObjects.Add(junk.gameObject);
+            found = parent.Find("go_earchUI/GO_moonMode/Text_kettei");
+            shownObjects.Add(found.gameObject);
             // Stops the localizer so it does not overwrite the category name written below.
-            junk.GetComponent<UITextLocalizer>().SetEnabled(false);
-            categoryText = junk.GetComponent<Text>();
+            found.GetComponent<UITextLocalizer>().SetEnabled(false);
+            categoryText = found.GetComponent<Text>();
             
-            junk = parent.Find("go_earchUI/GO_dialogMode/Text_kettei/Image_aButton");
-            shownObjects.Add(junk.gameObject);
-            junk.GetComponent<KeyImageCheck>().iconKeyType = MyGame.InputStatus.KeyMap.Y;
+            found = parent.Find("go_earchUI/GO_dialogMode/Text_kettei/Image_aButton");
+            shownObjects.Add(found.gameObject);
+            found.GetComponent<KeyImageCheck>().iconKeyType = MyGame.InputStatus.KeyMap.Y;
             
 
-            junk = parent.Find("go_earchUI/GO_dialogMode/Text_kettei");
-            shownObjects.Add(junk.gameObject);
-            junk.GetComponent<UITextLocalizer>().SetEnabled(false);
-            dialogCategoryText = junk.GetComponent<Text>();
+            found = parent.Find("go_earchUI/GO_dialogMode/Text_kettei");
+            shownObjects.Add(found.gameObject);
+            found.GetComponent<UITextLocalizer>().SetEnabled(false);
+            dialogCategoryText = found.GetComponent<Text>();
 
             // Shows the active category right away, before any mission is hovered.
             SyncCategoryUIText(overworld.ActiveRunID());
