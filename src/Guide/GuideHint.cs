@@ -200,7 +200,7 @@ namespace PMod.Guide
             // followed until the next trim re-renders.
             Vector3[] pathPoints = monoCtrlIndices.Select((idx) => gWork.listProp[idx].gameObject.transform.position).ToArray();
             lineRenderer.positionCount = pathPoints.Length;
-            lineRenderer.SetPositions(pathPoints.ToArray());
+            lineRenderer.SetPositions(pathPoints);
         }
     }
 }

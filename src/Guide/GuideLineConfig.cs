@@ -29,8 +29,8 @@ namespace PMod.Guide {
             }
 
             //size
-            float diu = gameplay.CurrentDiameterCm();
-            float width = diu * THICKNESS_MULTIPLIER * thickness;
+            float diameterCm = gameplay.CurrentDiameterCm();
+            float width = diameterCm * THICKNESS_MULTIPLIER * thickness;
 
             // Widths are only set when they change by more than 1e-5, so the renderer is not
             // written every frame.
