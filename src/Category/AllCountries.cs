@@ -34,8 +34,7 @@ namespace PMod.Category {
         public override bool CheckCompleted() {
             // The scroller is found lazily. The call that finds it still returns false, and each
             // call before then searches the scene again.
-            bool isNull = this.countryScroller == null;
-            if (isNull) {
+            if (this.countryScroller == null) {
                 this.countryScroller = UnityEngine.Object.FindObjectOfType<CountryScroller>();
                 return false;              
             } else {

@@ -66,8 +66,7 @@ namespace PMod.Category
         {
             var themeMaxes = PModConstants.themeObjectGoals;
             // Missions missing from themeObjectGoals show "???" instead of throwing on the lookup.
-            string desc = themeMaxes.ContainsKey(runId.mission) ? string.Format(PModStrings.GetLocalString("PMOD_039"), themeMaxes[runId.mission]) : "???";
-            return desc;
+            return themeMaxes.ContainsKey(runId.mission) ? string.Format(PModStrings.GetLocalString("PMOD_039"), themeMaxes[runId.mission]) : "???";
         }
 
         public override string GetBaseName()
@@ -96,8 +95,7 @@ namespace PMod.Category
         {
             var themeMaxes = PModConstants.themeObjectMaxes;
             // Formats the theme maximum into the name, or "???" when the mission has no entry.
-            string desc = themeMaxes.ContainsKey(runId.mission) ? string.Format(PModStrings.GetLocalString("PMOD_040"), themeMaxes[runId.mission]) : "???";
-            return desc;
+            return themeMaxes.ContainsKey(runId.mission) ? string.Format(PModStrings.GetLocalString("PMOD_040"), themeMaxes[runId.mission]) : "???";
         }
 
         public override string GetBaseName()

@@ -237,7 +237,7 @@ namespace PMod.Category
         { return GetBaseName(); }
 
         public override string GetBaseName()
-        { return $"10m"; }
+        { return "10m"; }
 
         public override DefineEnum.GAMEINFO_MIS[] GetRelevantMissions()
         { return new DefineEnum.GAMEINFO_MIS[] {DefineEnum.GAMEINFO_MIS.NORTH_STAR}; }
