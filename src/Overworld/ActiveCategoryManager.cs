@@ -41,10 +41,8 @@ namespace PMod.Overworld
             }
             catch
             {
-                DefineEnum.GAMEINFO_MIS mission = DefineEnum.GAMEINFO_MIS.MAS1;
-
                 activeCategoryTag = CATEGORY_TAG.ANY;
-                gWork.playMission = mission;
+                gWork.playMission = DefineEnum.GAMEINFO_MIS.MAS1;
             }
         }
 

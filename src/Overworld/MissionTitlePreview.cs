@@ -54,8 +54,8 @@ namespace PMod.Overworld
             guiStyle.normal.textColor = Color.white;
             guiStyle.alignment = TextAnchor.MiddleCenter;
 
-            float fWidth = (float)Screen.width;
-            float fHeight = (float)Screen.height;
+            float fWidth = Screen.width;
+            float fHeight = Screen.height;
             // Zero-size rect centered horizontally, one fifth of the screen height up from the
             // bottom; MiddleCenter alignment centres the text on that point.
             this.position = new Rect(fWidth / 2, Screen.height - fHeight / 5, 0, 0);
