@@ -454,25 +454,25 @@ namespace PMod.Stats
 		/* Only attempts and playtime */
 		public string[] UncompletableMissionStatsTable(RunID runId)
 		{
-			var playtimeLabel = PModStrings.GetLocalString("PMOD_003") + ":";
-			var attemptsLabel = PModStrings.GetLocalString("PMOD_004") + ":";
+			var attemptsLabel = PModStrings.GetLocalString("PMOD_003") + ":";
+			var playtimeLabel = PModStrings.GetLocalString("PMOD_004") + ":";
 
 			ILStat stat = ilStatsSave.FindILStatOrNew(runId);
 
-			var pbLabelValuePair = new List<string>
+			var labelValuePairs = new List<string>
 			{
-				playtimeLabel, stat.attempts.ToString(),
-				attemptsLabel, stat.PlaytimeString()
+				attemptsLabel, stat.attempts.ToString(),
+				playtimeLabel, stat.PlaytimeString()
 			};
 
 			bool isEndless = CategoryHelper.IsCategoryEndless(runId.category);
 			if (isEndless)
 			{
 				string rerecordLabel = PModStrings.GetLocalString("PMOD_063") + ":"; /* Rerecords */
-				pbLabelValuePair.AddRange(new[] { rerecordLabel, stat.rerecords.ToString() });
+				labelValuePairs.AddRange(new[] { rerecordLabel, stat.rerecords.ToString() });
 			}
 
-			var lines = pbLabelValuePair.ToArray();
+			var lines = labelValuePairs.ToArray();
 
 			return lines;
 		}
@@ -490,15 +490,15 @@ namespace PMod.Stats
 				var pbLabel = PModStrings.GetLocalString("PMOD_045") + ":";          /* PB */
 				var lastRunLabel = PModStrings.GetLocalString("PMOD_042") + ":";    /* Last Run */
 				var completionLabel = PModStrings.GetLocalString("PMOD_002") + ":"; /* Completion */
-				var playtimeLabel = PModStrings.GetLocalString("PMOD_003") + ":";
-				var attemptsLabel = PModStrings.GetLocalString("PMOD_004") + ":";
+				var attemptsLabel = PModStrings.GetLocalString("PMOD_003") + ":";
+				var playtimeLabel = PModStrings.GetLocalString("PMOD_004") + ":";
 
 				ILStat stat = ilStatsSave.FindILStatOrNew(runId);
 
 				var pbLabelValuePair = new List<string> { pbLabel, stat.PbScoreString() };
 				var lastRunLabelValuePair = new List<string>();
 				var completionsLabelValuePair = new List<string>{ completionLabel, stat.completions.ToString() };
-				var attemptsPlaytimeLabelValuePair = new List<string>{ playtimeLabel, stat.attempts.ToString(), attemptsLabel, stat.PlaytimeString() };
+				var attemptsPlaytimeLabelValuePair = new List<string>{ attemptsLabel, stat.attempts.ToString(), playtimeLabel, stat.PlaytimeString() };
 
 				/* modify both for current run */
 				bool overwroteLastMissionPb = runId.Equals(overwrittenRunId);
@@ -525,7 +525,7 @@ namespace PMod.Stats
 				}
 
 				// Rows come out as label/value pairs in this order: PB, last run if any,
-				// completions, then playtime and attempts.
+				// completions, then attempts and playtime.
 				var lines = pbLabelValuePair.Concat(lastRunLabelValuePair).Concat(completionsLabelValuePair).Concat(attemptsPlaytimeLabelValuePair).ToArray();
 
 				return lines;
