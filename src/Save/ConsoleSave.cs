@@ -122,16 +122,16 @@ namespace PMod.Save
         // If there's a macro for the given key (saved or temp), return it; otherwise, null.
         public string GetActiveMacro(KeyCode key)
         {
-            var savedMacro = FindMacroWithKey(tempMacros, key);
-            if (savedMacro.HasValue)
-            {
-                return savedMacro.Value.macro;
-            }
-
-            var tempMacro = FindMacroWithKey(GetSavedMacros(), key);
+            var tempMacro = FindMacroWithKey(tempMacros, key);
             if (tempMacro.HasValue)
             {
                 return tempMacro.Value.macro;
+            }
+
+            var savedMacro = FindMacroWithKey(GetSavedMacros(), key);
+            if (savedMacro.HasValue)
+            {
+                return savedMacro.Value.macro;
             }
 
             return null;
