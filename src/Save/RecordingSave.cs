@@ -102,8 +102,7 @@ namespace PMod.Save
         private string DefaultPlayerName()
         {
             var gwork = SingletonMonoBehaviour<GlobalWork>.Instance;
-            var name = (gwork.language == DefineEnum.LANGUAGE.JAPANESE) ? "バンクシー" : "Banksy";
-            return name;
+            return (gwork.language == DefineEnum.LANGUAGE.JAPANESE) ? "バンクシー" : "Banksy";
         }
 
         public void SetAutosavePref(REC_AUTOSAVE_PREF autosavePref)

@@ -43,8 +43,7 @@ namespace PMod.Score
     public override AbstractScore Add(AbstractScore other) {
       if (other is TimeScore otherTime) {
         // Each operand is truncated before adding, so 59 + 59 frames gives 30 + 30 = 60, not 118.
-        AbstractScore otherPlusThis = new TimeScore(TruncatedFrames() + otherTime.TruncatedFrames());
-        return otherPlusThis;
+        return new TimeScore(TruncatedFrames() + otherTime.TruncatedFrames());
       }
       // Any other score kind cannot be summed with a time, and null is returned.
       return null;
@@ -125,8 +124,7 @@ namespace PMod.Score
       // Whole seconds are added last, after the fraction has been cut off the string; "5.37" gives
       // 9 + 2 + 150 = 161.
       frames += int.Parse(str) * 30;
-      TimeScore score = new TimeScore(frames);
-      return score;
+      return new TimeScore(frames);
     }
   }
 }

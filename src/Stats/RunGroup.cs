@@ -106,20 +106,16 @@ namespace PMod.Stats
 		public override IEnumerable<RunID> Runs()
 		{
 			/* order by current mission performed across catagory, then category, which is the order in top scores */
-			var runs = categories.SelectMany(category => CategoryHelper.GetCategoryMissions(category)
+			return categories.SelectMany(category => CategoryHelper.GetCategoryMissions(category)
 				.Select(mission => new RunID() { mission = mission, category = category })).OrderBy(runId => PModUtil.SaneMissionIndex(runId.mission));
-
-			return runs;
 		}
 
 		/* runID should be guaranteed valid for this group */
 		public override string RunTitle(RunID runId)
 		{
 			/* add identifying category info because there are up to 3 instances of the same mission */
-			CATEGORY_TAG category = runId.category;
-			AbstractCategory instance = CategoryHelper.GetCategoryInstance(category);
-			string title = instance.GetAbbrevName(runId.mission);
-			return title;
+			AbstractCategory instance = CategoryHelper.GetCategoryInstance(runId.category);
+			return instance.GetAbbrevName(runId.mission);
 		}
 	}
 

@@ -36,8 +36,7 @@ namespace PMod.Stats
 
 		public static ILStat New(RunID _id)
 		{
-			var inst = new ILStat() { id = _id, pbScore = null, attempts = 0, completions = 0, playtimeFrames = 0, rerecords = 0 };
-			return inst;
+			return new ILStat() { id = _id, pbScore = null, attempts = 0, completions = 0, playtimeFrames = 0, rerecords = 0 };
 		}
 
 		public static PModGameplay.VERSION HeaderRowVersion(string headerRow)
@@ -45,20 +44,18 @@ namespace PMod.Stats
 			var fields = headerRow.Split('\t');
 			// The file version is taken only from the number of header columns; any count other
 			// than 6, 7 or 9 is read as the newest format.
-			var version = fields.Length switch
+			return fields.Length switch
 			{
 				6 => PModGameplay.VERSION.v0_1,
 				7 => PModGameplay.VERSION.v0_2_0,
 				9 => PModGameplay.VERSION.v0_3_0,
 				_ => PModGameplay.VERSION.v0_4_0    // latest as of this edit
 			};
-			return version;
 		}
 
 		public static string HeaderRowString()
 		{
-			string header = string.Join("\t", new[] { "Stage_ID", "Category_ID", "Stage_Name", "Category_Name", "PB_Score", "PB_ScoreData", "Attempts", "Completions", "Playtime"});
-			return header;
+			return string.Join("\t", new[] { "Stage_ID", "Category_ID", "Stage_Name", "Category_Name", "PB_Score", "PB_ScoreData", "Attempts", "Completions", "Playtime"});
 		}
 
 		public void AddRerecords(int rerecords)
@@ -103,8 +100,7 @@ namespace PMod.Stats
 
 		public string PbScoreString()
 		{
-			string scoreString = AbstractScore.ScoreToString(pbScore);
-			return scoreString;
+			return AbstractScore.ScoreToString(pbScore);
 		}
 
 		public string PlaytimeString()
@@ -260,8 +256,7 @@ namespace PMod.Stats
 		{
 			get
 			{
-				string str = date.ToString("o");
-				return str;
+				return date.ToString("o");
 			}
 			// Parsed back from the round-trip "o" format, so the offset survives save and load.
 			set => date = DateTimeOffset.Parse(value);
@@ -299,15 +294,13 @@ namespace PMod.Stats
 		public static PBHistoryEntry FromStringV040(string[] fields)
 		{
 			RunID id = RunID.FromStrings(fields[4], fields[5]);
-			var pbHistoryEntry = new PBHistoryEntry(id, AbstractScore.Parse(id.GetScoreTag(), fields[6]), DateTimeOffset.Parse(fields[0]), int.Parse(fields[7]), false);
-			return pbHistoryEntry;
+			return new PBHistoryEntry(id, AbstractScore.Parse(id.GetScoreTag(), fields[6]), DateTimeOffset.Parse(fields[0]), int.Parse(fields[7]), false);
 		}
 
 		public static PBHistoryEntry FromStringV030(string[] fields)
 		{
 			RunID id = RunID.FromStrings(fields[4], fields[5]);
-			var pbHistoryEntry = new PBHistoryEntry(id, AbstractScore.Parse(id.GetScoreTag(), fields[6]), DateTimeOffset.Parse(fields[0]));
-			return pbHistoryEntry;
+			return new PBHistoryEntry(id, AbstractScore.Parse(id.GetScoreTag(), fields[6]), DateTimeOffset.Parse(fields[0]));
 		}
 	}
 
@@ -472,9 +465,7 @@ namespace PMod.Stats
 				labelValuePairs.AddRange(new[] { rerecordLabel, stat.rerecords.ToString() });
 			}
 
-			var lines = labelValuePairs.ToArray();
-
-			return lines;
+			return labelValuePairs.ToArray();
 		}
 
 		public string[] MissionStatsTable(RunID runId)
@@ -526,9 +517,7 @@ namespace PMod.Stats
 
 				// Rows come out as label/value pairs in this order: PB, last run if any,
 				// completions, then attempts and playtime.
-				var lines = pbLabelValuePair.Concat(lastRunLabelValuePair).Concat(completionsLabelValuePair).Concat(attemptsPlaytimeLabelValuePair).ToArray();
-
-				return lines;
+				return pbLabelValuePair.Concat(lastRunLabelValuePair).Concat(completionsLabelValuePair).Concat(attemptsPlaytimeLabelValuePair).ToArray();
 			}
 		}
 
@@ -538,12 +527,11 @@ namespace PMod.Stats
 			string color = data.valid ? Colors.GREEN : Colors.RED;
 			Func<string, string> colorDecorator = (str) => PModStrings.AddColor(color, str);
 
-			var result = new Dictionary<int, string>
+			return new Dictionary<int, string>
 			{
 				{ 0, colorDecorator(PModStrings.GetLocalString("PMOD_045") + ":") },    /* PB: */
 				{ 1, colorDecorator(data.value == "" ? "..." : data.value) }            /* value */
 			};
-			return result;
 		}
 	}
 }
