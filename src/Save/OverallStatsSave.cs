@@ -33,8 +33,8 @@ namespace PMod.Save
         /// 15 respectively, or the increment throws.
         /// </summary>
         public int[] attemptsByCousin = new int[25];
-        public int[] attemptsByKatamariModel = new int[30];
-        public int[] attemptsByPresent = new int[15];
+        public int[] attemptsByKatamariModel = new int[(int)KATAMARI_MODEL_TAG.MAX];
+        public int[] attemptsByPresent = new int[(int)PRESENT_TAG.MAX];
 
         public int boostCount = 0;
         public int huffCount = 0;
