@@ -133,7 +133,7 @@ namespace PMod.Recording
 
             // The tick counter is reset before it is read, so initSimulationTicks starts from 0
             // and attempt ticks count from the start of the attempt.
-            simulationMemory.Write(SimulationValues.SIMULATION_TICKS, BitConverter.GetBytes((int)0));
+            simulationMemory.Write(SimulationValues.SIMULATION_TICKS, BitConverter.GetBytes(0));
 
             gMan = SingletonMonoBehaviour<GameManager>.Instance;
             simulation = UnityEngine.Object.FindObjectOfType<PS2KatamariSimulation>();

@@ -28,13 +28,13 @@ namespace PMod.Simulation {
                 (byte)input.analog.lsY, 0x0,
                 (byte)input.analog.rsX, 0x0,
                 (byte)input.analog.rsY, 0x0,
-                (byte)B(input.analog.l3Press), (byte)B(input.analog.l3), 0x0, 0x0,
-                (byte)B(input.analog.r3Press), (byte)B(input.analog.r3), 0x0, 0x0,
-                (byte)B(input.trigger.l1Press), (byte)B(input.trigger.l1), 0x0, 0x0,
-                (byte)B(input.trigger.l2Press), (byte)B(input.trigger.l2), 0x0, 0x0,
-                (byte)B(input.trigger.r1Press), (byte)B(input.trigger.r1), 0x0, 0x0,
-                (byte)B(input.trigger.r2Press), (byte)B(input.trigger.r2), 0x0, 0x0,
-                (byte)B(input.trigger.b), (byte)B(input.trigger.b), 0x0, 0x0,
+                B(input.analog.l3Press), B(input.analog.l3), 0x0, 0x0,
+                B(input.analog.r3Press), B(input.analog.r3), 0x0, 0x0,
+                B(input.trigger.l1Press), B(input.trigger.l1), 0x0, 0x0,
+                B(input.trigger.l2Press), B(input.trigger.l2), 0x0, 0x0,
+                B(input.trigger.r1Press), B(input.trigger.r1), 0x0, 0x0,
+                B(input.trigger.r2Press), B(input.trigger.r2), 0x0, 0x0,
+                B(input.trigger.b), B(input.trigger.b), 0x0, 0x0,
             };
 
             simulationMemory.Write(GetInputStateSimulationValue(), inputs);
