@@ -23,10 +23,9 @@ namespace PMod.Recording
             {
                 var p0 = new Vector3(point0x, point0y, point0z);
                 var p1 = new Vector3(point1x, point1y, point1z);
-                var str = string.Format("DoHit(v0={0}, v1={1}, iO={2}, cT={3}, hC={4})",
+                return string.Format("DoHit(v0={0}, v1={1}, iO={2}, cT={3}, hC={4})",
                     ByteString.Vector3(p0), ByteString.Vector3(p1),
                     includeObjects, callType, hitCount);
-                return str;
             }
         }
 
@@ -35,8 +34,7 @@ namespace PMod.Recording
             public int count;
             public override string ToString()
             {
-                var str = string.Format("GetHitCount({0})", count);
-                return str;
+                return string.Format("GetHitCount({0})", count);
             }
         }
         private struct GetImpactPointEvent
@@ -48,8 +46,7 @@ namespace PMod.Recording
             public override string ToString()
             {
                 var v = new Vector3(x, y, z);
-                var str = string.Format("GetImpactPoint({0}, {1})", hitIndex, ByteString.Vector3(v));
-                return str;
+                return string.Format("GetImpactPoint({0}, {1})", hitIndex, ByteString.Vector3(v));
             }
         }
         private struct GetImpactNormalEvent
@@ -61,8 +58,7 @@ namespace PMod.Recording
             public override string ToString()
             {
                 var v = new Vector3(x, y, z);
-                var str = string.Format("GetImpactNormal({0}, {1})", hitIndex, ByteString.Vector3(v));
-                return str;
+                return string.Format("GetImpactNormal({0}, {1})", hitIndex, ByteString.Vector3(v));
             }
         }
         private struct GetHitAttributeEvent
@@ -71,8 +67,7 @@ namespace PMod.Recording
             public int hitAttribute;
             public override string ToString()
             {
-                var str = string.Format("GetHitAttribute({0},{1})", hitIndex, hitAttribute);
-                return str;
+                return string.Format("GetHitAttribute({0},{1})", hitIndex, hitAttribute);
             }
         }
         private struct StartTickEvent
@@ -80,8 +75,7 @@ namespace PMod.Recording
             public int tickNum;
             public override string ToString()
             {
-                var str = string.Format("StartTick({0})", tickNum);
-                return str;
+                return string.Format("StartTick({0})", tickNum);
             }
         }
         private struct CachedPointsEvent
@@ -92,8 +86,7 @@ namespace PMod.Recording
                 if (points.Count() == 0)
                     return "";
 
-                var str = string.Join("\n", points.Select(p => string.Format("CachedPoint({0})", ByteString.Vector3(p))).ToArray());
-                return str;
+                return string.Join("\n", points.Select(p => string.Format("CachedPoint({0})", ByteString.Vector3(p))).ToArray());
             }
         }
         private struct CachedNormalsEvent
@@ -104,8 +97,7 @@ namespace PMod.Recording
                 if (normals.Count() == 0)
                     return "";
 
-                var str = string.Join("\n", normals.Select(p => string.Format("CachedNormal({0})", ByteString.Vector3(p))).ToArray());
-                return str;
+                return string.Join("\n", normals.Select(p => string.Format("CachedNormal({0})", ByteString.Vector3(p))).ToArray());
             }
         }
         private struct CachedAttributesEvent
@@ -116,8 +108,7 @@ namespace PMod.Recording
                 if (attributes.Count() == 0)
                     return "";
 
-                var str = string.Join("\n", attributes.Select(p => string.Format("CachedAttribute({0})", p)).ToArray());
-                return str;
+                return string.Join("\n", attributes.Select(p => string.Format("CachedAttribute({0})", p)).ToArray());
             }
         }
         private struct PlayerStateEvent
@@ -127,9 +118,8 @@ namespace PMod.Recording
             public int gameTimeMs;
             public override string ToString()
             {
-                var str = string.Format("PlayerState(pos={0},spd={1}, gtms={2})",
+                return string.Format("PlayerState(pos={0},spd={1}, gtms={2})",
                     ByteString.Vector3(position), ByteString.Vector3(speed), gameTimeMs);
-                return str;
             }
         }
 
@@ -138,8 +128,7 @@ namespace PMod.Recording
 
         public override string ToString()
         {
-            var str = string.Join("\n", events.Select(a => a.ToString()).ToArray());
-            return str;
+            return string.Join("\n", events.Select(a => a.ToString()).ToArray());
         }
 
         private void AddEvent(object o)

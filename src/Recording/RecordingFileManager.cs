@@ -71,8 +71,7 @@ namespace PMod.Recording
 
         public RecordingDataHeader FindCachedHeaderWithId(Guid guid)
         {
-            var header = GetCachedRecordingHeaders().FirstOrDefault(h => h.guid.Equals(guid));
-            return header;
+            return GetCachedRecordingHeaders().FirstOrDefault(h => h.guid.Equals(guid));
         }
 
         public bool DeleteRecording(RecordingDataHeader header)
@@ -248,8 +247,7 @@ namespace PMod.Recording
 
         public string[] RecordingFileList()
         {
-            var filePaths = Directory.GetFiles(REC_DIR);
-            return filePaths;
+            return Directory.GetFiles(REC_DIR);
         }
 
         public void OpenRecordingDirectory(RecordingDataHeader header = null)

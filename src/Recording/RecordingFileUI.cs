@@ -442,7 +442,7 @@ namespace PMod.Recording
         {
             var selectedHeader = SelectedHeader();
             if (selectedHeader == null) return;
-            bool deleted = recordingFileManager.DeleteRecording(selectedHeader);
+            recordingFileManager.DeleteRecording(selectedHeader);
             SyncTableData(recordingFileManager.GetCachedRecordingHeaders());
         }
 

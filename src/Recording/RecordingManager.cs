@@ -538,8 +538,7 @@ namespace PMod.Recording
         private int ReadSimulationTicks() {
             var ticksBytes = simulationMemory.Read(SimulationValues.SIMULATION_TICKS);
             // A missing value counts as tick 0.
-            var ticks = ticksBytes == null ? 0 : BitConverter.ToInt32(ticksBytes, 0);
-            return ticks;
+            return ticksBytes == null ? 0 : BitConverter.ToInt32(ticksBytes, 0);
         }
 
         public void CycleNextRecordingMode() {

@@ -114,13 +114,11 @@ public struct TickInput {
         if((flags & (short)FLAGS.R3_PRESS) > 0) analog.r3Press = true;
 
         var gameTime = BitConverter.ToInt32(bytes, startOffset + (int)OFFSETS.GAMETIME);
-        var tick = new TickInput() { analog = analog, trigger = trigger, gameTime = gameTime };
-        return tick;
+        return new TickInput() { analog = analog, trigger = trigger, gameTime = gameTime };
     }
 
     public override string ToString() {
-        var str = String.Format("analog:{0}\ttrigger:{1}\tgametime:{2}", analog, trigger, gameTime);
-        return str;
+        return String.Format("analog:{0}\ttrigger:{1}\tgametime:{2}", analog, trigger, gameTime);
     }
 
 }
