@@ -212,7 +212,6 @@ namespace PMod.Simulation
     public bool done = false;
 
     public FrameStateHistory() {
-      string name = this.GetType().ToString();
     }
 
     public void OnPhysicsStart() {

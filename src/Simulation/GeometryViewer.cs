@@ -423,10 +423,9 @@ namespace PMod.Simulation {
         }
 
         public int GetNumInternalKatamariBoundaryPoints() {
-            short n = System.BitConverter.ToInt16(simulationMemory.Read(new SimulationValue() {
+            return System.BitConverter.ToInt16(simulationMemory.Read(new SimulationValue() {
                 offset=0x170ff0, bytes=2
             }), 0);
-            return n;
         }
 
         /// <summary>
@@ -556,8 +555,7 @@ namespace PMod.Simulation {
         }
 
         GLRenderer.VertexMap ComputeContactWallNormal() {
-            GLRenderer.VertexMap map = null;
-            return map;
+            return null;
         }
 
         /// <summary>
@@ -570,8 +568,7 @@ namespace PMod.Simulation {
             SimulationValue numVaultPointsField = SimulationValues.NAME_PROPS_0x30_FIELDS["numVaultPoints"].AddOffset(
                 0x8A888 + NAME_PROP_TOTAL_BYTES * monoNameIndex
             );
-            int n = simulationMemory.Read(numVaultPointsField)[0];
-            return n;
+            return simulationMemory.Read(numVaultPointsField)[0];
         }
     }
 }

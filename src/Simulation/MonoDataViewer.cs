@@ -100,7 +100,6 @@ namespace PMod.Simulation {
             } else {
                 this.ctrlIdx = ctrlIdx;
                 AttachableProp prop = gWork.listProp[ctrlIdx];
-                int monoNameIdx = prop.u16MonoNameIdx;
                 offsets = MonoDataParser.ParsePropOffsets(gWork.playMission, prop.u16MonoNameIdx);
                 aabbs = MonoDataParser.ParsePropAabbs(gWork.playMission, offsets.Value.aabbs);
                 if (aabbs == null) {
@@ -128,7 +127,6 @@ namespace PMod.Simulation {
             } else {
                 this.ctrlIdx = ctrlIdx;
                 AttachableProp prop = gWork.listProp[ctrlIdx];
-                int monoNameIdx = prop.u16MonoNameIdx;
                 offsets = MonoDataParser.ParsePropOffsets(gWork.playMission, prop.u16MonoNameIdx);
                 meshes = MonoDataParser.ParseAreaCollision(gWork.playMission, offsets.Value.collisionMesh);
                 Matrix4x4? mtxMono = GetPropMatrix(ctrlIdx);

@@ -48,7 +48,7 @@ namespace PMod.Simulation {
             byte[] inputs = simulationMemory.Read(GetInputStateSimulationValue());
             byte[] gameTime = simulationMemory.Read(SimulationValues.GAMETIME_MS);
 
-            TickInput input = new TickInput {
+            return new TickInput {
                 gameTime = BitConverter.ToInt32(gameTime, 0),
 
                 analog = new AnalogInput {
@@ -75,7 +75,6 @@ namespace PMod.Simulation {
                     b = inputs[36+player*2] > 0
                 }
             };
-            return input;
         }
 
         /// <summary>

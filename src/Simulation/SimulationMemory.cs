@@ -81,17 +81,13 @@ namespace PMod.Simulation
         {
             // Control prop records are 0xBD0 bytes apart, so index 2 starts 0x17A0 past the first.
             long offset = SimulationValues.CONTROL_PROPS_0XBD0.offset + 0xBD0 * monoCtrlIndex;
-            var ret = Read(value.AddOffset(offset));
-
-            return ret;
+            return Read(value.AddOffset(offset));
         }
 
         public byte[] ReadPlayer0x3bd0Field(string fieldName)
         {
             var field = SimulationValues.PLAYER_0x3BD0_FIELDS[fieldName];
-            var ret = Read(field.AddOffset(0x16D720));
-
-            return ret;
+            return Read(field.AddOffset(0x16D720));
         }
 
         public Vector3 ReadVector(SimulationValue value)
@@ -118,19 +114,16 @@ namespace PMod.Simulation
                 bytes = sizeof(float) * 4
             };
 
-            var ret = new Matrix4x4(
+            return new Matrix4x4(
                 ReadVector4(baseValue),
                 ReadVector4(baseValue.AddOffset(16)),
                 ReadVector4(baseValue.AddOffset(32)),
                 ReadVector4(baseValue.AddOffset(48))
             );
-
-            return ret;
         }
 
         public Dictionary<string, byte[]> ReadStruct(long structOffset, Dictionary<string, SimulationValue> structFields)
         {
-            var fields = structFields.Keys;
             var ret = new Dictionary<string, byte[]>();
             foreach (var kv in structFields)
             {
@@ -142,7 +135,6 @@ namespace PMod.Simulation
 
         public Dictionary<string, string> PrintStruct(long structOffset, Dictionary<string, SimulationValue> structFields)
         {
-            var fields = structFields.Keys;
             var ret = new Dictionary<string, string>();
             foreach (var kv in structFields)
             {

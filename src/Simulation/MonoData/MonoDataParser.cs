@@ -41,8 +41,7 @@ namespace PMod.Simulation.MonoData
                 intData[i] = BitConverter.ToInt32(monoData, index);
                 index += 0x4;
             }
-            var propOffsets = PropOffsets.FromIntArray(intData);
-            return propOffsets;
+            return PropOffsets.FromIntArray(intData);
         }
 
         /// <summary>
@@ -79,8 +78,7 @@ namespace PMod.Simulation.MonoData
                 BitConverter.ToSingle(monoData, aabbOffset + 16) / CM_TO_M_FACTOR,
                 BitConverter.ToSingle(monoData, aabbOffset + 20) / CM_TO_M_FACTOR
             );
-            var aabb = new AABB { min = min,  max = max };
-            return aabb;
+            return new AABB { min = min,  max = max };
         }
 
         public static AABB[] ParsePropAabbs(DefineEnum.GAMEINFO_MIS mission, int offset)
@@ -126,12 +124,11 @@ namespace PMod.Simulation.MonoData
                 vertices[i] = ParseVec3(monoData, triangleGroupOffset + 8 + (i * 16));
             }
 
-            var collisionGroup = new TriangleGroup
+            return new TriangleGroup
             {
                 isTriStrip = hasTriStrip,
                 vertices = vertices,
             };
-            return collisionGroup;
         }
 
         public static MeshSector[] ParseAreaCollision(DefineEnum.GAMEINFO_MIS mission, int areaOffset)
