@@ -66,14 +66,14 @@ public struct TickInput {
     /// </summary>
     public byte[] Serialize() {
         byte[] bytes = new byte[WIDTH];
-        bytes[0] = (byte)analog.lsX;
-        bytes[1] = (byte)analog.lsY;
-        bytes[2] = (byte)analog.rsX;
-        bytes[3] = (byte)analog.rsY;
+        bytes[(int)OFFSETS.LSX] = (byte)analog.lsX;
+        bytes[(int)OFFSETS.LSY] = (byte)analog.lsY;
+        bytes[(int)OFFSETS.RSX] = (byte)analog.rsX;
+        bytes[(int)OFFSETS.RSY] = (byte)analog.rsY;
         // BitConverter uses machine byte order, so files read back the same only on machines of
         // the same endianness.
-        BitConverter.GetBytes(FlagsToShort()).CopyTo(bytes, 4);
-        BitConverter.GetBytes(gameTime).CopyTo(bytes, 6);
+        BitConverter.GetBytes(FlagsToShort()).CopyTo(bytes, (int)OFFSETS.FLAGS);
+        BitConverter.GetBytes(gameTime).CopyTo(bytes, (int)OFFSETS.GAMETIME);
         return bytes;
     }
 

@@ -80,7 +80,7 @@ namespace PMod.Simulation
         public byte[] ReadControlPropField(int monoCtrlIndex, SimulationValue value)
         {
             // Control prop records are 0xBD0 bytes apart, so index 2 starts 0x17A0 past the first.
-            long offset = SimulationValues.CONTROL_PROPS_0XBD0.offset + 0xBD0 * monoCtrlIndex;
+            long offset = SimulationValues.CONTROL_PROPS_0XBD0.offset + SimulationValues.CONTROL_PROPS_0XBD0_BYTES * monoCtrlIndex;
             return Read(value.AddOffset(offset));
         }
 
