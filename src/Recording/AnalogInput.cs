@@ -49,13 +49,13 @@ public struct AnalogInput {
         if (obj == null || !this.GetType().Equals(obj.GetType())) {
             return false;
         } else {
-            var i = (AnalogInput)obj;
+            var other = (AnalogInput)obj;
             return 
-                lsX == i.lsX && lsY == i.lsY &&
-                rsX == i.rsX && rsY == i.rsY &&
-                l3 == i.l3 && r3 == i.r3 &&
-                l3Press == i.l3Press &&
-                r3Press == i.r3Press
+                lsX == other.lsX && lsY == other.lsY &&
+                rsX == other.rsX && rsY == other.rsY &&
+                l3 == other.l3 && r3 == other.r3 &&
+                l3Press == other.l3Press &&
+                r3Press == other.r3Press
                 ;
         }
     }

@@ -112,8 +112,8 @@ namespace PMod.Recording
             var serial = Serialize();
 
             // This should always pass but is useful for debugging serialization bugs
-            var rawrs = Deserialize(serial);
-            var reserial = rawrs.Serialize();
+            var deserialized = Deserialize(serial);
+            var reserial = deserialized.Serialize();
 
             // Compare only the overlapping prefix when the lengths differ, so indexing never runs
             // past the shorter array.
@@ -138,7 +138,7 @@ namespace PMod.Recording
                 }
             }
 
-            if (!rawrs.Equals(this))
+            if (!deserialized.Equals(this))
             {
                 DebugUtil.DebugLog($"error when deserializing");
             }

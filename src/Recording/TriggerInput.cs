@@ -68,19 +68,19 @@ public struct TriggerInput {
         if (obj == null || !this.GetType().Equals(obj.GetType())) {
             return false;
         } else {
-            var i = (TriggerInput)obj;
+            var other = (TriggerInput)obj;
             return 
-                l1 == i.l1 &&
-                l2 == i.l2 &&
-                r1 == i.r1 &&
-                r2 == i.r2 &&
+                l1 == other.l1 &&
+                l2 == other.l2 &&
+                r1 == other.r1 &&
+                r2 == other.r2 &&
 
-                l1Press == i.l1Press &&
-                l2Press == i.l2Press &&
-                r1Press == i.r1Press &&
-                r2Press == i.r2Press &&
+                l1Press == other.l1Press &&
+                l2Press == other.l2Press &&
+                r1Press == other.r1Press &&
+                r2Press == other.r2Press &&
 
-                b == i.b
+                b == other.b
                 ;
         }
     }

@@ -17,19 +17,19 @@ namespace PMod.Simulation
     /// </summary>
     public static List<int> CollectedControlIndexOrder() {
       List<int> listOut = new List<int>();
-      int firstCollectedIndex;
+      int collectedIndex;
       byte[] firstCollectedIndexBytes;
       try {
         firstCollectedIndexBytes = memory.Read(SimulationValues.FIRST_COLLECTED_PROP_OFFSET);
         // An index of 0 ends the chain, so the prop at index 0 can never appear in the list.
-        firstCollectedIndex = BitConverter.ToInt16(memory.ReadAbsolute(firstCollectedIndexBytes, 0x02), 0);
-        if (firstCollectedIndex == 0) {
+        collectedIndex = BitConverter.ToInt16(memory.ReadAbsolute(firstCollectedIndexBytes, 0x02), 0);
+        if (collectedIndex == 0) {
           return listOut;
         }
         do {
-          listOut.Add(firstCollectedIndex);
-          firstCollectedIndex = NextCollectedControlIndex(firstCollectedIndex);
-        } while (firstCollectedIndex > 0);
+          listOut.Add(collectedIndex);
+          collectedIndex = NextCollectedControlIndex(collectedIndex);
+        } while (collectedIndex > 0);
       }
       catch {}
 

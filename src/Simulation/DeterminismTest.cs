@@ -194,7 +194,7 @@ namespace PMod.Simulation
 
     private readonly string[] AXES = new string[] { "lsX", "lsY", "rsX", "rsY" };
 
-    private DeterminismTest dt = SingletonMonoBehaviour<DeterminismTest>.Instance;
+    private DeterminismTest determinismTest = SingletonMonoBehaviour<DeterminismTest>.Instance;
     private SimulationInputHelper simulationInput = SingletonMonoBehaviour<SimulationInputHelper>.Instance;
     private EventBus eventBus = SingletonMonoBehaviour<EventBus>.Instance;
 

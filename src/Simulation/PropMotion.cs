@@ -250,14 +250,14 @@ namespace PMod.Simulation
                 var fields = simulationMemory.ReadStructArray(structOffset, 6, arrayLength, SimulationValues.MOVE_TYPE_DATA_0x6).ToArray();
                 for (int i = 0; i < fields.Length; i++)
                 {
-                    var kv2 = fields[i];
+                    var moveTypeFields = fields[i];
                     ret[kv.Key][i] = new MonoMoveTypeData
                     {
                         mission = kv.Key,
                         monoMoveType = i,
-                        altMotionType = BitConverter.ToInt16(kv2["backupIndex"], 0),
-                        pathIndex = BitConverter.ToInt16(kv2["pathIndex"], 0),
-                        motionType = BitConverter.ToInt16(kv2["motionID"], 0),
+                        altMotionType = BitConverter.ToInt16(moveTypeFields["backupIndex"], 0),
+                        pathIndex = BitConverter.ToInt16(moveTypeFields["pathIndex"], 0),
+                        motionType = BitConverter.ToInt16(moveTypeFields["motionID"], 0),
                     };
                 }
             }
