@@ -133,7 +133,7 @@ namespace PMod.Recording
 
             // The tick counter is reset before it is read, so initSimulationTicks starts from 0
             // and attempt ticks count from the start of the attempt.
-            simulationMemory.Write(SimulationValues.SIMULATION_TICKS, BitConverter.GetBytes((int)0));
+            simulationMemory.Write(SimulationValues.SIMULATION_TICKS, BitConverter.GetBytes(0));
 
             gMan = SingletonMonoBehaviour<GameManager>.Instance;
             simulation = UnityEngine.Object.FindObjectOfType<PS2KatamariSimulation>();
@@ -538,8 +538,7 @@ namespace PMod.Recording
         private int ReadSimulationTicks() {
             var ticksBytes = simulationMemory.Read(SimulationValues.SIMULATION_TICKS);
             // A missing value counts as tick 0.
-            var ticks = ticksBytes == null ? 0 : BitConverter.ToInt32(ticksBytes, 0);
-            return ticks;
+            return ticksBytes == null ? 0 : BitConverter.ToInt32(ticksBytes, 0);
         }
 
         public void CycleNextRecordingMode() {
