@@ -211,9 +211,6 @@ namespace PMod.Simulation
     public int tick = 0;
     public bool done = false;
 
-    public FrameStateHistory() {
-    }
-
     public void OnPhysicsStart() {
       attempt += 1;
       // Starts at -1 so the first increment makes it 0, matching list indices.
